@@ -161,6 +161,7 @@ namespace ControlSystem
         public static bool WriteCommLog(string mydate, string textline)
         {
             try {
+                mydate = mydate.Replace('/', '-');//日期中的'/'会被当作路径分隔符
                 //获得当前目录
                 string darkcasketdir;
                 darkcasketdir = Path.GetFullPath(Assembly.GetExecutingAssembly().GetName().ToString());
@@ -272,6 +273,7 @@ namespace ControlSystem
         {
             try
             {
+                mydate = mydate.Replace('/', '-');//日期中的'/'会被当作路径分隔符
                 //获得当前目录
                 string darkcasketdir;
                 darkcasketdir = Path.GetFullPath(Assembly.GetExecutingAssembly().GetName().ToString());
@@ -401,8 +403,8 @@ namespace ControlSystem
                 }
             }
             commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + exestring;
-            // The file date uses the current culture's short date format. A format containing '/'
-            // would add extra directory levels, and the return value is ignored.
+            // The file date uses the current culture's short date format ('/' becomes '-' in
+            // WriteCommLog), and the return value is ignored.
             WriteCommLog(DateTime.Today.ToShortDateString(), commLogString);
         }
         /// <summary>
@@ -525,7 +527,7 @@ namespace ControlSystem
                         dtmp = darkcasketdir;
 
                         //获取日期值
-                        deletedate = DateTime.Today.AddDays(0 - i).ToShortDateString();
+                        deletedate = DateTime.Today.AddDays(0 - i).ToShortDateString().Replace('/', '-');
 
                         //99个文件都删除
                         for (int j = 1; j <= 99; j++)
