@@ -60,11 +60,27 @@ namespace DBFactory
             }
         }
 
+        /// <summary>
+        /// 按配置文件 system.data 中登记的提供方创建工厂（Mono 的 DbProviderFactories 不让配置文件替换内置的登记）
+        /// </summary>
+        private static DbProviderFactory GetFactory(string invariantName)
+        {
+            DataSet config = ConfigurationManager.GetSection("system.data") as DataSet;
+            if (config != null && config.Tables.Count > 0)
+            {
+                foreach (DataRow row in config.Tables[0].Select("InvariantName = '" + invariantName + "'"))
+                {
+                    return DbProviderFactories.GetFactory(row);
+                }
+            }
+            return DbProviderFactories.GetFactory(invariantName);
+        }
+
         private void EnsureOpen()
         {
             if (_conn == null)
             {
-                _factory = DbProviderFactories.GetFactory(ProviderName(GetValue(_factoryKey)));
+                _factory = GetFactory(ProviderName(GetValue(_factoryKey)));
                 DbConnection conn = _factory.CreateConnection();
                 conn.ConnectionString = GetValue(_connStringKey);
                 _conn = conn;

@@ -1,6 +1,9 @@
 using System.IO;
 using Mono.Data.Sqlite;
 
+// Every test shares the two database files, so the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ControlSystem.Tests
 {
     /// <summary>
@@ -39,9 +42,10 @@ namespace ControlSystem.Tests
 
         public static void Run(SqliteConnection c, string sql)
         {
+            if (sql.Trim().Length == 0) return;
             using (SqliteCommand cmd = new SqliteCommand(sql, c)) cmd.ExecuteNonQuery();
         }
 
-        private static string Dir { get { return Path.GetDirectoryName(typeof(TestDatabase).Assembly.Location); } }
+        private static string Dir { get { return System.AppDomain.CurrentDomain.BaseDirectory; } }
     }
 }
