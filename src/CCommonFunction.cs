@@ -2110,7 +2110,7 @@ namespace ControlSystem
 
                 if (deviceidx == 34002 || deviceidx == 24001)
                 {
-                    Model.CGeneralFunction.ActionComplete(deviceidx, MonirotIdx, 0);
+                    CListenAGVState.ActionComplete(deviceidx, MonirotIdx, 0);
                 }
 
             }

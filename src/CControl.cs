@@ -359,8 +359,8 @@ namespace ControlSystem
                                     {
                                         return true;
                                     }
-                                    int ntaskkindidx = CGeneralFunction.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
-                                    int ntask = CGeneralFunction.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                                    int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                                    int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
                                     //在个状态的，对应的设备任务的状态置为不进行
                                     dvStatus = dbo.ExceSQL("SELECT MIN(F_MonitorIndex) AS mmi FROM dbo.T_Monitor_Task WHERE (F_ManageTaskIndex = " + ntask.ToString() + ") AND (F_ManageTASKKINDINDEX = " + ntaskkindidx + ")")
              .Tables[0].DefaultView;
@@ -406,8 +406,8 @@ namespace ControlSystem
                                 // GetManageTaskKindIndexFromMonitor returns followed by whatever
                                 // GetManageTaskIndexfromMonitor returns, regardless of the
                                 // variable names.
-                                int ntaskkindidx = CGeneralFunction.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
-                                int ntask = CGeneralFunction.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                                int ntaskkindidx = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                                int ntask = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
                                 if (_ManTaskReserve.ToString() != _ManageKindIdx.ToString()+_ManageTaskIdx.ToString() //查看是否是任务自身
                                    && (_ManTaskReserve.ToString() != ntask.ToString() + ntaskkindidx.ToString()) //查看是否是同动双伸叉
                                     )
@@ -498,8 +498,8 @@ namespace ControlSystem
                                     {
                                         return true;
                                     }
-                                    int ntaskkindidx = CGeneralFunction.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
-                                    int ntask = CGeneralFunction.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                                    int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                                    int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
                                     //在个状态的，对应的设备任务的状态置为不进行
                                     dvStatus = dbo.ExceSQL("SELECT MIN(F_MonitorIndex) AS mmi FROM dbo.T_Monitor_Task WHERE (F_ManageTaskIndex = " + ntask.ToString() + ") AND (F_ManageTASKKINDINDEX = " + ntaskkindidx + ")")
              .Tables[0].DefaultView;
@@ -1035,7 +1035,7 @@ namespace ControlSystem
                     //先判断一个此任务是单发还是同动双伸叉
                     string[] strDF4Medoildev2 = ccf.GetCorrel_DeviceInfo(minMidx);
                     if (strDF4Medoildev2 == null) return false;
-                    string[] strDF4Medoildev = CGeneralFunction.GetDoubleForkMonitorInfo(minMidx, devinfo.DeviceIndex); //是不是同动
+                    strDF4Medoildev = CGeneralFunction.GetDoubleForkMonitorInfo(minMidx, devinfo.DeviceIndex); //是不是同动
                     if (strDF4Medoildev == null)
                     {   //说明不是同动双伸叉
                         int iChaDevIdx = ccf.GetCorrel_DeviceIndex(minMidx);  //看看有没有后面的交叉设备
@@ -1950,11 +1950,11 @@ namespace ControlSystem
         private int GetDoubleForkMinRouteTask(int taskno)
         {
             DataView dv;
-            int manKind = CGeneralFunction.GetManageTaskKindIndexFromMonitor(taskno);
-            int manIdx = CGeneralFunction.GetManageTaskIndexfromMonitor(taskno);
-            int devIndx = CGeneralFunction.GetDeviceIndexFromMonitor(taskno);
-            int devKinx = CGeneralFunction.GetDeviceKindIdx(devIndx);
-            int orderidx = CGeneralFunction.GetDeviceOrderFromMonitor(taskno);
+            int manKind = ccf.GetManageTaskKindIndexFromMonitor(taskno);
+            int manIdx = ccf.GetManageTaskIndexfromMonitor(taskno);
+            int devIndx = GetDeviceFromMonitor(taskno);
+            int devKinx = ccf.GetDeviceKindIdx(devIndx);
+            int orderidx = ccf.GetDeviceOrderFromMonitor(taskno);
             devinfo = CGetInfo.GetDeviceInfo(devIndx);
             int nSelfX = CGeneralFunction.GetXCoorFromMonitor(taskno, devIndx, orderidx);
             int nSelfY = CGeneralFunction.GetYCoorFromMonitor(taskno, devIndx, orderidx);
@@ -1970,8 +1970,8 @@ namespace ControlSystem
                 {
                     //这个需要判断这个是不是同动双伸叉启动的任务，如果是要将系统导入控制对应任务启动
                     //在个状态的，对应的设备任务的状态置为不进行
-                    int ntaskkindidx = CGeneralFunction.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
-                    int ntask = CGeneralFunction.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                    int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                    int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
                     dv = dbo.ExceSQL("SELECT MIN(F_MonitorIndex) AS mmi FROM dbo.T_Monitor_Task WHERE (F_ManageTaskIndex = " + ntask.ToString() + ") AND (F_ManageTASKKINDINDEX = " + ntaskkindidx + ")")
                              .Tables[0].DefaultView;
                     if (dv.Count > 0)

@@ -163,7 +163,7 @@ namespace ControlSystem
                             // base. The method returns -1 instead of indexing. An offset past the
                             // end of AllReturns throws and also ends in -1 through the catch.
                             if (adr < 0 ) return -1;
-                            value = CommonClassLib.CCarryConvert.GetBitFromInteger(CStaticClass.AllReturns[adr], channel);
+                            value = CCarryConvert.GetBitFromInteger(CStaticClass.AllReturns[adr], channel);
                             return value;
                         }
                         else
@@ -215,7 +215,7 @@ namespace ControlSystem
                                 channel = abit;
                             }
                             if (adr < 0) return -1;
-                            value = CommonClassLib.CCarryConvert.GetBitFromInteger(CStaticClass.AllReturns[adr], channel);
+                            value = CCarryConvert.GetBitFromInteger(CStaticClass.AllReturns[adr], channel);
                             return value;
                         }
                         else
@@ -386,7 +386,7 @@ namespace ControlSystem
                                 channel = Convert.ToInt32(devinfoRoute.Dbw2Getlength * 8 - 1);
                             }
                             if (adr < 0) return -1;
-                            value = CommonClassLib.CCarryConvert.GetBitFromInteger(CStaticClass.AllReturns[adr], channel);
+                            value = CCarryConvert.GetBitFromInteger(CStaticClass.AllReturns[adr], channel);
                             return value;
                         }
                         else

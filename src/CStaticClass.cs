@@ -536,7 +536,7 @@ namespace ControlSystem
                     int bitindex = 0;
                     if (devinfo.DeviceKind == 14 || devinfo.DeviceKind == 18)//RGV
                     {
-                        devinfo28 = CGeneralFunction.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
+                        devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
                         //现场控制器的光电是和堆垛机的相连的，取得高位和低位的返回信息
                         int dbw2relative = devinfo.Dbw2Address - devinfo28.Dbw2Address;
 
@@ -608,7 +608,7 @@ namespace ControlSystem
                     // is returned.
                     if (devinfo.SplitByte != -1)
                     {
-                        devinfo28 = CGeneralFunction.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
+                        devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
                         int arrayrelative = devinfo.SplitByte - devinfo28.Dbw2Address;
 
                         // Bits 0-7 are in the SplitByte byte, and bits 8-15 are in the next one.
@@ -683,7 +683,7 @@ namespace ControlSystem
                         int bitindex = 0;
                         if (devinfo.SplitByte != -1)
                         {
-                            devinfo28 = CGeneralFunction.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
+                            devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
                             int arrayrelative = devinfo.SplitByte - devinfo28.Dbw2Address;
 
                             // Same byte split as the two-argument overload: bits above 7 move to
@@ -755,7 +755,7 @@ namespace ControlSystem
                     // A Dbw2Address of -1 means no status block is configured for the device.
                     if (devinfo.Dbw2Address != -1)
                     {
-                        devinfo28 = CGeneralFunction.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
+                        devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
                         // Index of this device's first status byte in AllReturns. All offsets
                         // below are added to it.
                         int dbw2Address = devinfo.Dbw2Address - devinfo28.Dbw2Address;
@@ -1403,7 +1403,7 @@ namespace ControlSystem
                     if (AllReturns != null)
                     {
                         devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
-                        devinfo28 = CGeneralFunction.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
+                        devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
                         int dbw2listaddress = devinfo.Dbw2Address - devinfo28.Dbw2Address;
 
                         var readstate = AllReturns[dbw2listaddress];
@@ -1464,7 +1464,7 @@ namespace ControlSystem
                     if (AllReturns != null)
                     {
                         devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
-                        devinfo28 = CGeneralFunction.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
+                        devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
                         int dbw2listaddress = devinfo.Dbw2Address - devinfo28.Dbw2Address;
 
                         var readstate = AllReturns[dbw2listaddress];
@@ -1519,7 +1519,7 @@ namespace ControlSystem
                     if (AllReturns != null)
                     {
                         devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
-                        devinfo28 = CGeneralFunction.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
+                        devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
                         int dbw2listaddress = devinfo.Dbw2Address - devinfo28.Dbw2Address;
 
                         var readstate = AllReturns[dbw2listaddress];
@@ -1593,7 +1593,7 @@ namespace ControlSystem
                     if (AllReturns != null)
                     {
                         devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
-                        devinfo28 = CGeneralFunction.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
+                        devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
                         int dbw2listaddress = devinfo.Dbw2Address - devinfo28.Dbw2Address;
 
                         var readstate = AllReturns[dbw2listaddress];

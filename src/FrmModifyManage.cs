@@ -293,7 +293,7 @@ namespace ControlSystem
                 if (dv.Count > 0)
                 {
                     string teststr = "调度任务索引:" + taskindex.ToString();
-                    CommonClassLib.CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务手工报告完成", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), teststr);
+                    CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务手工报告完成", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), teststr);
                     for (int i = 0; i < dv.Count; i++)
                     {
                         // Device 1001 commands also update the AGV gate stock as well as reporting
@@ -496,7 +496,7 @@ namespace ControlSystem
                 if (dv.Count > 0)
                 {
                     string teststr = "调度任务索引:" + taskindex.ToString();
-                    CommonClassLib.CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务被手工删除！", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), teststr);
+                    CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务被手工删除！", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), teststr);
                     for (int i = 0; i < dv.Count; i++)
                     {
                         if (Convert.ToInt32(dv[i]["F_DeviceIndex"]) == 1001)
@@ -700,7 +700,7 @@ namespace ControlSystem
                 if (dv.Count > 0)
                 {
                     string teststr = "调度任务索引:" + taskindex.ToString();
-                    CommonClassLib.CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务手工报告异常完成", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), teststr);
+                    CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务手工报告异常完成", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), teststr);
                     for (int i = 0; i < dv.Count; i++)
                     {
                         // Device 1001 commands are reported as TASKFINISH, with the same
