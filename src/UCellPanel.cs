@@ -78,12 +78,13 @@ namespace ControlSystem
             lbLaneway.Text = "巷道：" + lane.ToString();
             DataTable dt = dbo.ExceSQL("SELECT FCELLCODE, F_Z, F_X, F_Y, FCELLSTATUS, FRUNSTATUS, FPALLETBARCODE FROM ST_CELL WHERE FLaneWay=@p0 ORDER BY F_Z, F_Y DESC, F_X", lane).Tables[0];
             if (dt.Rows.Count == 0) return;
-            int maxX = 0;
+            int minX = int.MaxValue, maxX = int.MinValue;
             foreach (DataRow dr in dt.Rows)
             {
+                minX = Math.Min(minX, Convert.ToInt32(dr["F_X"]));
                 maxX = Math.Max(maxX, Convert.ToInt32(dr["F_X"]));
             }
-            for (int x = 1; x <= maxX; x++)
+            for (int x = minX; x <= maxX; x++)
             {
                 dgvCell.Columns.Add("X" + x.ToString(), x.ToString() + "列");
             }
@@ -99,9 +100,7 @@ namespace ControlSystem
                     row = dgvCell.Rows.Add();
                     dgvCell.Rows[row].HeaderCell.Value = z.ToString() + "排" + y.ToString() + "层";
                 }
-                int x = Convert.ToInt32(dr["F_X"]);
-                if (x < 1) continue;
-                DataGridViewCell cell = dgvCell.Rows[row].Cells[x - 1];
+                DataGridViewCell cell = dgvCell.Rows[row].Cells[Convert.ToInt32(dr["F_X"]) - minX];
                 cell.Value = dr["FCELLCODE"].ToString();
                 cell.Tag = dr;
                 if (dr["FCELLSTATUS"].ToString() == "-1")
@@ -166,6 +165,7 @@ namespace ControlSystem
             this.dgvCell.MultiSelect = false;
             this.dgvCell.Name = "dgvCell";
             this.dgvCell.ReadOnly = true;
+            this.dgvCell.RowHeadersDefaultCellStyle.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleRight;
             this.dgvCell.RowHeadersWidth = 90;
             this.dgvCell.RowTemplate.Height = 23;
             this.dgvCell.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.CellSelect;
