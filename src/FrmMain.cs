@@ -1688,7 +1688,7 @@ namespace ControlSystem
             dockPaneStripToolWindowGradient1.InactiveTabGradient = tabGradient7;
             dockPaneStripSkin1.ToolWindowGradient = dockPaneStripToolWindowGradient1;
             dockPanelSkin1.DockPaneStripSkin = dockPaneStripSkin1;
-            this.dockPanel1.Skin = dockPanelSkin1;
+            this.dockPanel1.Theme = new DockPanelStandIn.StandInTheme(dockPanelSkin1);
             this.dockPanel1.TabIndex = 5;
             // 
             // FrmMain

@@ -1,0 +1,23 @@
+using System;
+using System.Windows.Forms;
+
+namespace ControlSystem
+{
+    static class Program
+    {
+        /// <summary>
+        /// 应用程序的主入口点：先登录，登录成功后打开主界面
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            if (FrmLogin.FormInstance.ShowDialog() != DialogResult.OK)
+            {
+                return;
+            }
+            Application.Run(FrmMain.FormInstance);
+        }
+    }
+}
