@@ -2,7 +2,7 @@
 -- Plant: one S7 connection PLC1 (block device 65534); stacker 11001 in lane 18001; inbound 12001 -> 12002 -> 11001 -> 18001;
 -- outbound 18001 -> 11001 -> 12003 -> 12004; AGV system 1001 between AGV gates 12005 -> 12006.
 -- DB2 feedback bytes (F_DBW2Address; block 65534 starts at 0, F_DBWGetLength 48 bytes): 11001 0-11, 12001 12-17, 12002 18-23, 12003 24-29, 12004 30-35, 12005 36-41, 12006 42-47.
--- DB1 order bytes (F_DBW1Address): 11001 0-15, 12001 16-21, 12002 22-27, 12003 28-33, 12004 34-39, 12005 40-45, 12006 46-51.
+-- DB1 order bytes (F_DBW1Address; an order takes 8 bytes, a coordinate order 18): 11001 0-17, 12001 20-27, 12002 28-35, 12003 36-43, 12004 44-51, 12005 52-59, 12006 60-67.
 
 INSERT INTO T_Base_Monitor_Task_Index (F_MonitorIndex) VALUES (0);
 INSERT INTO T_Monitor_Task_Child_Index (F_Child_Index) VALUES (0);
@@ -54,6 +54,10 @@ INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_Device
 INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (1, 41, '通讯中断', 2);
 INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (1, 42, '取货无货', 1);
 INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (1, 43, '放货有货', 1);
+INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (1, 46, '远叉取货无货', 1);
+INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (1, 47, '远叉放货有货', 1);
+INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (1, 48, '双叉取货无货', 1);
+INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (1, 49, '双叉放货有货', 1);
 INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (1, 44, '货叉不在中位', 1);
 INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (1, 45, '变频器故障', 2);
 INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (1, 98, 'PLC通讯中断', 2);
@@ -67,21 +71,21 @@ INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_Device
 INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (2, 98, 'PLC通讯中断', 2);
 
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
-  VALUES (65534, 'PLC1数据块', 28, '0', 'OPCClient', 'PLC1', 0, 0, 48, 0, NULL, NULL, NULL, NULL);
+  VALUES (65534, 'PLC1数据块', 28, '0', 'OPCClient', 'PLC1', -1, 0, 48, 0, NULL, NULL, NULL, NULL);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
   VALUES (11001, '1号堆垛机', 1, '1', 'OPCClient', 'PLC1', 0, 0, 12, 1, 'pb11001', 'stacker.gif', 400, 60);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
-  VALUES (12001, '入库站台', 2, '0', 'OPCClient', 'PLC1', 16, 12, 6, 1, 'pb12001', 'conveyor.gif', 250, 320);
+  VALUES (12001, '入库站台', 2, '0', 'OPCClient', 'PLC1', 20, 12, 6, 1, 'pb12001', 'conveyor.gif', 250, 320);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
-  VALUES (12002, '入库巷道口', 2, '0', 'OPCClient', 'PLC1', 22, 18, 6, 1, 'pb12002', 'conveyor.gif', 250, 200);
+  VALUES (12002, '入库巷道口', 2, '0', 'OPCClient', 'PLC1', 28, 18, 6, 1, 'pb12002', 'conveyor.gif', 250, 200);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
-  VALUES (12003, '出库巷道口', 2, '0', 'OPCClient', 'PLC1', 28, 24, 6, 1, 'pb12003', 'conveyor.gif', 550, 200);
+  VALUES (12003, '出库巷道口', 2, '0', 'OPCClient', 'PLC1', 36, 24, 6, 1, 'pb12003', 'conveyor.gif', 550, 200);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
-  VALUES (12004, '出库站台', 2, '1', 'OPCClient', 'PLC1', 34, 30, 6, 1, 'pb12004', 'conveyor.gif', 550, 320);
+  VALUES (12004, '出库站台', 2, '1', 'OPCClient', 'PLC1', 44, 30, 6, 1, 'pb12004', 'conveyor.gif', 550, 320);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
-  VALUES (12005, 'AGV取货站台', 2, '0', 'OPCClient', 'PLC1', 40, 36, 6, 1, 'pb12005', 'conveyor.gif', 250, 440);
+  VALUES (12005, 'AGV取货站台', 2, '0', 'OPCClient', 'PLC1', 52, 36, 6, 1, 'pb12005', 'conveyor.gif', 250, 440);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
-  VALUES (12006, 'AGV送货站台', 2, '0', 'OPCClient', 'PLC1', 46, 42, 6, 1, 'pb12006', 'conveyor.gif', 550, 440);
+  VALUES (12006, 'AGV送货站台', 2, '0', 'OPCClient', 'PLC1', 60, 42, 6, 1, 'pb12006', 'conveyor.gif', 550, 440);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
   VALUES (18001, '1号巷道', 10, '0', NULL, NULL, -1, -1, 0, 0, NULL, NULL, NULL, NULL);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top,

@@ -38,6 +38,7 @@ CREATE TABLE T_Base_Device (
   F_SendInterval int,
   F_PALLETBARCODE varchar(50),
   F_DeviceVisual int DEFAULT 0,
+  F_LastRunState int DEFAULT 0,
   F_ControlName varchar(50),
   F_Picture varchar(50),
   F_Left int,
