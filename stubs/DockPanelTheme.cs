@@ -242,6 +242,14 @@ namespace DockPanelStandIn
 
             public AutoHideStrip(DockPanel panel) : base(panel) { }
 
+            // The strip spans the whole panel and relies on its Region to let the dock windows show through;
+            // Mono does not clip child windows to a Region, so the strip goes behind them (they never cover its edges).
+            protected override void OnLayout(LayoutEventArgs e)
+            {
+                base.OnLayout(e);
+                if (Parent != null && Parent.Controls.GetChildIndex(this) != Parent.Controls.Count - 1) SendToBack();
+            }
+
             private AutoHideStripSkin Skin { get { return DockPanel.Theme.Skin.AutoHideStripSkin; } }
 
             protected override int MeasureHeight()
