@@ -88,7 +88,7 @@ namespace ControlSystem
             DataView dv = CStaticClass.dbo.ExceSQL("SELECT F_DeviceIndex, F_DeviceName, F_ControlName, F_Picture, F_Left, F_Top FROM T_Base_Device WHERE F_DeviceVisual=1").Tables[0].DefaultView;
             for (int i = 0; i < dv.Count; i++)
             {
-                PictureBox pb = new PictureBox();
+                Panel pb = new Panel();// Mono draws a PictureBox with a stretched background image blank; a Panel shows it
                 pb.Name = dv[i]["F_ControlName"].ToString();
                 pb.Location = new Point(Convert.ToInt32(dv[i]["F_Left"]), Convert.ToInt32(dv[i]["F_Top"]));
                 pb.BackgroundImage = (Image)rm.GetObject(dv[i]["F_Picture"].ToString().Split('.')[0]);
