@@ -1,4 +1,5 @@
 using System.Configuration;
+using System.Reflection;
 
 namespace CommonClassLib
 {
@@ -28,6 +29,12 @@ namespace CommonClassLib
             }
             config.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection("appSettings");
+            if (ConfigurationManager.AppSettings[key] != value)
+            {
+                // Mono 的 RefreshSection 不重新读配置文件：丢掉它缓存的配置，下次读取时重新装载
+                object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                system.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(system, null);
+            }
         }
     }
 }
