@@ -178,7 +178,7 @@ namespace ControlSystem.Tests
             ComboBox folders = Get<ComboBox>(f, "cbFolder");
             folders.SelectedItem = "LoginDarkCasket";
             ListBox files = Get<ListBox>(f, "lbFiles");
-            Assert.Equal(1, files.Items.Count);
+            Assert.Single(files.Items);
             files.SelectedIndex = 0;
             Assert.Contains("UserID：admin的操作日志**成功登录系统", Get<TextBox>(f, "tbContent").Text);
         }
