@@ -8,7 +8,7 @@ namespace DBFactory
     /// <summary>
     /// 数据库访问对象：按配置文件中的连接串和提供方名称访问一个数据库。
     /// 需要时自动打开连接；每个实例持有一个事务，TransBegin 与 TransCommit/TransRollback 之间的语句都加入该事务；
-    /// SQL 出错时抛出异常。
+    /// SQL 出错时抛出异常。只在打开连接时加锁，执行语句时不持锁，以免与数据库的锁互相等待。
     /// </summary>
     public class DBOperator
     {
@@ -76,6 +76,15 @@ namespace DBFactory
             return DbProviderFactories.GetFactory(invariantName);
         }
 
+        private DbConnection Connection()
+        {
+            lock (_lock)
+            {
+                EnsureOpen();
+                return _conn;
+            }
+        }
+
         private void EnsureOpen()
         {
             if (_conn == null)
@@ -93,8 +102,7 @@ namespace DBFactory
 
         private DbCommand CreateCommand(string sql, object[] args)
         {
-            EnsureOpen();
-            DbCommand cmd = _conn.CreateCommand();
+            DbCommand cmd = Connection().CreateCommand();
             cmd.CommandText = sql;
             cmd.Transaction = _trans;
             for (int i = 0; args != null && i < args.Length; i++)
@@ -143,21 +151,18 @@ namespace DBFactory
         /// </summary>
         public DataSet ExceSQL(string sql, params object[] args)
         {
-            lock (_lock)
+            DataSet ds = new DataSet();
+            using (DbCommand cmd = CreateCommand(sql, args))
             {
-                DataSet ds = new DataSet();
-                using (DbCommand cmd = CreateCommand(sql, args))
-                {
-                    DbDataAdapter da = _factory.CreateDataAdapter();
-                    da.SelectCommand = cmd;
-                    da.Fill(ds);
-                }
-                if (ds.Tables.Count == 0)
-                {
-                    ds.Tables.Add();
-                }
-                return ds;
+                DbDataAdapter da = _factory.CreateDataAdapter();
+                da.SelectCommand = cmd;
+                da.Fill(ds);
             }
+            if (ds.Tables.Count == 0)
+            {
+                ds.Tables.Add();
+            }
+            return ds;
         }
 
         /// <summary>
@@ -165,12 +170,9 @@ namespace DBFactory
         /// </summary>
         public int ExecuteSql(string sql, params object[] args)
         {
-            lock (_lock)
+            using (DbCommand cmd = CreateCommand(sql, args))
             {
-                using (DbCommand cmd = CreateCommand(sql, args))
-                {
-                    return cmd.ExecuteNonQuery();
-                }
+                return cmd.ExecuteNonQuery();
             }
         }
 
@@ -179,13 +181,10 @@ namespace DBFactory
         /// </summary>
         public object GetSingle(string sql, params object[] args)
         {
-            lock (_lock)
+            using (DbCommand cmd = CreateCommand(sql, args))
             {
-                using (DbCommand cmd = CreateCommand(sql, args))
-                {
-                    object o = cmd.ExecuteScalar();
-                    return o == DBNull.Value ? null : o;
-                }
+                object o = cmd.ExecuteScalar();
+                return o == DBNull.Value ? null : o;
             }
         }
 
@@ -199,31 +198,23 @@ namespace DBFactory
 
         public void TransBegin()
         {
-            lock (_lock)
-            {
-                EnsureOpen();
-                _trans = _conn.BeginTransaction();
-            }
+            _trans = Connection().BeginTransaction();
         }
 
         public void TransCommit()
         {
-            lock (_lock)
-            {
-                _trans.Commit();
-                _trans = null;
-            }
+            DbTransaction t = _trans;
+            _trans = null;
+            t.Commit();
         }
 
         public void TransRollback()
         {
-            lock (_lock)
+            DbTransaction t = _trans;
+            _trans = null;
+            if (t != null)
             {
-                if (_trans != null)
-                {
-                    _trans.Rollback();
-                    _trans = null;
-                }
+                t.Rollback();
             }
         }
     }
