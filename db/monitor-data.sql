@@ -1,7 +1,7 @@
 -- Monitor database (DRAROVEL): fixed rows and plant data.
 -- Plant: one S7 connection PLC1 (block device 65534); stacker 11001 in lane 18001; inbound 12001 -> 12002 -> 11001 -> 18001;
 -- outbound 18001 -> 11001 -> 12003 -> 12004; AGV system 1001 between AGV gates 12005 -> 12006.
--- DB2 feedback bytes (F_DBW2Address; block 65534 starts at 0, F_DBWGetLength 48 bytes): 11001 0-11, 12001 12-17, 12002 18-23, 12003 24-29, 12004 30-35, 12005 36-41, 12006 42-47.
+-- DB2 feedback bytes (F_DBW2Address; block 65534 starts at 0, F_DBWGetLength 54 bytes): 11001 0-11, 12001 12-17, 12002 18-23, 12003 24-29, 12004 30-35, 12005 36-41, 12006 42-47, AGV system 1001 48-53.
 -- DB1 order bytes (F_DBW1Address; an order takes 8 bytes, a coordinate order 18): 11001 0-17, 12001 20-27, 12002 28-35, 12003 36-43, 12004 44-51, 12005 52-59, 12006 60-67.
 
 INSERT INTO T_Base_Monitor_Task_Index (F_MonitorIndex) VALUES (0);
@@ -71,7 +71,7 @@ INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_Device
 INSERT INTO T_Base_Device_State (F_DeviceKindIndex, F_DeviceErrorIndex, F_DeviceErrorName, F_ErrorLevel) VALUES (2, 98, 'PLC通讯中断', 2);
 
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
-  VALUES (65534, 'PLC1数据块', 28, '0', 'OPCClient', 'PLC1', -1, 0, 48, 0, NULL, NULL, NULL, NULL);
+  VALUES (65534, 'PLC1数据块', 28, '0', 'OPCClient', 'PLC1', -1, 0, 54, 0, NULL, NULL, NULL, NULL);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
   VALUES (11001, '1号堆垛机', 1, '1', 'OPCClient', 'PLC1', 0, 0, 12, 1, 'pb11001', 'stacker.gif', 400, 60);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top)
@@ -90,7 +90,7 @@ INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_Key
   VALUES (18001, '1号巷道', 10, '0', NULL, NULL, -1, -1, 0, 0, NULL, NULL, NULL, NULL);
 INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_KeyDevice, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_DeviceVisual, F_ControlName, F_Picture, F_Left, F_Top,
   F_LocalIP, F_LocalPort, F_RemoteIP, F_RemotePort)
-  VALUES (1001, 'AGV系统', 6, '1', 'SocketsTCPIP', NULL, -1, -1, 0, 1, 'pb1001', 'agv.gif', 400, 440, '127.0.0.1', 6001, '127.0.0.1', 6000);
+  VALUES (1001, 'AGV系统', 6, '1', 'SocketsTCPIP', 'PLC1', -1, 48, 6, 1, 'pb1001', 'agv.gif', 400, 440, '127.0.0.1', 6001, '127.0.0.1', 6000);
 
 INSERT INTO T_Base_LaneInfo (F_LaneDeviceIndex, F_StackIndex, F_ForwardLimitX, F_BackLimitX, F_MoveCellCode, F_LeftX, F_LeftY, F_ShelfWidth, F_StartCol, F_EndCol)
   VALUES (18001, 11001, 1, 3, '-', 300, 60, 40, 1, 3);
