@@ -768,9 +768,6 @@ namespace ControlSystem
                             {
                                 return false; //已经登记了，就不再显示了
                             }
-                            // No alert is raised when the device's last returned message equals
-                            // the current state over its first 2 values.
-                            if (CStaticClass.IsEquals(devinfo.ReturnMessage, plcState, 2)) return false;
                             // The error key is the device kind followed by the code, so kind 4
                             // with code 35 looks up 435. The kind comes from the _DeviceKind
                             // field.

@@ -141,7 +141,10 @@ namespace ControlSystem
                     // Status polling of the other device kinds runs only while CStaticClass.Order
                     // is set.
                     if (CStaticClass.Order)
+                    {
                         GetKindDeviceState(0, deviceidx, 0);
+                        RefreshControlMonitor(deviceidx);
+                    }
                 }
                 dvl = null;
                 dvl1 = null;

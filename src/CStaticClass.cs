@@ -1355,11 +1355,15 @@ namespace ControlSystem
 
         public static void StartListenReturn()
         {
-
+            exitThread = false;
+            mythread = new Thread(new ThreadStart(BeginListenAllReturns));
+            mythread.IsBackground = true;
+            mythread.Start();
         }
         public static void EndListenReturn()
         {
-
+            exitThread = true;
+            mythread = null;
         }
         #endregion
 

@@ -76,7 +76,53 @@ namespace ControlSystem
             InitializeComponent();
             _formInstance = this;
             LoadDevices();
+            if (engine == null)
+            {
+                engine = new System.Threading.Thread(EngineLoop);
+                engine.IsBackground = true;
+                engine.Start();
+            }
         }
+
+        #region 调度线程
+        private static System.Threading.Thread engine = null;
+
+        /// <summary>
+        /// 按菜单设置的标志启停调度线程：开始获取任务（ObtainManageTask）时获取任务，同时打开命令开关（Order）时拆分任务；
+        /// 命令开关打开时读取PLC数据、监听堆垛机和AGV，并且每轮查询设备状态、下达命令
+        /// </summary>
+        private static void EngineLoop()
+        {
+            bool obtain = false, split = false, order = false;
+            CGetState gs = new CGetState();
+            CControl cc = new CControl();
+            while (true)
+            {
+                if (obtain != CStaticClass.ObtainManageTask)
+                {
+                    obtain = !obtain;
+                    if (obtain) CObtainTask.StartListen(); else CObtainTask.EndListen();
+                }
+                if (split != (obtain && CStaticClass.Order))
+                {
+                    split = !split;
+                    if (split) CDisassembleTask.StartListen(); else CDisassembleTask.EndListen();
+                }
+                if (order != CStaticClass.Order)
+                {
+                    order = !order;
+                    if (order) { CStaticClass.StartListenReturn(); CParseStack.StartListen(); CListenAGVState.StartListen(); }
+                    else { CStaticClass.EndListenReturn(); CParseStack.EndListen(); CListenAGVState.EndListen(); }
+                }
+                if (order)
+                {
+                    gs.GetDeviceState();
+                    cc.StartOrder();
+                }
+                System.Threading.Thread.Sleep(500);
+            }
+        }
+        #endregion
 
         #region 窗体方法
         /// <summary>

@@ -670,6 +670,8 @@ namespace ControlSystem
             CListenAGVState.EndListen();
             CObtainTask.EndListen();
             CParsePLCData.EndListen();
+            CParseStack.EndListen();
+            CStaticClass.EndListenReturn();
             #endregion
             CCarryConvert.WriteDarkCasket("Login", "UserID：" + CStaticClass.UserID + "的操作日志", "退出系统", "", "");
         }

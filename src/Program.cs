@@ -17,6 +17,7 @@ namespace ControlSystem
             {
                 return;
             }
+            CStaticClass.IfRemind = true;//退出时确认并结束各线程
             Application.Run(FrmMain.FormInstance);
         }
     }
