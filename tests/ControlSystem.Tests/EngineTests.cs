@@ -1,0 +1,208 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using CommonClassLib;
+using DBFactory;
+using Hosts;
+using Xunit;
+
+namespace ControlSystem.Tests
+{
+    /// <summary>
+    /// Tasks run end to end: the main window's menus turn the engine on, the management system's row is written into
+    /// IO_CONTROL, and the test plays the devices through the PLC and AGV stand-ins.
+    /// </summary>
+    public class EngineTests : IDisposable
+    {
+        readonly PlcStandIn plc = new PlcStandIn(AppSettings.GetValue("OPCServerNode"), int.Parse(AppSettings.GetValue("OPCServerPort")));
+        readonly DBOperator dbo = new DBOperator();
+        readonly DBOperator dboM = new DBOperator("ManConnString", "ManDBFactory");
+        readonly ManageApiStandIn api = new ManageApiStandIn("http://localhost:58926/");
+        readonly System.IO.StringWriter hostsOut = new System.IO.StringWriter();
+        readonly System.IO.TextWriter console = Console.Out;
+        readonly FrmMain main;
+
+        public EngineTests()
+        {
+            TestDatabase.Reset();
+            Console.SetOut(TextWriter.Synchronized(hostsOut));
+            plc.Start();
+            api.Start();
+            plc.Handle("PLC1 DB2 7 1");   // the stacker stands at column 1
+            main = new FrmMain();
+            main.Show();
+            Menu("MITurnOn_Click");      // 打开命令开关, answering OK also to 开始获取任务
+        }
+
+        public void Dispose()
+        {
+            if (main.IsDisposed)
+            {
+                CStaticClass.Order = CStaticClass.ObtainManageTask = false;
+            }
+            else
+            {
+                Menu("MITurnOff_Click");
+                Menu("MIStopRetriveTask_Click");
+            }
+            WaitFor(() => LoopsRunning() == 0, 1500);   // the engine stops its loops
+            main.Dispose();
+            FrmControlMonitor.FormInstance = null;   // the next window builds its own
+            plc.Stop();
+            api.Stop();
+            Console.SetOut(console);
+        }
+
+        void Menu(string handler)
+        {
+            using (new MessageBoxAnswer("OK"))
+            {
+                typeof(FrmMain).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { main, EventArgs.Empty });
+            }
+        }
+
+        static void WaitFor(Func<bool> done, int ms = 20000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+        }
+
+        void AddControlTask(int id, string taskType, string start, string end)
+        {
+            dboM.ExceSQL("INSERT INTO IO_CONTROL (CONTROL_ID, RELATIVE_CONTROL_ID, MANAGE_ID, STOCK_BARCODE, MANAGE_TASK_TYPE, CONTROL_TASK_TYPE, CONTROL_TASK_LEVEL, START_WAREHOUSE_CODE, START_DEVICE_CODE, END_WAREHOUSE_CODE, END_DEVICE_CODE, CONTROL_BEGIN_TIME, CONTROL_STATUS, BOX_QUANTITY, UNPACK_QUANTITY) VALUES (@p0, -1, @p0, @p1, '2', @p2, 0, '1', @p3, '1', @p4, '2026-01-01 08:00:00', 0, 0, 0)",
+                id, "P" + id, taskType, start, end);
+        }
+
+        /// <summary>Waits until the device gets the task's next step, then reports it done and goes idle again.</summary>
+        void RunStep(int device, int offset, string idleTail = "")
+        {
+            object mon = null;
+            WaitFor(() => (mon = dbo.GetSingle("SELECT MIN(F_MonitorIndex) FROM T_Monitor_Task WHERE F_DeviceIndex=@p0 AND F_Status=1", device)) != null);
+            Assert.NotNull(mon);
+            int m = Convert.ToInt32(mon);
+            plc.Handle("PLC1 DB2 " + offset + " 0 2 " + (m >> 8) + " " + (m & 255) + idleTail);
+            WaitFor(() => dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_MonitorIndex=@p0", m) == null);
+            Assert.Null(dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_MonitorIndex=@p0", m));
+            plc.Handle("PLC1 DB2 " + offset + " 0 0 0 0" + idleTail);
+        }
+
+        [Fact]
+        public void InboundTaskIsPickedUpSplitSentAndFinished()
+        {
+            AddControlTask(1, "1", "12001", "01-02-01");
+            RunStep(12001, 12);
+            RunStep(11001, 0, " 0 0 0 1");
+            RunStep(11001, 0, " 0 0 0 1");
+
+            WaitFor(() => Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=1")) == Model.CGeneralFunction.TASKFINISH);
+            Assert.Equal(Model.CGeneralFunction.TASKFINISH, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=1")));
+            Assert.Equal(1, Convert.ToInt32(dbo.GetSingle("SELECT FCELLSTATUS FROM ST_CELL WHERE FCELLCODE='01-02-01'")));
+            Assert.Equal(3, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(*) FROM T_BAK_Monitor_Task WHERE F_ManageTaskIndex=1")));
+            Assert.Null(dbo.GetSingle("SELECT FID FROM T_Manage_Task WHERE FID=1"));
+            WaitFor(() => hostsOut.ToString().Contains("CONTROL_ID=1"), 5000);
+            Assert.Contains("管理系统收到任务完成 CONTROL_ID=1", hostsOut.ToString());
+        }
+
+        [Fact]
+        public void OutboundTaskEmptiesItsCell()
+        {
+            AddControlTask(2, "2", "02-03-01", "12004");
+            RunStep(11001, 0, " 0 0 0 1");
+            RunStep(11001, 0, " 0 0 0 1");
+            RunStep(12003, 24);
+
+            WaitFor(() => Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=2")) == Model.CGeneralFunction.TASKFINISH);
+            Assert.Equal(Model.CGeneralFunction.TASKFINISH, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=2")));
+            Assert.Equal(0, Convert.ToInt32(dbo.GetSingle("SELECT FCELLSTATUS FROM ST_CELL WHERE FCELLCODE='02-03-01'")));
+        }
+
+        [Fact]
+        public void AgvStepGoesToTheAgvServerAndFinishesOnItsAnswer()
+        {
+            AgvStandIn agv = new AgvStandIn(new System.Net.IPEndPoint(System.Net.IPAddress.Parse("127.0.0.1"), 6000));
+            agv.Start();
+            try
+            {
+                AddControlTask(3, "3", "12005", "12006");
+                WaitFor(() => dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_ManageTaskIndex=3") == null
+                    && Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=3")) == Model.CGeneralFunction.TASKFINISH, 40000);
+                Assert.Equal(Model.CGeneralFunction.TASKFINISH, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=3")));
+                Assert.Null(dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_ManageTaskIndex=3"));
+            }
+            finally
+            {
+                agv.Stop();
+            }
+        }
+    
+        [Fact]
+        public void DeviceErrorShowsInTheStatusLineAndTheAlarmLogAndTheTaskWaits()
+        {
+            AddControlTask(4, "1", "12001", "01-02-01");
+            object mon = null;
+            WaitFor(() => (mon = dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_DeviceIndex=12001 AND F_Status=1")) != null);
+            int m = Convert.ToInt32(mon);
+
+            // the conveyor reports a fault on its running step: the alarm log has it and the step waits
+            plc.Handle("PLC1 DB2 12 0 31 " + (m >> 8) + " " + (m & 255));   // 电机过载
+            WaitFor(() => dbo.GetSingle("SELECT F_ErrorIndex FROM T_Base_Device_Error_Log WHERE F_DeviceIndex=12001 AND F_ManageTaskNo=4") != null
+                && Convert.ToInt32(dbo.GetSingle("SELECT F_Status FROM T_Monitor_Task WHERE F_MonitorIndex=@p0", m)) == 31);
+            Assert.Equal(31, Convert.ToInt32(dbo.GetSingle("SELECT F_ErrorIndex FROM T_Base_Device_Error_Log WHERE F_DeviceIndex=12001 AND F_ManageTaskNo=4")));
+            Assert.Equal(31, Convert.ToInt32(dbo.GetSingle("SELECT F_Status FROM T_Monitor_Task WHERE F_MonitorIndex=@p0", m)));
+
+            // the conveyor finishes, but the crane has a fault: the status line says so and its step is not sent
+            plc.Handle("PLC1 DB2 1 42");   // 取货无货
+            WaitFor(() => Convert.ToInt32(dbo.GetSingle("SELECT F_ErrorCode FROM T_Base_Device WHERE F_DeviceIndex=11001")) == 42);
+            plc.Handle("PLC1 DB2 12 0 2 " + (m >> 8) + " " + (m & 255));
+            WaitFor(() => FrmControlMonitor.FormInstance.GetObjectText("tsStatus").Contains("设备索引11001有故障：取货无货"));
+            Assert.Contains("设备索引11001有故障：取货无货", FrmControlMonitor.FormInstance.GetObjectText("tsStatus"));
+            Assert.Null(dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_MonitorIndex=@p0", m));
+            Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(*) FROM T_Monitor_Task WHERE F_ManageTaskIndex=4 AND F_DeviceIndex=11001 AND F_Status=0")));
+        }
+
+        static int LoopsRunning()
+        {
+            int n = 0;
+            foreach (Type t in new[] { typeof(CObtainTask), typeof(CDisassembleTask), typeof(CParsePLCData), typeof(CParseStack), typeof(CListenAGVState), typeof(CStaticClass) })
+            {
+                FieldInfo f = t.GetField(t == typeof(CParseStack) ? "mystackthread" : "mythread", BindingFlags.Static | BindingFlags.NonPublic);
+                if (f.GetValue(null) != null) n++;
+            }
+            return n;
+        }
+
+        [Fact]
+        public void TheMenusAndClosingTheWindowStopEveryLoop()
+        {
+            WaitFor(() => LoopsRunning() == 6);
+            Assert.Equal(6, LoopsRunning());
+            Menu("MITurnOff_Click");
+            Menu("MIStopRetriveTask_Click");
+            WaitFor(() => LoopsRunning() == 0);
+            Assert.Equal(0, LoopsRunning());
+            AddControlTask(6, "1", "12001", "01-02-01");
+            Thread.Sleep(1500);
+            Assert.Equal(0, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=6")));
+
+            Menu("MITurnOn_Click");
+            WaitFor(() => LoopsRunning() == 6);
+            CStaticClass.IfRemind = true;   // as after the login
+            try
+            {
+                using (new MessageBoxAnswer("OK")) main.Close();
+                Assert.Equal(0, LoopsRunning());
+            }
+            finally
+            {
+                CStaticClass.IfRemind = false;
+            }
+        }
+    }
+}
