@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -165,6 +166,23 @@ namespace ControlSystem.Tests
             Assert.Contains("设备索引11001有故障：取货无货", FrmControlMonitor.FormInstance.GetObjectText("tsStatus"));
             Assert.Null(dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_MonitorIndex=@p0", m));
             Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(*) FROM T_Monitor_Task WHERE F_ManageTaskIndex=4 AND F_DeviceIndex=11001 AND F_Status=0")));
+        }
+
+        [Fact]
+        public void TheMonitorPanelAndTheTaskListFollowTheTask()
+        {
+            AddControlTask(7, "1", "12001", "01-02-01");
+            DataGridView manager = (DataGridView)typeof(FrmTaskList).GetField("dgvManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(FrmTaskList.FormInstance);
+            DataGridView monitor = (DataGridView)typeof(FrmTaskList).GetField("dgvMonitor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(FrmTaskList.FormInstance);
+            WaitFor(() => manager.Rows.Count > 0 && monitor.Rows.Count == 3);
+            Assert.Equal("7", manager.Rows[0].Cells["调度任务索引"].Value.ToString());
+            Assert.Equal(3, monitor.Rows.Count);
+
+            Control conveyor = FrmControlMonitor.FormInstance.Controls.Find("pb12001", true)[0];
+            Color err = ((Bitmap)new System.Resources.ResourceManager("ControlSystem.Properties.Resources", typeof(FrmMain).Assembly).GetObject("Errconveyor")).GetPixel(5, 5);
+            plc.Handle("PLC1 DB2 12 0 31 0 0");   // 12001: 电机过载
+            WaitFor(() => ((Bitmap)conveyor.BackgroundImage).GetPixel(5, 5) == err);
+            Assert.Equal(err, ((Bitmap)conveyor.BackgroundImage).GetPixel(5, 5));
         }
 
         static int LoopsRunning()
