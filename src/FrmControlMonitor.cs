@@ -76,29 +76,25 @@ namespace ControlSystem
             InitializeComponent();
             _formInstance = this;
             LoadDevices();
-            if (engine == null)
-            {
-                engine = new System.Threading.Thread(EngineLoop);
-                engine.IsBackground = true;
-                engine.Start();
-            }
+            System.Threading.Thread engine = new System.Threading.Thread(EngineLoop);
+            engine.IsBackground = true;
+            engine.Start();
         }
 
         #region 调度线程
-        private static System.Threading.Thread engine = null;
-
         /// <summary>
         /// 按菜单设置的标志启停调度线程：开始获取任务（ObtainManageTask）时获取任务，同时打开命令开关（Order）时拆分任务；
-        /// 命令开关打开时读取PLC数据、监听堆垛机和AGV，并且每轮查询设备状态、下达命令
+        /// 命令开关打开时读取PLC数据、监听堆垛机和AGV，并且每轮查询设备状态、下达命令。窗体关闭后结束已启动的线程
         /// </summary>
-        private static void EngineLoop()
+        private void EngineLoop()
         {
             bool obtain = false, split = false, order = false;
             CGetState gs = new CGetState();
             CControl cc = new CControl();
             while (true)
             {
-                if (obtain != CStaticClass.ObtainManageTask)
+                bool closed = this.IsDisposed;
+                if (obtain != (CStaticClass.ObtainManageTask && !closed))
                 {
                     obtain = !obtain;
                     if (obtain) CObtainTask.StartListen(); else CObtainTask.EndListen();
@@ -108,11 +104,15 @@ namespace ControlSystem
                     split = !split;
                     if (split) CDisassembleTask.StartListen(); else CDisassembleTask.EndListen();
                 }
-                if (order != CStaticClass.Order)
+                if (order != (CStaticClass.Order && !closed))
                 {
                     order = !order;
                     if (order) { CStaticClass.StartListenReturn(); CParseStack.StartListen(); CListenAGVState.StartListen(); }
                     else { CStaticClass.EndListenReturn(); CParseStack.EndListen(); CListenAGVState.EndListen(); }
+                }
+                if (closed)
+                {
+                    return;
                 }
                 if (order)
                 {
