@@ -13,6 +13,12 @@ namespace ControlSystem
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            if (!CStaticClass.dbo.Open())//调度数据库打不开时先设置连接（登录也要读它）
+            {
+                FrmConnectDB.FormInstance.ConnectType = "Monitor";
+                FrmConnectDB.FormInstance.ShowDialog();
+                return;
+            }
             if (FrmLogin.FormInstance.ShowDialog() != DialogResult.OK)
             {
                 return;
