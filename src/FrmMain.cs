@@ -857,7 +857,7 @@ namespace ControlSystem
         /// <param name="e"></param>
         private void MIExitSystem_Click(object sender, EventArgs e)
         {
-
+            this.toolStripMenuItem6_Click(sender, e);
         }
 
         /// <summary>
