@@ -122,6 +122,7 @@ namespace ControlSystem
         private ToolStripMenuItem toolStripMenuItem1;
         private ToolStripMenuItem toolStripMenuItem2;
         private ToolStripMenuItem MIWaitTime;
+        private ToolStripMenuItem MIDoubleForkWaitTime;
         private ToolStripMenuItem MIIOStation;
         private ToolStripMenuItem MIAutoTaskHistory;
         private SaveFileDialog saveFileDialog1;
@@ -961,6 +962,11 @@ namespace ControlSystem
             
         }
 
+        private void MIDoubleForkWaitTime_Click(object sender, EventArgs e)
+        {
+            FrmWaitTime.FormInstance.ShowDialog();
+        }
+
         private void MIIOStation_Click(object sender, EventArgs e)
         {
         
@@ -1190,6 +1196,7 @@ namespace ControlSystem
             this.MIDeviceState = new ToolStripMenuItem();
             this.MIRouteInfo = new ToolStripMenuItem();
             this.MIWaitTime = new ToolStripMenuItem();
+            this.MIDoubleForkWaitTime = new ToolStripMenuItem();
             this.MIMonitorConnectInfo = new ToolStripMenuItem();
             this.MIManageConnectInfo = new ToolStripMenuItem();
             this.MIIOStation = new ToolStripMenuItem();
@@ -1384,6 +1391,7 @@ namespace ControlSystem
             this.MIDeviceState,
             this.MIRouteInfo,
             this.MIWaitTime,
+            this.MIDoubleForkWaitTime,
             this.MIMonitorConnectInfo,
             this.MIManageConnectInfo,
             this.MIIOStation,
@@ -1412,6 +1420,13 @@ namespace ControlSystem
             this.MIWaitTime.Size = new Size(184, 22);
             this.MIWaitTime.Text = "清除记录信息";
             this.MIWaitTime.Click += new EventHandler(this.MIWaitTime_Click);
+            // 
+            // MIDoubleForkWaitTime
+            // 
+            this.MIDoubleForkWaitTime.Name = "MIDoubleForkWaitTime";
+            this.MIDoubleForkWaitTime.Size = new Size(184, 22);
+            this.MIDoubleForkWaitTime.Text = "双叉任务等待时间";
+            this.MIDoubleForkWaitTime.Click += new EventHandler(this.MIDoubleForkWaitTime_Click);
             // 
             // MIMonitorConnectInfo
             // 
