@@ -28,7 +28,7 @@ namespace ControlSystem
 
             try
             {
-                rdr = Reader.Create("192.168.1.100", Region.PRC, antCount);
+                rdr = Reader.Create(CommonClassLib.AppSettings.GetValue("RfidReaderIP"), Region.PRC, antCount);
             }
             catch (Exception ex)
             {
