@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using CommonClassLib;
+using DBFactory;
+using Microsoft.Win32;
+using Mono.Data.Sqlite;
+using Xunit;
+
+namespace ControlSystem.Tests
+{
+    /// <summary>
+    /// FrmMain's remaining menu jobs, each clicked in its menu; message boxes and dialogs are answered by timers.
+    /// </summary>
+    public class MenuJobTests : IDisposable
+    {
+        private readonly DBOperator dbo = new DBOperator();
+        private readonly FrmMain main;
+
+        public MenuJobTests()
+        {
+            TestDatabase.Reset();
+            CStaticClass.UserID = "admin";
+            main = new FrmMain();
+        }
+
+        public void Dispose()
+        {
+            CStaticClass.IfRemind = false;
+            main.Dispose();
+            FrmControlMonitor.FormInstance = null;
+        }
+
+        /// <summary>Clicks the menu item at this path of texts, answering message boxes with the button; returns their texts.</summary>
+        private List<string> Click(string button, params string[] path)
+        {
+            ToolStripItemCollection items = main.menuStrip1.Items;
+            ToolStripMenuItem item = null;
+            foreach (string text in path)
+            {
+                item = items.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
+                items = item.DropDownItems;
+            }
+            using (MessageBoxAnswer mb = new MessageBoxAnswer(button))
+            {
+                item.PerformClick();
+                return mb.Texts;
+            }
+        }
+
+        private static T Field<T>(object owner, string name, Type type = null)
+        {
+            return (T)(type ?? owner.GetType()).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        /// <summary>Runs answer once, from a timer, when shown() says the dialog is up.</summary>
+        private static Timer When(Func<bool> shown, Action answer)
+        {
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                if (!shown()) return;
+                timer.Stop();
+                answer();
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>Types the file name into FrmMain's save dialog (Mono's managed FileDialog) and presses its Save button.</summary>
+        private Timer Save(string file)
+        {
+            SaveFileDialog dialog = Field<SaveFileDialog>(main, "saveFileDialog1");
+            return When(() => Field<Form>(dialog, "form", typeof(FileDialog)).Visible, () =>
+            {
+                Field<ComboBox>(dialog, "fileNameComboBox", typeof(FileDialog)).Text = file;
+                Field<Button>(dialog, "openSaveButton", typeof(FileDialog)).PerformClick();
+            });
+        }
+
+        /// <summary>A time as the program writes it into the task tables: "u" without its 'Z'.</summary>
+        private static string Time(DateTime t)
+        {
+            string s = t.ToString("u");
+            return s.Substring(0, s.Length - 1);
+        }
+
+        [Fact]
+        public void ExitFromTheMenuOrTheTrayAsksAndClosesTheWindow()
+        {
+            main.Show();
+            CStaticClass.IfRemind = true;   // as after the login
+            Assert.Equal(new[] { "您确认要退出自动化物流监控调度系统吗？" }, Click("Cancel", "退出系统"));
+            Assert.False(main.IsDisposed);
+            using (MessageBoxAnswer mb = new MessageBoxAnswer("OK"))
+            {
+                main.contextMenuStrip1.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "退出系统").PerformClick();
+                Assert.Equal(new[] { "您确认要退出自动化物流监控调度系统吗？" }, mb.Texts);
+            }
+            Assert.True(main.IsDisposed);
+        }
+
+        [Fact]
+        public void DoubleForkWaitTimeIsChangedAndSavedFromTheSystemMenu()
+        {
+            string old = AppSettings.GetValue("DoubleForkWaitTime");
+            string shown = null;
+            try
+            {
+                FrmWaitTime f = FrmWaitTime.FormInstance;
+                using (When(() => f.Visible, () =>
+                {
+                    TextBox box = Field<TextBox>(f, "tbWaitTime");
+                    shown = box.Text;
+                    box.Text = "45";
+                    Field<Button>(f, "button1").PerformClick();
+                }))
+                {
+                    Assert.Equal(new[] { "保存成功！" }, Click("OK", "系统设置", "双叉任务等待时间"));
+                }
+                Assert.Equal(old, shown);
+                Assert.False(f.Visible);
+                Assert.Equal("45", AppSettings.GetValue("DoubleForkWaitTime"));
+                Assert.Equal("45", CStaticClass.DoubleForkWaitTime);
+            }
+            finally
+            {
+                AppSettings.SetValue("DoubleForkWaitTime", old);
+                CStaticClass.DoubleForkWaitTime = old;
+            }
+        }
+
+        [Fact]
+        public void MonitorDatabaseBackupWritesTheChosenFile()
+        {
+            string file = Path.GetFullPath("DRAROVEL-backup.db");
+            File.Delete(file);
+            dbo.ExecuteSql("UPDATE T_Base_Device SET F_DeviceName=@p0 WHERE F_DeviceIndex=12001", "备份前的名字");
+            using (Save(file))
+            {
+                Assert.Equal(new[] { "数据库备份成功!" }, Click("OK", "系统设置", "数据备份", "备份调度系统数据库"));
+            }
+            using (SqliteConnection c = new SqliteConnection("Data Source=" + file))
+            using (SqliteCommand q = new SqliteCommand("SELECT F_DeviceName FROM T_Base_Device WHERE F_DeviceIndex=12001", c))
+            {
+                c.Open();
+                Assert.Equal("备份前的名字", q.ExecuteScalar());
+            }
+        }
+
+        [Fact]
+        public void BlackBoxBackupArchivesTheDarkCasketFolderWithTheRegisteredWinRAR()
+        {
+            object installed;
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(WinRAR.AppPathsKey))
+                installed = key == null ? null : key.GetValue("");
+            Assert.Equal(0, WinRAR.Main(new[] { "-install" }));   // as its installer does
+            try
+            {
+                CCarryConvert.WriteDarkCasket("OPCClient", "写", "PLC1", "DB1 0 1");
+                string log = Path.GetFileName(Directory.GetFiles("DarkCasket").First());
+                string file = Path.GetFullPath("DarkCasket-backup.rar");
+                File.Delete(file);
+                using (Save(file))
+                {
+                    Assert.Equal(new[] { "黑匣子文件备份并压缩成功!" }, Click("OK", "系统设置", "数据备份", "备份黑匣子文件"));
+                }
+                using (ZipArchive zip = ZipFile.OpenRead(file))
+                {
+                    Assert.Contains("DarkCasket/" + log, zip.Entries.Select(e => e.FullName));
+                }
+            }
+            finally
+            {
+                if (installed == null)
+                    Registry.LocalMachine.DeleteSubKey(WinRAR.AppPathsKey, false);
+                else
+                    using (RegistryKey key = Registry.LocalMachine.CreateSubKey(WinRAR.AppPathsKey)) key.SetValue("", installed);
+            }
+        }
+
+        [Fact]
+        public void ClearRecordsDeletesTheBackupRowsOlderThanAMonth()
+        {
+            string old = Time(DateTime.Now.AddMonths(-1).AddDays(-1)), recent = Time(DateTime.Now.AddDays(-1));
+            int id = 1;
+            foreach (string t in new[] { old, recent })
+            {
+                dbo.ExecuteSql("INSERT INTO t_bak_uploadmsg (time) VALUES (@p0)", t);
+                dbo.ExecuteSql("INSERT INTO T_BAK_Manage_Task (FID, F_ManageTaskKindIndex, FBEGTIME) VALUES (@p0, 2, @p1)", id, t);
+                dbo.ExecuteSql("INSERT INTO T_BAK_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_StartTime) VALUES (@p0, 2, @p0, 12001, @p1)", id, t);
+                id++;
+            }
+            Assert.Equal(new[] { "清除完成!" }, Click("OK", "系统设置", "清除记录信息"));
+            foreach (string sql in new[] { "SELECT time FROM t_bak_uploadmsg", "SELECT FBEGTIME FROM T_BAK_Manage_Task", "SELECT F_StartTime FROM T_BAK_Monitor_Task" })
+            {
+                Assert.Equal(new[] { recent }, dbo.ExceSQL(sql).Tables[0].Rows.Cast<DataRow>().Select(r => r[0].ToString()));
+            }
+        }
+
+        [Fact]
+        public void DataClearEmptiesTheTaskQueuesOnlyWhenConfirmed()
+        {
+            dbo.ExecuteSql("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FCONTROLTASKTYPE, FSTARTDEVICE, FENDDEVICE, FSTATUS, FIntoStepOK) VALUES (1, 2, 1, 12001, 12002, 0, '1')");
+            foreach (int mon in new[] { 7, 8 })
+                dbo.ExecuteSql("INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status, F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4, F_NumParam5, F_NumParam6) VALUES (1, 2, @p0, 12001, 6, 11, 0, 12001, 0, 0, 12002, 0, 0)", mon);
+            // 数据清理 is under 初始化, a menu the window keeps hidden
+            Assert.Equal(new[] { "您确认要清空调度任务信息和设备指令队列信息吗？" }, Click("Cancel", "初始化", "数据清理"));
+            Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(*) FROM T_Monitor_Task")));
+            Assert.NotNull(dbo.GetSingle("SELECT FID FROM T_Manage_Task"));
+
+            Assert.Equal(new[] { "您确认要清空调度任务信息和设备指令队列信息吗？" }, Click("OK", "初始化", "数据清理"));
+            Assert.Null(dbo.GetSingle("SELECT FID FROM T_Manage_Task"));
+            Assert.Equal(0, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(*) FROM T_Monitor_Task")));
+            Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(*) FROM T_BAK_Monitor_Task WHERE F_MonitorIndex IN (7, 8)")));
+        }
+    }
+
+    /// <summary>
+    /// CRfidHelper and LEDHelper, which nothing in the program calls: library calls, run on the reader and sign stand-ins.
+    /// </summary>
+    public class DeviceLibraryTests
+    {
+        [Fact]
+        public void RfidReaderAtTheSetAddressCollectsEachTagOnce()
+        {
+            CRfidHelper.tags.Clear();
+            Assert.True(CRfidHelper.OpenReader());
+            Assert.Equal(AppSettings.GetValue("RfidReaderIP"), CRfidHelper.rdr.Address);
+            CRfidHelper.rdr.ReadTags("E200 0001", "E2000002");
+            CRfidHelper.rdr.ReadTags("E2000001");
+            Assert.Equal(new[] { "E2000001", "E2000002" }, CRfidHelper.tags);
+        }
+
+        [Fact]
+        public void LedSignShowsTheTaskTypeAndTheCell()
+        {
+            MethodInfo refresh = typeof(CRfidHelper).Assembly.GetType("RFIDReaderJaltario.Common.LEDHelper").GetMethod("RefreshCount");
+            Assert.Equal("刷新成功(Refresh successfully)", refresh.Invoke(null, new object[] { "127.0.0.2", "入库", "01-02-01" }));
+            Assert.Equal("%disp0:0任务类型:入库%disp1:0储位号:01-02-01", LedDll.LastText("127.0.0.2"));
+        }
+    }
+}
