@@ -975,7 +975,7 @@ namespace ControlSystem
 
         private void MIAutoTaskHistory_Click(object sender, EventArgs e)
         {
-
+            FrmTaskHistory.FormInstance.ShowDialog();
         }
 
      

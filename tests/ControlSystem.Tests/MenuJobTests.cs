@@ -204,6 +204,35 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void TaskHistoryListsTheFinishedCommandsOfTheChosenDayOnly()
+        {
+            string today = Time(DateTime.Now), before = Time(DateTime.Now.AddDays(-2));
+            int mon = 1;
+            foreach (string t in new[] { before, today, today })
+                dbo.ExecuteSql("INSERT INTO T_BAK_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_DeviceCommandIndex, F_StartTime, F_EndTime) VALUES (1, 2, @p0, 12001, 6, @p1, @p1)", mon++, t);
+            FrmTaskHistory f = FrmTaskHistory.FormInstance;
+            List<string> shown = new List<string>();
+            using (When(() => f.Visible, () =>
+            {
+                DataGridView grid = Field<DataGridView>(f, "dgvHistory");
+                Func<string> rows = () => string.Join(";", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备指令索引"].Value + " " + r.Cells["设备名称"].Value + " " + r.Cells["设备命令"].Value + " " + r.Cells["开始时间"].Value));
+                shown.Add(rows());
+                Field<DateTimePicker>(f, "dtpStart").Value = Field<DateTimePicker>(f, "dtpEnd").Value = DateTime.Today.AddDays(-2);
+                Field<Button>(f, "btQuery").PerformClick();
+                shown.Add(rows());
+                Field<DateTimePicker>(f, "dtpStart").Value = Field<DateTimePicker>(f, "dtpEnd").Value = DateTime.Today.AddDays(-1);
+                Field<Button>(f, "btQuery").PerformClick();
+                shown.Add(rows());
+                f.Close();
+            }))
+            {
+                Assert.Empty(Click("OK", "数据查询", "查询任务历史记录"));
+            }
+            string name = dbo.GetSingle("SELECT F_DeviceName FROM T_Base_Device WHERE F_DeviceIndex=12001").ToString();
+            Assert.Equal(new[] { "3 " + name + " 输送 " + today + ";2 " + name + " 输送 " + today, "1 " + name + " 输送 " + before, "" }, shown);
+        }
+
+        [Fact]
         public void DataClearEmptiesTheTaskQueuesOnlyWhenConfirmed()
         {
             dbo.ExecuteSql("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FCONTROLTASKTYPE, FSTARTDEVICE, FENDDEVICE, FSTATUS, FIntoStepOK) VALUES (1, 2, 1, 12001, 12002, 0, '1')");
