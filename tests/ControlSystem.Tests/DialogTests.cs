@@ -107,6 +107,111 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void ModifyManageFinishesOneTaskAndDeletesAnother()
+        {
+            Hosts.ManageApiStandIn api = new Hosts.ManageApiStandIn("http://localhost:58926/");
+            StringWriter hostsOut = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(hostsOut));
+            api.Start();
+            try
+            {
+                ModifyManage(hostsOut);
+            }
+            finally
+            {
+                api.Stop();
+                Console.SetOut(console);
+            }
+        }
+
+        private void ModifyManage(StringWriter hostsOut)
+        {
+            DBOperator dboM = new DBOperator("ManConnString", "ManDBFactory");
+            foreach (int id in new[] { 1, 2 })
+            {
+                dboM.ExceSQL("INSERT INTO IO_CONTROL (CONTROL_ID, STOCK_BARCODE, CONTROL_TASK_TYPE, START_DEVICE_CODE, END_DEVICE_CODE, CONTROL_STATUS) VALUES (@p0, @p1, '1', '12001', '12002', 7)", id, "P" + id);
+                dbo.ExecuteSql("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FPALLETBARCODE, FCONTROLTASKTYPE, FSTARTDEVICE, FENDDEVICE, FSTATUS, FIntoStepOK) VALUES (@p0, 1, @p1, 1, 12001, 12002, 1, '1')", id, "P" + id);
+                dbo.ExecuteSql("INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status, F_NumParam1, F_NumParam4, F_TxtParam) VALUES (@p0, 1, @p0, 12001, 6, 11, 0, 12001, 12002, @p1)", id, "P" + id);
+            }
+            FrmModifyManage f = Open(FrmModifyManage.FormInstance);
+            DataGridView grid = Get<DataGridView>(f, "dgvManager");
+            ContextMenuStrip menu = Get<ContextMenuStrip>(f, "cmManager");
+            Func<int, string, List<string>> rightClick = (id, item) =>
+            {
+                grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => Convert.ToInt32(r.Cells["调度任务索引"].Value) == id).Cells["表箱条码"];
+                menu.Show(grid, new System.Drawing.Point(5, 5));   // its Opening handler names the task in TSManager
+                menu.Close();
+                using (MessageBoxAnswer mb = new MessageBoxAnswer())
+                {
+                    Click(f, item);
+                    return mb.Texts;
+                }
+            };
+            Assert.Equal(2, grid.Rows.Count);
+
+            Assert.Equal(new[] { "您确认表箱条码：“P1”，调度任务1已经被搬运到终点设备“12002”了吗？" }, rightClick(1, "TSMmanagerOK"));
+            Assert.Equal(Model.CGeneralFunction.TASKFINISH, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=1")));
+            EngineTests.WaitFor(() => hostsOut.ToString().Contains("CONTROL_ID=1"), 5000);
+            Assert.Contains("管理系统收到任务完成 CONTROL_ID=1", hostsOut.ToString());
+            Assert.Equal(new[] { "您确认表箱条码：“P2”，调度任务2已经被取消操作，而且人工搬运托盘退回到起点设备“12001”了吗？" }, rightClick(2, "toolStripMenuItem1"));
+            Assert.Equal(Model.CGeneralFunction.TASKDELETE, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=2")));
+
+            Assert.Null(Single("SELECT FID FROM T_Manage_Task"));
+            Assert.Null(Single("SELECT F_MonitorIndex FROM T_Monitor_Task"));
+            Assert.Equal(0, grid.Rows.Count);
+        }
+
+        [Fact]
+        public void DeviceInfoEditSavesTheChosenDevicesState()
+        {
+            FrmDeviceInfoEdit f = Open(FrmDeviceInfoEdit.FormInstance);
+            Click(f, "button2");   // 显示全部设备
+            DataGridView grid = Get<DataGridView>(f, "dataGridView1");
+            grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => Convert.ToInt32(r.Cells["设备索引"].Value) == 12002).Cells[0];
+            Click(f, "tsmEdit");
+            Assert.Equal("12002", Get<TextBox>(f, "tbDeviceIndex").Text);
+            Get<ComboBox>(f, "cbLockedState").Text = "-1:停用";
+            Get<ComboBox>(f, "cbHaveGoods").Text = "有";
+            Get<TextBox>(f, "tbDeviceName").Text = "停用的输送机";
+            using (MessageBoxAnswer mb = new MessageBoxAnswer())
+            {
+                Click(f, "btSave");
+                Assert.Equal(new[] { "您确认要修改设备状态吗？", "设备信息修改成功！" }, mb.Texts);
+            }
+            DataRow d = dbo.ExceSQL("SELECT * FROM T_Base_Device WHERE F_DeviceIndex=12002").Tables[0].Rows[0];
+            Assert.Equal(-1, Convert.ToInt32(d["F_LockedState"]));
+            Assert.Equal(1, Convert.ToInt32(d["F_HaveGoods"]));
+            Assert.Equal("停用的输送机", d["F_DeviceName"]);
+            Assert.Equal(4, CGetInfo.GetDeviceInfo(12002).RunState);
+            Assert.Equal("停用的输送机", grid.Rows[0].Cells["设备名称"].Value);
+        }
+
+        [Fact]
+        public void HandAssociateCommandQueuesTheLinkedConveyorAndRgvCommands()
+        {
+            // an RGV (kind 4) in front of conveyor 12002, which this plant has not
+            dbo.ExecuteSql("INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex) VALUES (14001, '1号RGV', 4)");
+            dbo.ExecuteSql("INSERT INTO T_Base_RGV_Gate (F_RGVGateDeviceIndex, F_ChannelsIndex, F_Address, F_IFChannelLeft) VALUES (12002, 14001, 3, '1')");
+            dbo.ExecuteSql("INSERT INTO T_Base_Device_Command (F_DeviceKindIndex, F_DeviceCommandIndex, F_DeviceCommandName, F_DeviceCommandKind) VALUES (4, 2, '左接货', 1), (4, 3, '左送货', 1), (2, 7, '接货', 1)");
+            dbo.ExecuteSql("INSERT INTO T_Base_Route_Device (F_RouteIDSub, F_RouteID, F_DeviceIndex, F_SerialNumber) VALUES (91, 9, 14001, 1)");
+            FrmHandAssociateCommand f = Open(FrmHandAssociateCommand.FormInstance);
+            Assert.Equal(12002, Convert.ToInt32(Get<ComboBox>(f, "cbConveyorName").SelectedValue));
+            Get<ComboBox>(f, "cbConveyorCommand").SelectedValue = 7;   // the conveyor takes the RGV's load
+            Assert.Equal("左送货", Get<ComboBox>(f, "cbRGVCommand").Text);
+            using (MessageBoxAnswer mb = new MessageBoxAnswer())
+            {
+                Click(f, "button7");
+                Assert.Equal(new[] { "您确认要下达对接任务吗？" }, mb.Texts);
+            }
+            DataRow[] rows = dbo.ExceSQL("SELECT * FROM T_Monitor_Task ORDER BY F_MonitorIndex").Tables[0].Rows.Cast<DataRow>().ToArray();
+            Assert.Equal(new[] { "12002 7 0", "14001 3 " + rows[0]["F_MonitorIndex"] }, rows.Select(r => r["F_DeviceIndex"] + " " + r["F_DeviceCommandIndex"] + " " + (r["F_Associate"] is DBNull ? "0" : r["F_Associate"].ToString())));
+            Assert.All(rows, r => Assert.Equal(4, Convert.ToInt32(r["F_ManageTASKKINDINDEX"])));
+            Assert.Equal(Convert.ToInt32(Single("SELECT F_RouteIDSub FROM T_Base_Route_Device WHERE F_DeviceIndex=12002")), Convert.ToInt32(rows[0]["F_RouteID"]));
+            Assert.Equal(91, Convert.ToInt32(rows[1]["F_RouteID"]));
+        }
+
+        [Fact]
         public void HandCommandQueuesOneConveyorCommand()
         {
             FrmHandCommand f = Open(FrmHandCommand.FormInstance);
@@ -276,15 +381,7 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
-        public void AboutBoxShowsTheProgramNameAndVersion()
-        {
-            FrmAboutBox f = Open(FrmAboutBox.FormInstance);
-            Assert.Equal("自动化物流监控调度系统", Get<Label>(f, "lbName").Text);
-            Assert.Equal("版本：" + typeof(FrmAboutBox).Assembly.GetName().Version, Get<Label>(f, "lbVersion").Text);
-        }
-
-        [Fact]
-        public void CellPanelWritesTheChosenCellOfTheLaneIntoTheStartBox()
+        public void AutoCommandWritesTheTaskFromTheChosenCellAndWantsACellWhenALaneIsTheEnd()
         {
             FrmAutoCommand f = Open(FrmAutoCommand.FormInstance);
             ComboBox start = Get<ComboBox>(f, "cbstartposition");
@@ -302,6 +399,28 @@ namespace ControlSystem.Tests
                 .Invoke(panel, new object[] { grid, new DataGridViewCellEventArgs(chosen.ColumnIndex, chosen.RowIndex) });
             Assert.Equal(cell["FCELLCODE"].ToString(), Get<ComboBox>(f, "tbstartsite").Text);
             Assert.Equal(cell["FPALLETBARCODE"].ToString(), Get<TextBox>(f, "tbFPALLETBARCODE").Text);
+
+            ComboBox end = Get<ComboBox>(f, "cbendposition");
+            end.SelectedValue = Convert.ToInt32(Single("SELECT F_EndDevice FROM T_Base_Route WHERE F_StartDevice=@p0", lane));
+            Click(f, "button1");
+            DataRow task = dbo.ExceSQL("SELECT * FROM T_Manage_Task").Tables[0].Rows[0];
+            Assert.Equal(2, Convert.ToInt32(task["F_ManageTaskKindIndex"]));
+            Assert.Equal(type.SelectedValue.ToString(), task["FCONTROLTASKTYPE"].ToString());
+            Assert.Equal(lane, Convert.ToInt32(task["FSTARTDEVICE"]));
+            Assert.Equal(cell["FCELLCODE"].ToString(), task["FSTARTCELL"].ToString());
+            Assert.Equal(end.SelectedValue.ToString(), task["FENDDEVICE"].ToString());
+            Assert.Equal(cell["FPALLETBARCODE"].ToString(), task["FPALLETBARCODE"].ToString());
+
+            // an inbound task into the lane, with no cell chosen
+            type.SelectedIndex = type.Items.Cast<DataRowView>().ToList().FindIndex(t =>
+                dbo.ExceSQL("SELECT F_EndDevice FROM T_Base_Route WHERE F_EndDevice=@p0 AND F_RouteKind=@p1", lane, Convert.ToInt32(new CCommonFunction().GetIOType(t["FCODE"].ToString()))).Tables[0].Rows.Count > 0);
+            end.SelectedValue = lane;
+            using (MessageBoxAnswer mb = new MessageBoxAnswer())
+            {
+                Click(f, "button1");
+                Assert.Equal(new[] { "终点位置是巷道，所以必须指定货架位置！" }, mb.Texts);
+            }
+            Assert.Single(dbo.ExceSQL("SELECT FID FROM T_Manage_Task").Tables[0].Rows);
         }
     }
 
@@ -320,10 +439,10 @@ namespace ControlSystem.Tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
                 {
-                    if (f.GetType().Name != "MessageBoxForm" || !seen.Add(f)) continue;
-                    Texts.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f));
+                    if (f.GetType().Name != "MessageBoxForm" || !f.Visible) continue;
+                    if (seen.Add(f)) Texts.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f));
                     Button b = f.Controls.OfType<Button>().FirstOrDefault(x => x.Text == button) ?? f.Controls.OfType<Button>().First();
-                    b.PerformClick();
+                    b.PerformClick();   // again on the next tick if the box is still up
                 }
             };
             timer.Start();

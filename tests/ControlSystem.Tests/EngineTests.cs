@@ -65,7 +65,7 @@ namespace ControlSystem.Tests
             }
         }
 
-        static void WaitFor(Func<bool> done, int ms = 20000)
+        internal static void WaitFor(Func<bool> done, int ms = 20000)
         {
             DateTime end = DateTime.Now.AddMilliseconds(ms);
             while (!done() && DateTime.Now < end)
@@ -183,6 +183,24 @@ namespace ControlSystem.Tests
             plc.Handle("PLC1 DB2 12 0 31 0 0");   // 12001: 电机过载
             WaitFor(() => ((Bitmap)conveyor.BackgroundImage).GetPixel(5, 5) == err);
             Assert.Equal(err, ((Bitmap)conveyor.BackgroundImage).GetPixel(5, 5));
+        }
+
+        [Fact]
+        public void StoppingRetrievalLeavesNewTasksWhileTheCommandSwitchStaysOn()
+        {
+            WaitFor(() => LoopsRunning() == 6);
+            Menu("MIStopRetriveTask_Click");
+            WaitFor(() => LoopsRunning() == 4);   // pick-up and splitting end, the rest runs on
+            Assert.Equal(4, LoopsRunning());
+            AddControlTask(8, "1", "12001", "01-02-01");
+            Thread.Sleep(1500);
+            Assert.Equal(0, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=8")));
+            Assert.Null(dbo.GetSingle("SELECT FID FROM T_Manage_Task WHERE FID=8"));
+            Assert.True(CStaticClass.Order);
+
+            Menu("MIStartRetriveTask_Click");
+            WaitFor(() => dbo.GetSingle("SELECT FID FROM T_Manage_Task WHERE FID=8") != null);
+            Assert.NotNull(dbo.GetSingle("SELECT FID FROM T_Manage_Task WHERE FID=8"));
         }
 
         static int LoopsRunning()

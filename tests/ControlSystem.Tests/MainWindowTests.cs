@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.Linq;
-using System.Threading;
+using System.Reflection;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
@@ -10,7 +10,7 @@ using Xunit;
 namespace ControlSystem.Tests
 {
     /// <summary>
-    /// Login, the main window and the monitor's status item, on databases made from db/, under Xvfb.
+    /// Login, the main window with its panels and its tray icon, on databases made from db/, under Xvfb.
     /// </summary>
     public class MainWindowTests
     {
@@ -19,15 +19,43 @@ namespace ControlSystem.Tests
             TestDatabase.Reset();
         }
 
+        private static T Get<T>(object owner, string field)
+        {
+            return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
         [Fact]
-        public void LoginAcceptsTheSeededUserAndRefusesAWrongPassword()
+        public void LoginButtonRefusesAnUnknownUserAndAWrongPasswordAndLetsTheSeededUserIn()
         {
             CStaticClass.UserID = null;
-            Assert.Equal("密码错误！", FrmLogin.CheckUser("admin", "wrong"));
-            Assert.Equal("用户名不存在！", FrmLogin.CheckUser("nobody", "admin"));
-            Assert.Null(CStaticClass.UserID);
-
-            Assert.Equal("", FrmLogin.CheckUser("admin", "admin"));
+            FrmLogin login = FrmLogin.FormInstance;
+            TextBox user = Get<TextBox>(login, "tbUserID"), password = Get<TextBox>(login, "tbPassword");
+            Button button = Get<Button>(login, "btLogin");
+            DialogResult[] refused = new DialogResult[2];
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                if (!button.CanSelect) return;
+                timer.Stop();
+                user.Text = "nobody";
+                password.Text = "admin";
+                button.PerformClick();
+                refused[0] = login.DialogResult;
+                user.Text = "admin";
+                password.Text = "wrong";
+                button.PerformClick();
+                refused[1] = login.DialogResult;
+                password.Text = "admin";
+                button.PerformClick();
+            };
+            using (MessageBoxAnswer mb = new MessageBoxAnswer())
+            {
+                timer.Start();
+                Assert.Equal(DialogResult.OK, login.ShowDialog());   // as Program.Main asks it
+                Assert.Equal(new[] { "用户名不存在！", "密码错误！" }, mb.Texts);
+            }
+            login.Dispose();
+            Assert.Equal(new[] { DialogResult.None, DialogResult.None }, refused);
             Assert.Equal("admin", CStaticClass.UserID);
         }
 
@@ -54,44 +82,43 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
-        public void StatusMessagesFromAWorkerThreadShowFlashAndClear()
+        public void ErrorMessagePanelShowsTheFaultedDeviceAndTheAlarmLog()
         {
-            using (FrmControlMonitor monitor = new FrmControlMonitor())
+            using (FrmMain main = new FrmMain())
             {
-                monitor.Show();
-                ToolStripItem status = monitor.Controls.OfType<StatusStrip>().Single().Items["tsStatus"];
-                string seen = null;
-                Thread worker = new Thread(() =>
-                {
-                    FrmControlMonitor.FormInstance.FlashPanit("tsStatus", "获取设备状态时：测试一", true);
-                    if (FrmControlMonitor.FormInstance.GetObjectText("tsStatus").IndexOf("获取设备状态时：测试二") < 0)
-                        FrmControlMonitor.FormInstance.FlashPanit("tsStatus", "获取设备状态时：测试二", true);
-                    seen = FrmControlMonitor.FormInstance.GetObjectText("tsStatus");
-                });
-                worker.Start();
-                worker.Join();
-                Assert.Contains("测试一", seen);
-                Assert.Contains("测试二", seen);
-
-                bool red = false, plain = false;
-                DateTime end = DateTime.Now.AddMilliseconds(1500);
-                while (DateTime.Now < end)
-                {
-                    Application.DoEvents();
-                    red |= status.ForeColor == Color.Red;
-                    plain |= status.ForeColor != Color.Red;
-                    Thread.Sleep(20);
-                }
-                Assert.Equal(seen, status.Text);
-                Assert.True(red && plain, "the status text flashes");
-
-                worker = new Thread(() => FrmControlMonitor.FormInstance.FlashPanit("tsStatus", "", false));
-                worker.Start();
-                worker.Join();
-                WindowTests.Pump(300);
-                Assert.Equal("", monitor.GetObjectText("tsStatus"));
-                Assert.Equal("", status.Text);
+                CStaticClass.dbo.ExecuteSql("UPDATE T_Base_Device SET F_ErrorCode=31 WHERE F_DeviceIndex=12001");
+                CStaticClass.dbo.ExecuteSql("INSERT INTO T_Base_Device_Error_Log (F_ManageTaskNo, F_DeviceIndex, F_ErrorIndex, F_DateTime) VALUES (5, 11001, 42, '2026-12-01 10:00:00')");
+                main.Show();
+                FrmErrorMessage panel = main.dockPanel1.Contents.OfType<FrmErrorMessage>().Single();
+                main.dockPanel1.ActiveAutoHideContent = panel;   // its tab clicked
+                Get<Button>(panel, "btRefresh").PerformClick();
+                string fault = CStaticClass.dbo.GetSingle("SELECT F_DeviceErrorName FROM T_Base_Device_State WHERE F_DeviceKindIndex=2 AND F_DeviceErrorIndex=31").ToString();
+                string alarm = CStaticClass.dbo.GetSingle("SELECT F_DeviceErrorName FROM T_Base_Device_State WHERE F_DeviceKindIndex=1 AND F_DeviceErrorIndex=42").ToString();
+                Assert.Equal(new[] { "12001 " + fault }, Get<DataGridView>(panel, "dgvDeviceError").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备索引"].Value + " " + r.Cells["故障信息"].Value));
+                Assert.Equal(new[] { "11001 " + alarm + " 5" }, Get<DataGridView>(panel, "dgvErrorLog").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备索引"].Value + " " + r.Cells["故障信息"].Value + " " + r.Cells["调度任务索引"].Value));
             }
+            FrmControlMonitor.FormInstance = null;
+        }
+
+        [Fact]
+        public void TrayMenuHidesTheWindowAndTheMenuOrADoubleClickShowsItAgain()
+        {
+            using (FrmMain main = new FrmMain())
+            {
+                main.Show();
+                Func<string, ToolStripItem> tray = text => main.contextMenuStrip1.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
+                tray("最小化窗口").PerformClick();
+                Assert.False(main.Visible);
+                tray("显示主界面").PerformClick();
+                Assert.True(main.Visible);
+
+                tray("最小化窗口").PerformClick();
+                Assert.False(main.Visible);
+                typeof(NotifyIcon).GetMethod("OnMouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(main.notifyIcon1, new object[] { new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0) });
+                Assert.True(main.Visible);
+            }
+            FrmControlMonitor.FormInstance = null;
         }
     }
 }

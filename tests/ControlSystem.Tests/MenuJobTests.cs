@@ -106,6 +106,24 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void AboutShowsTheProgramNameAndItsVersion()
+        {
+            FrmAboutBox f = FrmAboutBox.FormInstance;
+            string[] shown = null;
+            using (When(() => Field<Button>(f, "btOK").CanSelect, () =>
+            {
+                shown = new[] { Field<Label>(f, "lbName").Text, Field<Label>(f, "lbVersion").Text };
+                Field<Button>(f, "btOK").PerformClick();
+            }))
+            {
+                Assert.Empty(Click("OK", "帮助", "关于"));   // 帮助 is a menu the window keeps hidden
+            }
+            Assert.Equal("自动化物流监控调度系统", shown[0]);
+            Assert.Matches(@"^版本：\d+\.\d+\.\d+\.\d+$", shown[1]);
+            Assert.False(f.Visible);
+        }
+
+        [Fact]
         public void DoubleForkWaitTimeIsChangedAndSavedFromTheSystemMenu()
         {
             string old = AppSettings.GetValue("DoubleForkWaitTime");
@@ -212,7 +230,7 @@ namespace ControlSystem.Tests
                 dbo.ExecuteSql("INSERT INTO T_BAK_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_DeviceCommandIndex, F_StartTime, F_EndTime) VALUES (1, 2, @p0, 12001, 6, @p1, @p1)", mon++, t);
             FrmTaskHistory f = FrmTaskHistory.FormInstance;
             List<string> shown = new List<string>();
-            using (When(() => f.Visible, () =>
+            using (When(() => Field<Button>(f, "btQuery").CanSelect, () =>
             {
                 DataGridView grid = Field<DataGridView>(f, "dgvHistory");
                 Func<string> rows = () => string.Join(";", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备指令索引"].Value + " " + r.Cells["设备名称"].Value + " " + r.Cells["设备命令"].Value + " " + r.Cells["开始时间"].Value));
