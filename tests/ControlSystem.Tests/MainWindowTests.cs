@@ -19,24 +19,17 @@ namespace ControlSystem.Tests
             TestDatabase.Reset();
         }
 
-        private static T Get<T>(object owner, string field)
-        {
-            return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
         [Fact]
         public void LoginButtonRefusesAnUnknownUserAndAWrongPasswordAndLetsTheSeededUserIn()
         {
             CStaticClass.UserID = null;
             FrmLogin login = FrmLogin.FormInstance;
-            TextBox user = Get<TextBox>(login, "tbUserID"), password = Get<TextBox>(login, "tbPassword");
-            Button button = Get<Button>(login, "btLogin");
+            TextBox user = MenuJobTests.Field<TextBox>(login, "tbUserID"), password = MenuJobTests.Field<TextBox>(login, "tbPassword");
+            Button button = MenuJobTests.Field<Button>(login, "btLogin");
             DialogResult[] refused = new DialogResult[2];
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += delegate
+            using (MessageBoxAnswer mb = new MessageBoxAnswer())
+            using (MenuJobTests.When(() => button.CanSelect, () =>
             {
-                if (!button.CanSelect) return;
-                timer.Stop();
                 user.Text = "nobody";
                 password.Text = "admin";
                 button.PerformClick();
@@ -47,10 +40,8 @@ namespace ControlSystem.Tests
                 refused[1] = login.DialogResult;
                 password.Text = "admin";
                 button.PerformClick();
-            };
-            using (MessageBoxAnswer mb = new MessageBoxAnswer())
+            }))
             {
-                timer.Start();
                 Assert.Equal(DialogResult.OK, login.ShowDialog());   // as Program.Main asks it
                 Assert.Equal(new[] { "用户名不存在！", "密码错误！" }, mb.Texts);
             }
@@ -91,11 +82,11 @@ namespace ControlSystem.Tests
                 main.Show();
                 FrmErrorMessage panel = main.dockPanel1.Contents.OfType<FrmErrorMessage>().Single();
                 main.dockPanel1.ActiveAutoHideContent = panel;   // its tab clicked
-                Get<Button>(panel, "btRefresh").PerformClick();
+                MenuJobTests.Field<Button>(panel, "btRefresh").PerformClick();
                 string fault = CStaticClass.dbo.GetSingle("SELECT F_DeviceErrorName FROM T_Base_Device_State WHERE F_DeviceKindIndex=2 AND F_DeviceErrorIndex=31").ToString();
                 string alarm = CStaticClass.dbo.GetSingle("SELECT F_DeviceErrorName FROM T_Base_Device_State WHERE F_DeviceKindIndex=1 AND F_DeviceErrorIndex=42").ToString();
-                Assert.Equal(new[] { "12001 " + fault }, Get<DataGridView>(panel, "dgvDeviceError").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备索引"].Value + " " + r.Cells["故障信息"].Value));
-                Assert.Equal(new[] { "11001 " + alarm + " 5" }, Get<DataGridView>(panel, "dgvErrorLog").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备索引"].Value + " " + r.Cells["故障信息"].Value + " " + r.Cells["调度任务索引"].Value));
+                Assert.Equal(new[] { "12001 " + fault }, MenuJobTests.Field<DataGridView>(panel, "dgvDeviceError").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备索引"].Value + " " + r.Cells["故障信息"].Value));
+                Assert.Equal(new[] { "11001 " + alarm + " 5" }, MenuJobTests.Field<DataGridView>(panel, "dgvErrorLog").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备索引"].Value + " " + r.Cells["故障信息"].Value + " " + r.Cells["调度任务索引"].Value));
             }
             FrmControlMonitor.FormInstance = null;
         }

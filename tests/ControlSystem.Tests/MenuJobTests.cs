@@ -53,13 +53,13 @@ namespace ControlSystem.Tests
             }
         }
 
-        private static T Field<T>(object owner, string name, Type type = null)
+        internal static T Field<T>(object owner, string name, Type type = null)
         {
             return (T)(type ?? owner.GetType()).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
         /// <summary>Runs answer once, from a timer, when shown() says the dialog is up.</summary>
-        private static Timer When(Func<bool> shown, Action answer)
+        internal static Timer When(Func<bool> shown, Action answer)
         {
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += delegate
