@@ -39,14 +39,15 @@ namespace ControlSystem.Tests
             return form;
         }
 
-        private static T Get<T>(object owner, string field)
+        /// <summary>A private field of the form or control; type names the class that declares it when that is a base class.</summary>
+        internal static T Get<T>(object owner, string field, Type type = null)
         {
-            return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+            return (T)(type ?? owner.GetType()).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
         private static void Click(object owner, string field)
         {
-            object c = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+            object c = Get<object>(owner, field);
             if (c is Button) ((Button)c).PerformClick(); else ((ToolStripItem)c).PerformClick();
         }
 
@@ -440,7 +441,7 @@ namespace ControlSystem.Tests
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
                 {
                     if (f.GetType().Name != "MessageBoxForm" || !f.Visible) continue;
-                    if (seen.Add(f)) Texts.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f));
+                    if (seen.Add(f)) Texts.Add(DialogTests.Get<string>(f, "msgbox_text"));
                     Button b = f.Controls.OfType<Button>().FirstOrDefault(x => x.Text == button) ?? f.Controls.OfType<Button>().First();
                     b.PerformClick();   // again on the next tick if the box is still up
                 }

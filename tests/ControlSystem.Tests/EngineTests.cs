@@ -172,8 +172,8 @@ namespace ControlSystem.Tests
         public void TheMonitorPanelAndTheTaskListFollowTheTask()
         {
             AddControlTask(7, "1", "12001", "01-02-01");
-            DataGridView manager = (DataGridView)typeof(FrmTaskList).GetField("dgvManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(FrmTaskList.FormInstance);
-            DataGridView monitor = (DataGridView)typeof(FrmTaskList).GetField("dgvMonitor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(FrmTaskList.FormInstance);
+            DataGridView manager = DialogTests.Get<DataGridView>(FrmTaskList.FormInstance, "dgvManager");
+            DataGridView monitor = DialogTests.Get<DataGridView>(FrmTaskList.FormInstance, "dgvMonitor");
             WaitFor(() => manager.Rows.Count > 0 && monitor.Rows.Count == 3);
             Assert.Equal("7", manager.Rows[0].Cells["调度任务索引"].Value.ToString());
             Assert.Equal(3, monitor.Rows.Count);

@@ -24,8 +24,8 @@ namespace ControlSystem.Tests
         {
             CStaticClass.UserID = null;
             FrmLogin login = FrmLogin.FormInstance;
-            TextBox user = MenuJobTests.Field<TextBox>(login, "tbUserID"), password = MenuJobTests.Field<TextBox>(login, "tbPassword");
-            Button button = MenuJobTests.Field<Button>(login, "btLogin");
+            TextBox user = DialogTests.Get<TextBox>(login, "tbUserID"), password = DialogTests.Get<TextBox>(login, "tbPassword");
+            Button button = DialogTests.Get<Button>(login, "btLogin");
             DialogResult[] refused = new DialogResult[2];
             using (MessageBoxAnswer mb = new MessageBoxAnswer())
             using (MenuJobTests.When(() => button.CanSelect, () =>
@@ -82,11 +82,11 @@ namespace ControlSystem.Tests
                 main.Show();
                 FrmErrorMessage panel = main.dockPanel1.Contents.OfType<FrmErrorMessage>().Single();
                 main.dockPanel1.ActiveAutoHideContent = panel;   // its tab clicked
-                MenuJobTests.Field<Button>(panel, "btRefresh").PerformClick();
+                DialogTests.Get<Button>(panel, "btRefresh").PerformClick();
                 string fault = CStaticClass.dbo.GetSingle("SELECT F_DeviceErrorName FROM T_Base_Device_State WHERE F_DeviceKindIndex=2 AND F_DeviceErrorIndex=31").ToString();
                 string alarm = CStaticClass.dbo.GetSingle("SELECT F_DeviceErrorName FROM T_Base_Device_State WHERE F_DeviceKindIndex=1 AND F_DeviceErrorIndex=42").ToString();
-                Assert.Equal(new[] { "12001 " + fault }, MenuJobTests.Field<DataGridView>(panel, "dgvDeviceError").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备索引"].Value + " " + r.Cells["故障信息"].Value));
-                Assert.Equal(new[] { "11001 " + alarm + " 5" }, MenuJobTests.Field<DataGridView>(panel, "dgvErrorLog").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备索引"].Value + " " + r.Cells["故障信息"].Value + " " + r.Cells["调度任务索引"].Value));
+                Assert.Equal(new[] { "12001 " + fault }, DialogTests.Get<DataGridView>(panel, "dgvDeviceError").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备索引"].Value + " " + r.Cells["故障信息"].Value));
+                Assert.Equal(new[] { "11001 " + alarm + " 5" }, DialogTests.Get<DataGridView>(panel, "dgvErrorLog").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备索引"].Value + " " + r.Cells["故障信息"].Value + " " + r.Cells["调度任务索引"].Value));
             }
             FrmControlMonitor.FormInstance = null;
         }

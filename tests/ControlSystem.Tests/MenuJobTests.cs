@@ -53,11 +53,6 @@ namespace ControlSystem.Tests
             }
         }
 
-        internal static T Field<T>(object owner, string name, Type type = null)
-        {
-            return (T)(type ?? owner.GetType()).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
         /// <summary>Runs answer once, from a timer, when shown() says the dialog is up.</summary>
         internal static Timer When(Func<bool> shown, Action answer)
         {
@@ -75,11 +70,11 @@ namespace ControlSystem.Tests
         /// <summary>Types the file name into FrmMain's save dialog (Mono's managed FileDialog) and presses its Save button.</summary>
         private Timer Save(string file)
         {
-            SaveFileDialog dialog = Field<SaveFileDialog>(main, "saveFileDialog1");
-            return When(() => Field<Form>(dialog, "form", typeof(FileDialog)).Visible, () =>
+            SaveFileDialog dialog = DialogTests.Get<SaveFileDialog>(main, "saveFileDialog1");
+            return When(() => DialogTests.Get<Form>(dialog, "form", typeof(FileDialog)).Visible, () =>
             {
-                Field<ComboBox>(dialog, "fileNameComboBox", typeof(FileDialog)).Text = file;
-                Field<Button>(dialog, "openSaveButton", typeof(FileDialog)).PerformClick();
+                DialogTests.Get<ComboBox>(dialog, "fileNameComboBox", typeof(FileDialog)).Text = file;
+                DialogTests.Get<Button>(dialog, "openSaveButton", typeof(FileDialog)).PerformClick();
             });
         }
 
@@ -110,10 +105,10 @@ namespace ControlSystem.Tests
         {
             FrmAboutBox f = FrmAboutBox.FormInstance;
             string[] shown = null;
-            using (When(() => Field<Button>(f, "btOK").CanSelect, () =>
+            using (When(() => DialogTests.Get<Button>(f, "btOK").CanSelect, () =>
             {
-                shown = new[] { Field<Label>(f, "lbName").Text, Field<Label>(f, "lbVersion").Text };
-                Field<Button>(f, "btOK").PerformClick();
+                shown = new[] { DialogTests.Get<Label>(f, "lbName").Text, DialogTests.Get<Label>(f, "lbVersion").Text };
+                DialogTests.Get<Button>(f, "btOK").PerformClick();
             }))
             {
                 Assert.Empty(Click("OK", "帮助", "关于"));   // 帮助 is a menu the window keeps hidden
@@ -133,10 +128,10 @@ namespace ControlSystem.Tests
                 FrmWaitTime f = FrmWaitTime.FormInstance;
                 using (When(() => f.Visible, () =>
                 {
-                    TextBox box = Field<TextBox>(f, "tbWaitTime");
+                    TextBox box = DialogTests.Get<TextBox>(f, "tbWaitTime");
                     shown = box.Text;
                     box.Text = "45";
-                    Field<Button>(f, "button1").PerformClick();
+                    DialogTests.Get<Button>(f, "button1").PerformClick();
                 }))
                 {
                     Assert.Equal(new[] { "保存成功！" }, Click("OK", "系统设置", "双叉任务等待时间"));
@@ -230,16 +225,16 @@ namespace ControlSystem.Tests
                 dbo.ExecuteSql("INSERT INTO T_BAK_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_DeviceCommandIndex, F_StartTime, F_EndTime) VALUES (1, 2, @p0, 12001, 6, @p1, @p1)", mon++, t);
             FrmTaskHistory f = FrmTaskHistory.FormInstance;
             List<string> shown = new List<string>();
-            using (When(() => Field<Button>(f, "btQuery").CanSelect, () =>
+            using (When(() => DialogTests.Get<Button>(f, "btQuery").CanSelect, () =>
             {
-                DataGridView grid = Field<DataGridView>(f, "dgvHistory");
+                DataGridView grid = DialogTests.Get<DataGridView>(f, "dgvHistory");
                 Func<string> rows = () => string.Join(";", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["设备指令索引"].Value + " " + r.Cells["设备名称"].Value + " " + r.Cells["设备命令"].Value + " " + r.Cells["开始时间"].Value));
                 shown.Add(rows());
-                Field<DateTimePicker>(f, "dtpStart").Value = Field<DateTimePicker>(f, "dtpEnd").Value = DateTime.Today.AddDays(-2);
-                Field<Button>(f, "btQuery").PerformClick();
+                DialogTests.Get<DateTimePicker>(f, "dtpStart").Value = DialogTests.Get<DateTimePicker>(f, "dtpEnd").Value = DateTime.Today.AddDays(-2);
+                DialogTests.Get<Button>(f, "btQuery").PerformClick();
                 shown.Add(rows());
-                Field<DateTimePicker>(f, "dtpStart").Value = Field<DateTimePicker>(f, "dtpEnd").Value = DateTime.Today.AddDays(-1);
-                Field<Button>(f, "btQuery").PerformClick();
+                DialogTests.Get<DateTimePicker>(f, "dtpStart").Value = DialogTests.Get<DateTimePicker>(f, "dtpEnd").Value = DateTime.Today.AddDays(-1);
+                DialogTests.Get<Button>(f, "btQuery").PerformClick();
                 shown.Add(rows());
                 f.Close();
             }))
