@@ -777,7 +777,7 @@ namespace ControlSystem
             // 
             // cbManTaskReserve
             // 
-            this.cbManTaskReserve.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.cbManTaskReserve.DropDownStyle = ComboBoxStyle.DropDown;
             this.cbManTaskReserve.FormattingEnabled = true;
             this.cbManTaskReserve.Items.AddRange(new object[] {
             "0:空闲"});
@@ -818,7 +818,7 @@ namespace ControlSystem
             // 
             // cbErrorCode
             // 
-            this.cbErrorCode.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.cbErrorCode.DropDownStyle = ComboBoxStyle.DropDown;
             this.cbErrorCode.FormattingEnabled = true;
             this.cbErrorCode.Items.AddRange(new object[] {
             "0:正常"});
@@ -838,7 +838,7 @@ namespace ControlSystem
             // 
             // cbLockedState
             // 
-            this.cbLockedState.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.cbLockedState.DropDownStyle = ComboBoxStyle.DropDown;
             this.cbLockedState.FormattingEnabled = true;
             this.cbLockedState.Items.AddRange(new object[] {
             "0:空闲",

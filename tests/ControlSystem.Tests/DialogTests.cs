@@ -182,10 +182,22 @@ namespace ControlSystem.Tests
             }
             DataRow d = dbo.ExceSQL("SELECT * FROM T_Base_Device WHERE F_DeviceIndex=12002").Tables[0].Rows[0];
             Assert.Equal(-1, Convert.ToInt32(d["F_LockedState"]));
+            Assert.Equal(98, Convert.ToInt32(d["F_ErrorCode"]));
             Assert.Equal(1, Convert.ToInt32(d["F_HaveGoods"]));
             Assert.Equal("停用的输送机", d["F_DeviceName"]);
             Assert.Equal(4, CGetInfo.GetDeviceInfo(12002).RunState);
             Assert.Equal("停用的输送机", grid.Rows[0].Cells["设备名称"].Value);
+
+            // the next device is locked by command 1205 and reserved by task 7; only its name is changed
+            dbo.ExecuteSql("UPDATE T_Base_Device SET F_LockedState=1205, F_ManTaskReserve=7 WHERE F_DeviceIndex=12003");
+            Click(f, "button2");
+            grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => Convert.ToInt32(r.Cells["设备索引"].Value) == 12003).Cells[0];
+            Click(f, "tsmEdit");
+            Assert.Equal("1205", Get<ComboBox>(f, "cbLockedState").Text);
+            Get<TextBox>(f, "tbDeviceName").Text = "出库口";
+            using (new MessageBoxAnswer()) Click(f, "btSave");
+            d = dbo.ExceSQL("SELECT * FROM T_Base_Device WHERE F_DeviceIndex=12003").Tables[0].Rows[0];
+            Assert.Equal(new[] { 1205, 0, 7 }, new[] { "F_LockedState", "F_ErrorCode", "F_ManTaskReserve" }.Select(c => Convert.ToInt32(d[c])));
         }
 
         [Fact]
