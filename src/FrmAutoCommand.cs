@@ -147,7 +147,7 @@ namespace ControlSystem
                     {
                         if (iBoxUsing1 == 3801 || iBoxUsing1 == 2801)  //3801为1巷道轨道摆渡车，2801为3巷道提升机，
                         {
-                            BoxUsing = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE ( F_AGVGateDeviceIndex= " + BoxUsing1 + ")").ToString();
+                            BoxUsing = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE ( F_AGVGateDeviceIndex= " + iBoxUsing1 + ")").ToString();
                         }
                         else
                         {
@@ -169,7 +169,7 @@ namespace ControlSystem
                         {
                             if (iBoxUsing2 == 3801 || iBoxUsing2 == 2801)  //3801为1巷道轨道摆渡车，2801为3巷道提升机，
                             {
-                                BoxUsing = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE ( F_AGVGateDeviceIndex= " + BoxUsing2 + ")").ToString();
+                                BoxUsing = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE ( F_AGVGateDeviceIndex= " + iBoxUsing2 + ")").ToString();
                             }
                             else
                             {
@@ -233,8 +233,8 @@ namespace ControlSystem
                 FPARM = txtparm.Text.Trim();
 
                 DataSet ds;
-                int FID = GetIOControlDetailFid(1, AutoManageIdx);
-                string sqlText = "insert into IO_CONTROLDETAIL(FID,FCONTROLID,F_ManageTaskKindIndex,FKIND,FINDEX,FVALUE) values(" + FID.ToString() + "," + AutoManageIdx.ToString() + ",1,'" + FKIND + "',0,'" + EscapeSql(FPARM) + "')";
+                int FID = GetIOControlDetailFid(2, AutoManageIdx);
+                string sqlText = "insert into IO_CONTROLDETAIL(FID,FCONTROLID,F_ManageTaskKindIndex,FKIND,FINDEX,FVALUE) values(" + FID.ToString() + "," + AutoManageIdx.ToString() + ",2,'" + FKIND + "',0,'" + EscapeSql(FPARM) + "')";
                 ds = dbo.ExceSQL(sqlText);
             }
             catch (Exception ex)

@@ -31,6 +31,7 @@ namespace ControlSystem.Tests
         public void Dispose()
         {
             foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
+            FrmAutoCommand.FormInstance = null;   // it keeps its disposed form
         }
 
         private static T Open<T>(T form) where T : Form
@@ -423,6 +424,10 @@ namespace ControlSystem.Tests
             Assert.Equal(cell["FCELLCODE"].ToString(), task["FSTARTCELL"].ToString());
             Assert.Equal(end.SelectedValue.ToString(), task["FENDDEVICE"].ToString());
             Assert.Equal(cell["FPALLETBARCODE"].ToString(), task["FPALLETBARCODE"].ToString());
+            // 追加特殊命令 (hidden): a barcode to compare, which the task's splitting reads
+            Get<TextBox>(f, "txtparm").Text = "P1001";
+            typeof(FrmAutoCommand).GetMethod("button2_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { null, EventArgs.Empty });
+            Assert.Equal("P1001", new CCommonFunction().GetStringParm(Convert.ToInt32(task["FID"]), 2, "003"));
 
             // an inbound task into the lane, with no cell chosen
             type.SelectedIndex = type.Items.Cast<DataRowView>().ToList().FindIndex(t =>
@@ -434,6 +439,26 @@ namespace ControlSystem.Tests
                 Assert.Equal(new[] { "终点位置是巷道，所以必须指定货架位置！" }, mb.Texts);
             }
             Assert.Single(dbo.ExceSQL("SELECT FID FROM T_Manage_Task").Tables[0].Rows);
+        }
+
+        [Fact]
+        public void AutoCommandTakesTheForkFromTheGateRowOfTheShuttleAtEitherEnd()
+        {
+            // rail shuttle 3801 as an AGV gate using the far fork, and a conveyor without a fork setting
+            dbo.ExecuteSql("INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex) VALUES (3801, '1巷道轨道摆渡车', 4)");
+            dbo.ExecuteSql("INSERT INTO T_Base_AGV_Gate (F_AGVGateDeviceIndex, F_ChannelsIndex, F_Address, F_Sequence, F_Active, F_UseAwayFork) VALUES (3801, 1, 3801, 3, 1, '1')");
+            dbo.ExecuteSql("INSERT INTO T_Base_Route (F_RouteID, F_StartDevice, F_EndDevice, F_RouteKind) VALUES (8, 3801, 12004, 2), (9, 12001, 3801, 1)");
+            dbo.ExecuteSql("UPDATE T_Base_Device SET F_DoubleFork='0' WHERE F_DeviceIndex=12001");
+            CGetInfo.AddDeviceInfo();
+            FrmAutoCommand f = Open(FrmAutoCommand.FormInstance);
+            foreach (int[] route in new[] { new[] { 2, 3801, 12004 }, new[] { 1, 12001, 3801 } })
+            {
+                Get<ComboBox>(f, "cbtasktype").SelectedValue = route[0].ToString();
+                Get<ComboBox>(f, "cbstartposition").SelectedValue = route[1];
+                Get<ComboBox>(f, "cbendposition").SelectedValue = route[2];
+                Click(f, "button1");
+                Assert.Equal("1", Single("SELECT FUseAwayFork FROM T_Manage_Task WHERE FSTARTDEVICE=@p0 AND FENDDEVICE=@p1", route[1], route[2]));
+            }
         }
     }
 
