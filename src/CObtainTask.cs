@@ -438,7 +438,7 @@ namespace ControlSystem
                                                             }
                                                             if (noffset == 0) continue;
                                                            dbo.ExceSQL("update T_Monitor_Task set F_DeviceIndex=" + noffset.ToString() + " where F_MonitorIndex=" + temp[0]["F_MonitorIndex"]?.ToString());
-                                                           dbo.ExceSQL("delete from T_Monitor_Task where  F_DeviceIndex=" + noffset.ToString() + " and F_NumParam4=" + noffset.ToString());
+                                                           dbo.ExceSQL("delete from T_Monitor_Task where  F_DeviceIndex=" + noffset.ToString() + " and F_NumParam4=" + noffset.ToString() + " and (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1)");
                                                            dbo.ExceSQL("update T_Base_Device set F_LockedState=0 where F_LockedState=" + Rf_MonitorIndex.ToString());
                                                             //把从货叉到交货点的任务状态改为0
                                                            dbo.ExceSQL("update  T_Monitor_Task set F_Status =0 where  (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_Status = 3)");

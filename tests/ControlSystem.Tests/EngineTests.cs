@@ -169,6 +169,23 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void RouteChangeReplyMovesTheTaskToItsPlaceAndLeavesOtherTasksCommands()
+        {
+            AddControlTask(5, "1", "12001", "01-02-01");
+            WaitFor(() => dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_ManageTaskIndex=5 AND F_Status=1") != null);
+            // a hand command runs on conveyor 12002 while the task, standing there, waits for a new route
+            dbo.ExecuteSql("INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status, F_NumParam1, F_NumParam4) VALUES (1, 4, 900, 12002, 6, 11, 1, 12002, 12002)");
+            dbo.ExecuteSql("UPDATE T_Monitor_Task SET F_Status=3 WHERE F_ManageTaskIndex=5");
+            dbo.ExecuteSql("UPDATE T_Manage_Task SET FCurrentLocation=12002 WHERE FID=5");
+            dboM.ExecuteSql("UPDATE IO_CONTROL SET CONTROL_STATUS=@p0, END_DEVICE_CODE='01-02-02' WHERE CONTROL_ID=5", Model.CGeneralFunction.TASKALTERROUTEREPLY);
+
+            WaitFor(() => Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=5")) == Model.CGeneralFunction.TASKRUN);
+            Assert.Equal(Model.CGeneralFunction.TASKRUN, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=5")));
+            Assert.Equal("01-02-02", dbo.GetSingle("SELECT FENDCELL FROM T_Manage_Task WHERE FID=5").ToString());
+            Assert.NotNull(dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_MonitorIndex=900"));
+        }
+
+        [Fact]
         public void TheMonitorPanelAndTheTaskListFollowTheTask()
         {
             AddControlTask(7, "1", "12001", "01-02-01");
