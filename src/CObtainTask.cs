@@ -1239,7 +1239,7 @@ namespace ControlSystem
             {
 
                 int sublement = -1;   //最小任调度务索引，后来的更小时，替换这个最小值
-                double submmin = -1d;   //最小的X,Y的差值平方跟，后来的更小时，替换这个最小值
+                double submmin = double.MaxValue;   //最小的X,Y的差值平方跟，后来的更小时，替换这个最小值
 
                 char[] AI2S = { '-' };    //获得双伸货叉双伸之间的坐标
                 DataView candidates = dboM.ExceSQL("select * from IO_CONTROL where CONTROL_STATUS=0 and CONTORL_BATCH='" + SqlText(dv[0]["CONTORL_BATCH"]) + "' and LOGIC_AREA='" + SqlText(dv[0]["LOGIC_AREA"]) + "' and END_DEVICE_CODE='" + SqlText(dv[0]["END_DEVICE_CODE"]) + "' and START_WAREHOUSE_CODE='" + SqlText(dv[0]["START_WAREHOUSE_CODE"]) + "'").Tables[0].DefaultView;   //与传入参数指定的任务热度板块、逻辑布局块中的调度任务，在调度任务表中数据匹配。
@@ -1257,18 +1257,18 @@ namespace ControlSystem
                 for (int i = 0; i < candidates.Count; i++)
                 {
                     //排除双伸位置不是单元格的位置
-                    if (candidates[0]["START_DEVICE_CODE"].ToString().IndexOf("-") < 0) continue;
+                    if (candidates[i]["START_DEVICE_CODE"].ToString().IndexOf("-") < 0) continue;
 
                     //判断两个港位是否允许双伸，通过F_UseAwayFork字段判断这个点是能够双伸
                     //初始版本都能双伸，可以设置哪些港位能双伸，需要需改路径表的 F_UseAwayFork字段
                     //运行过程中
-                    if (!EqualCellDoubleFork(dv[0]["START_DEVICE_CODE"].ToString(), candidates[0]["START_DEVICE_CODE"].ToString(), dv[0]["START_WAREHOUSE_CODE"].ToString())) continue;
+                    if (!EqualCellDoubleFork(dv[0]["START_DEVICE_CODE"].ToString(), candidates[i]["START_DEVICE_CODE"].ToString(), dv[0]["START_WAREHOUSE_CODE"].ToString())) continue;
 
                     //两个港位必须在同一巷道上
-                    if (!InSameLaneWay(dv[0]["START_DEVICE_CODE"].ToString(), candidates[0]["START_DEVICE_CODE"].ToString(), dv[0]["START_WAREHOUSE_CODE"].ToString())) continue;
+                    if (!InSameLaneWay(dv[0]["START_DEVICE_CODE"].ToString(), candidates[i]["START_DEVICE_CODE"].ToString(), dv[0]["START_WAREHOUSE_CODE"].ToString())) continue;
 
                     //当机两个港位可以在一个巷道中那么需要判断，选择哪个真的去执行多伸，依据是那个相差最小就是那个
-                    zxyZhe1 = candidates[0]["START_DEVICE_CODE"].ToString().Split(AI2S);
+                    zxyZhe1 = candidates[i]["START_DEVICE_CODE"].ToString().Split(AI2S);
 
                     if (zxyZhe[2] == zxyZhe1[2] && Math.Abs(int.Parse(zxyZhe1[1]) - int.Parse(zxyZhe[1])) == 1)
                     {
