@@ -103,26 +103,25 @@ namespace ControlSystem
                     sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(ARRY[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(ARRY[1]).ToString();
                     dTemp = dbo.ExceSQL(sCreateMonitorTask).Tables[0].DefaultView;
                     // If this manage task already has a command for the same device and command
-                    // number, the method returns true at once. No later block or order for this
-                    // detail is created in that call.
-                    if (dTemp.Count > 0)
+                    // number, e.g. from an earlier detail with the same blocking device, no second
+                    // one is created; the rest of this detail's commands still are.
+                    if (dTemp.Count == 0)
                     {
-                        return true;
-                    }
-                    Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
-                    if (Monitortaskindex > 0)
-                    {
-                        // Independent commands get level 1, detail index 0, status 0 and state 0.
-                        // They carry no coordinates.
-                        sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
-                        dbo.ExceSQL(sOperater);
-                    }
-                    else
-                    {
-                        // GetMonitorIndex returns 0 or less only on failure. Returning false here
-                        // lets SettledRouteSearch roll back its transaction.
-                        _DisassembleTaskError = "分解设备指令时，无法获得设备指令索引！";
-                        return false;
+                        Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
+                        if (Monitortaskindex > 0)
+                        {
+                            // Independent commands get level 1, detail index 0, status 0 and state 0.
+                            // They carry no coordinates.
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
+                            dbo.ExceSQL(sOperater);
+                        }
+                        else
+                        {
+                            // GetMonitorIndex returns 0 or less only on failure. Returning false here
+                            // lets SettledRouteSearch roll back its transaction.
+                            _DisassembleTaskError = "分解设备指令时，无法获得设备指令索引！";
+                            return false;
+                        }
                     }
                 }
 
@@ -135,46 +134,45 @@ namespace ControlSystem
                     ARRY = tds.Split(csep);
                     sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(ARRY[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(ARRY[1]).ToString();
                     dTemp = dbo.ExceSQL(sCreateMonitorTask).Tables[0].DefaultView;
-                    if (dTemp.Count > 0)
+                    if (dTemp.Count == 0)
                     {
-                        return true;
-                    }
-                    Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
-                    if (Monitortaskindex > 0)
-                    {
-                        sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
-                        dbo.ExceSQL(sOperater);
-                    }
-                    else
-                    {
-                        _DisassembleTaskError = "分解设备指令时，无法获得设备指令索引！";
-                        return false;
+                        Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
+                        if (Monitortaskindex > 0)
+                        {
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
+                            dbo.ExceSQL(sOperater);
+                        }
+                        else
+                        {
+                            _DisassembleTaskError = "分解设备指令时，无法获得设备指令索引！";
+                            return false;
+                        }
                     }
                 }
 
                 //关联任务
-                tds = GetAssociateDevice(Convert.ToInt32(drv["F_DetailIndex"]));
+                tds = GetAssociateDevice(Convert.ToInt32(dbo.GetSingle("SELECT MIN(F_MonitorIndex) FROM T_Monitor_Task WHERE F_ManageTaskIndex=@p0 AND F_ManageTaskKindIndex=@p1 AND F_DetailIndex=@p2", managerTaskIndex, managerTaskKindIndex, Convert.ToInt32(drv["F_DetailIndex"]))));
                 if (tds != null && tds != "")
                 {
-                    // GetAssociateDevice looks up T_Monitor_Task by a monitor index, but it is
-                    // given F_DetailIndex here. The result still has the "device-command" form.
+                    // GetAssociateDevice is given this manage task's command of this detail (0
+                    // when it has none yet), so only its own associate is followed. The result has
+                    // the "device-command" form.
                     ARRY = tds.Split(csep);
                     sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(ARRY[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(ARRY[1]).ToString();
                     dTemp = dbo.ExceSQL(sCreateMonitorTask).Tables[0].DefaultView;
-                    if (dTemp.Count > 0)
+                    if (dTemp.Count == 0)
                     {
-                        return true;
-                    }
-                    Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
-                    if (Monitortaskindex > 0)
-                    {
-                        sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
-                        dbo.ExceSQL(sOperater);
-                    }
-                    else
-                    {
-                        _DisassembleTaskError = "分解设备指令时，无法获得设备指令索引！";
-                        return false;
+                        Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
+                        if (Monitortaskindex > 0)
+                        {
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
+                            dbo.ExceSQL(sOperater);
+                        }
+                        else
+                        {
+                            _DisassembleTaskError = "分解设备指令时，无法获得设备指令索引！";
+                            return false;
+                        }
                     }
                 }
                 #endregion
@@ -3149,6 +3147,7 @@ namespace ControlSystem
                 // one more busy task, so idle lanes are tried first.
                 do
                 {
+                    j = 0;
                     for (int i = 0; i < dvRouteAll.Count; i++)
                     {
                         dvTmp = dbo.ExceSQL("SELECT * FROM T_Manage_Task WHERE (FENDDEVICE = " + Convert.ToInt32(dvRouteAll[i]["F_EndDevice"]).ToString() + ")").Tables[0].DefaultView;
@@ -3184,7 +3183,7 @@ namespace ControlSystem
 
                     if (result == string.Empty)
                     {
-                        // j counts lanes without a free cell across all passes. Once it reaches
+                        // j counts the lanes without a free cell in this pass. Once it reaches
                         // the lane count, the search gives up and returns "".
                         if (j >= dvRouteAll.Count)
                         {

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -256,6 +257,59 @@ namespace ControlSystem.Tests
             {
                 CStaticClass.IfRemind = false;
             }
+        }
+    }
+
+    /// <summary>
+    /// The engine's helpers for splitting a task along a fixed route (T_Base_Route_Detail) and for choosing an inbound
+    /// cell, run on their own without the engine's loops.
+    /// </summary>
+    public class RouteSplitTests
+    {
+        readonly DBOperator dbo = new DBOperator();
+        readonly CCommonFunction ccf = new CCommonFunction();
+
+        public RouteSplitTests()
+        {
+            TestDatabase.Reset();
+            Model.CGetInfo.AddDeviceInfo();
+        }
+
+        /// <summary>Creates the commands of route 9's details for manage task 50 and returns them as "device-command".</summary>
+        string Split()
+        {
+            foreach (DataRowView d in dbo.ExceSQL("SELECT * FROM T_Base_Route_Detail WHERE F_RouteKindIndex=9 ORDER BY F_RouteDetailIndex").Tables[0].DefaultView)
+            {
+                Assert.True(ccf.CreateMonitorTask(d, 50, 1));
+            }
+            DataView dv = dbo.ExceSQL("SELECT F_DeviceIndex, F_DeviceCommandIndex FROM T_Monitor_Task WHERE F_ManageTaskIndex=50 ORDER BY F_MonitorIndex").Tables[0].DefaultView;
+            return string.Join(" ", dv.Cast<DataRowView>().Select(r => r[0] + "-" + r[1]));
+        }
+
+        [Fact]
+        public void EachRouteDetailGetsItsCommandsWhenTheyShareABlockingDevice()
+        {
+            dbo.ExecuteSql("INSERT INTO T_Base_Route_Detail (F_DetailIndex, F_RouteKindIndex, F_RouteDetailIndex, F_DeviceIndex, F_Orders, F_EndNode, F_BlockDevice) VALUES (1, 9, 1, 12001, '6', '0', '12003-4'), (2, 9, 2, 12002, '6', '1', '12003-4')");
+            Assert.Equal("12003-4 12001-6 12002-6", Split());
+        }
+
+        [Fact]
+        public void ARouteDetailTakesNoCommandLinkedToAnotherTasksCommand()
+        {
+            // a hand-over pair whose first command's index equals the detail's index
+            dbo.ExecuteSql("INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_DeviceCommandIndex, F_Status, F_Associate) VALUES (60, 4, 1, 12003, 3, 0, 2), (60, 4, 2, 12004, 4, 0, NULL)");
+            dbo.ExecuteSql("INSERT INTO T_Base_Route_Detail (F_DetailIndex, F_RouteKindIndex, F_RouteDetailIndex, F_DeviceIndex, F_Orders, F_EndNode) VALUES (1, 9, 1, 12001, '6', '1')");
+            Assert.Equal("12001-6", Split());
+        }
+
+        [Fact]
+        public void AnInboundCellIsFoundInABusyLaneWhenAnIdleLaneIsFull()
+        {
+            dbo.ExecuteSql("INSERT INTO T_Base_Route (F_RouteID, F_StartDevice, F_EndDevice, F_RouteKind, F_Status, F_AutoUpdate) VALUES (4, 12001, 18002, 1, 1, 1)");
+            dbo.ExecuteSql("INSERT INTO ST_CELL (FID, FWAREHOUSE, FCELLCODE, FLaneWay, FStack, F_Z, F_X, F_Y, FCELLSTATUS, FRUNSTATUS, FPALLETBARCODE, FDoubleFork) VALUES (9, '1', '01-04-02', 18001, 11001, 1, 4, 2, 0, 0, '-', '0')");
+            dbo.ExecuteSql("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FCONTROLTASKTYPE, FSTARTDEVICE, FENDDEVICE, FSTATUS, FIntoStepOK) VALUES (1, 1, 1, 12001, 18001, 1, '1'), (2, 1, 1, 12001, 18001, 0, '1')");
+            Assert.Equal("01-04-02", ccf.GetAvailableCellCode(12001));
+            Assert.Equal(1, Convert.ToInt32(dbo.GetSingle("SELECT FRUNSTATUS FROM ST_CELL WHERE FCELLCODE='01-04-02'")));
         }
     }
 }
