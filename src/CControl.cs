@@ -141,7 +141,7 @@ namespace ControlSystem
                             // A manage task is sent only when the first row returned has status 0.
                             // A nonzero status means an earlier command of that task is still
                             // running, so the task waits rather than skipping ahead.
-                            sqlDv = "select top 1  min(F_MonitorIndex) as minMidx,f_status from T_Monitor_Task where " + sql + " and F_ManageTaskIndex = " + dvt_Task[ri]["MIndex"].ToString() + " GROUP BY F_MonitorIndex, F_Status";
+                            sqlDv = "select top 1  min(F_MonitorIndex) as minMidx,f_status from T_Monitor_Task where " + sql + " and F_ManageTaskIndex = " + dvt_Task[ri]["MIndex"].ToString() + " GROUP BY F_MonitorIndex, F_Status ORDER BY F_MonitorIndex";
                             dv = dbo.ExceSQL(sqlDv).Tables[0].DefaultView;
                             if (dv.Count > 0 && dv[0]["minMidx"] != System.DBNull.Value)
                             {
@@ -1738,7 +1738,7 @@ namespace ControlSystem
                         else
                         {
                             oMtest = dbo.GetSingle("SELECT count(FENDDEVICE) as counts FROM T_Manage_Task where FENDDEVICE='" + (tempE) + "' and fstatus>0");
-                            routidDict.Add(tempE, Convert.ToInt32(oMtest));
+                            routidDict[tempE] = Convert.ToInt32(oMtest);
                         }
                     }
                 }
