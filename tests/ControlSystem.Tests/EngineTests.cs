@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -169,6 +170,23 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void RouteChangeReplyMovesTheTaskToItsPlaceAndLeavesOtherTasksCommands()
+        {
+            AddControlTask(5, "1", "12001", "01-02-01");
+            WaitFor(() => dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_ManageTaskIndex=5 AND F_Status=1") != null);
+            // a hand command runs on conveyor 12002 while the task, standing there, waits for a new route
+            dbo.ExecuteSql("INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status, F_NumParam1, F_NumParam4) VALUES (1, 4, 900, 12002, 6, 11, 1, 12002, 12002)");
+            dbo.ExecuteSql("UPDATE T_Monitor_Task SET F_Status=3 WHERE F_ManageTaskIndex=5");
+            dbo.ExecuteSql("UPDATE T_Manage_Task SET FCurrentLocation=12002 WHERE FID=5");
+            dboM.ExecuteSql("UPDATE IO_CONTROL SET CONTROL_STATUS=@p0, END_DEVICE_CODE='01-02-02' WHERE CONTROL_ID=5", Model.CGeneralFunction.TASKALTERROUTEREPLY);
+
+            WaitFor(() => Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=5")) == Model.CGeneralFunction.TASKRUN);
+            Assert.Equal(Model.CGeneralFunction.TASKRUN, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=5")));
+            Assert.Equal("01-02-02", dbo.GetSingle("SELECT FENDCELL FROM T_Manage_Task WHERE FID=5").ToString());
+            Assert.NotNull(dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_MonitorIndex=900"));
+        }
+
+        [Fact]
         public void TheMonitorPanelAndTheTaskListFollowTheTask()
         {
             AddControlTask(7, "1", "12001", "01-02-01");
@@ -239,6 +257,59 @@ namespace ControlSystem.Tests
             {
                 CStaticClass.IfRemind = false;
             }
+        }
+    }
+
+    /// <summary>
+    /// The engine's helpers for splitting a task along a fixed route (T_Base_Route_Detail) and for choosing an inbound
+    /// cell, run on their own without the engine's loops.
+    /// </summary>
+    public class RouteSplitTests
+    {
+        readonly DBOperator dbo = new DBOperator();
+        readonly CCommonFunction ccf = new CCommonFunction();
+
+        public RouteSplitTests()
+        {
+            TestDatabase.Reset();
+            Model.CGetInfo.AddDeviceInfo();
+        }
+
+        /// <summary>Creates the commands of route 9's details for manage task 50 and returns them as "device-command".</summary>
+        string Split()
+        {
+            foreach (DataRowView d in dbo.ExceSQL("SELECT * FROM T_Base_Route_Detail WHERE F_RouteKindIndex=9 ORDER BY F_RouteDetailIndex").Tables[0].DefaultView)
+            {
+                Assert.True(ccf.CreateMonitorTask(d, 50, 1));
+            }
+            DataView dv = dbo.ExceSQL("SELECT F_DeviceIndex, F_DeviceCommandIndex FROM T_Monitor_Task WHERE F_ManageTaskIndex=50 ORDER BY F_MonitorIndex").Tables[0].DefaultView;
+            return string.Join(" ", dv.Cast<DataRowView>().Select(r => r[0] + "-" + r[1]));
+        }
+
+        [Fact]
+        public void EachRouteDetailGetsItsCommandsWhenTheyShareABlockingDevice()
+        {
+            dbo.ExecuteSql("INSERT INTO T_Base_Route_Detail (F_DetailIndex, F_RouteKindIndex, F_RouteDetailIndex, F_DeviceIndex, F_Orders, F_EndNode, F_BlockDevice) VALUES (1, 9, 1, 12001, '6', '0', '12003-4'), (2, 9, 2, 12002, '6', '1', '12003-4')");
+            Assert.Equal("12003-4 12001-6 12002-6", Split());
+        }
+
+        [Fact]
+        public void ARouteDetailTakesNoCommandLinkedToAnotherTasksCommand()
+        {
+            // a hand-over pair whose first command's index equals the detail's index
+            dbo.ExecuteSql("INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_DeviceCommandIndex, F_Status, F_Associate) VALUES (60, 4, 1, 12003, 3, 0, 2), (60, 4, 2, 12004, 4, 0, NULL)");
+            dbo.ExecuteSql("INSERT INTO T_Base_Route_Detail (F_DetailIndex, F_RouteKindIndex, F_RouteDetailIndex, F_DeviceIndex, F_Orders, F_EndNode) VALUES (1, 9, 1, 12001, '6', '1')");
+            Assert.Equal("12001-6", Split());
+        }
+
+        [Fact]
+        public void AnInboundCellIsFoundInABusyLaneWhenAnIdleLaneIsFull()
+        {
+            dbo.ExecuteSql("INSERT INTO T_Base_Route (F_RouteID, F_StartDevice, F_EndDevice, F_RouteKind, F_Status, F_AutoUpdate) VALUES (4, 12001, 18002, 1, 1, 1)");
+            dbo.ExecuteSql("INSERT INTO ST_CELL (FID, FWAREHOUSE, FCELLCODE, FLaneWay, FStack, F_Z, F_X, F_Y, FCELLSTATUS, FRUNSTATUS, FPALLETBARCODE, FDoubleFork) VALUES (9, '1', '01-04-02', 18001, 11001, 1, 4, 2, 0, 0, '-', '0')");
+            dbo.ExecuteSql("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FCONTROLTASKTYPE, FSTARTDEVICE, FENDDEVICE, FSTATUS, FIntoStepOK) VALUES (1, 1, 1, 12001, 18001, 1, '1'), (2, 1, 1, 12001, 18001, 0, '1')");
+            Assert.Equal("01-04-02", ccf.GetAvailableCellCode(12001));
+            Assert.Equal(1, Convert.ToInt32(dbo.GetSingle("SELECT FRUNSTATUS FROM ST_CELL WHERE FCELLCODE='01-04-02'")));
         }
     }
 }
