@@ -140,16 +140,22 @@ namespace ControlSystem
             darkcasketdir = Path.GetFullPath(Assembly.GetExecutingAssembly().GetName().ToString());
             darkcasketdir = Path.GetDirectoryName(darkcasketdir);
 
-            //连接当前目录和日志文件的完整路径
-            darkcasketdir = Path.Combine(darkcasketdir, mydate + ".log");
-            // The file name has no two-digit suffix, unlike the files WriteCommLog writes, and it
-            // is looked for outside the DarkCasket folder. A missing file throws, and the reader
-            // is never closed.
-            StreamReader sr = new StreamReader(darkcasketdir);
-            if (!sr.EndOfStream)
-                return sr.ReadToEnd();
-            else
-                return "";
+            //连接当前目录和DarkCasket的完整路径
+            darkcasketdir = Path.Combine(darkcasketdir, "DarkCasket");
+            mydate = mydate.Replace('/', '-');//日期中的'/'会被当作路径分隔符
+            // The day's records are in the files WriteCommLog writes, date+01 to date+99, read in
+            // turn; a day without files gives "".
+            string records = "";
+            for (int i = 1; i <= 99; i++)
+            {
+                string file = Path.Combine(darkcasketdir, mydate + i.ToString("00") + ".log");
+                if (!File.Exists(file)) continue;
+                using (StreamReader sr = new StreamReader(file))
+                {
+                    records += sr.ReadToEnd();
+                }
+            }
+            return records;
         }
 
         /// <summary>

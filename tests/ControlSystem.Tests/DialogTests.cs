@@ -290,6 +290,13 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void ReadCommLogReturnsTheRecordsOfTheDay()
+        {
+            CCarryConvert.WriteDarkCasket("OPCClient", "写", "PLC1", "DB1 0 1");
+            Assert.Contains("**OPCClient**写**PLC1**DB1 0 1", CCarryConvert.ReadCommLog(DateTime.Today.ToShortDateString()));
+        }
+
+        [Fact]
         public void DarkCasketSavesTheBlackBoxSettings()
         {
             string size = AppSettings.GetValue("DarkCasketSize"), days = AppSettings.GetValue("DarkCasketDays");
