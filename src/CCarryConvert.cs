@@ -522,12 +522,17 @@ namespace ControlSystem
                 int numberfiles = (int)files.GetLength(0);
                 String Amountfiles = String.Empty;
 
-                // Pruning only runs when there are more than DarkCasketDays × 99 files, for
-                // example more than 693 files for 7 days, whatever their dates.
-                if (numberfiles > ShadowDay * 99)
+                // Each file is written on the day its name carries, so the oldest write date
+                // tells how many days back the dated names are looked for.
+                long oldest = ShadowDay;//最早的文件距今的天数
+                foreach (string f in files)
+                {
+                    oldest = Math.Max(oldest, (long)(DateTime.Today - File.GetLastWriteTime(f).Date).TotalDays);
+                }
+                if (numberfiles > 0)
                 {
                     //文件开始删除的日期
-                    for (long i = ShadowDay; i <= 100; i++)
+                    for (long i = ShadowDay; i <= oldest; i++)
                     {
                         //获取CommLog文件夹的完整路径
                         dtmp = darkcasketdir;

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -70,6 +71,23 @@ namespace ControlSystem.Tests
                     Assert.NotNull(pb.BackgroundImage);
                 }
             }
+        }
+
+        [Fact]
+        public void MainWindowDeletesTheBlackBoxFilesOlderThanDarkCasketDays()
+        {
+            int days = Convert.ToInt32(CommonClassLib.AppSettings.GetValue("DarkCasketDays"));
+            Directory.CreateDirectory("DarkCasket");
+            string[] files = new[] { 0, days - 1, days + 1, 150 }.Select(d =>
+            {
+                DateTime date = DateTime.Today.AddDays(-d);
+                string file = Path.Combine("DarkCasket", date.ToShortDateString().Replace('/', '-') + "01.log");
+                File.WriteAllText(file, "");
+                File.SetLastWriteTime(file, date);   // written on the day it is named for
+                return file;
+            }).ToArray();
+            new FrmMain().Dispose();
+            Assert.Equal(new[] { true, true, false, false }, files.Select(File.Exists));
         }
 
         [Fact]
