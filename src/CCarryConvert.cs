@@ -85,8 +85,7 @@ namespace ControlSystem
         {
             // Tests bit bitno by masking with 2^bitno; for example Int = 10 and bitno = 1 give 10
             // & 2 = 2, so the result is 1.
-            if ((Int & (System.Convert.ToInt32(Math.Pow(2, Convert.ToDouble(bitno))))) == 
-                System.Convert.ToInt32(Math.Pow(2, Convert.ToDouble(bitno)))) {
+            if ((Int & (1 << bitno)) == (1 << bitno)) {
                 return 1;
             }
             return 0;
