@@ -92,8 +92,10 @@ namespace ControlSystem
                     return;
                 }
 
-                // Accepted values are 1..300 seconds; for example, 300 passes and 301 is rejected.
-                if (Convert.ToInt32(tbWaitTime.Text.Trim()) <= 0 || Convert.ToInt32(tbWaitTime.Text.Trim()) > 300)
+                // Accepted values are 1..300 seconds; for example, 300 passes and 301 is rejected,
+                // and so is a number too large for an int.
+                int waitTime;
+                if (!int.TryParse(tbWaitTime.Text.Trim(), out waitTime) || waitTime <= 0 || waitTime > 300)
                 {
                     mindistance = string.Format("双叉任务等待时间输入范围:{0}～{1}之间的整数!", mindistance, maxdistance);
                     MessageBox.Show(mindistance, "操作提示：", MessageBoxButtons.OK, MessageBoxIcon.Warning);

@@ -122,7 +122,7 @@ namespace ControlSystem.Tests
         public void DoubleForkWaitTimeIsChangedAndSavedFromTheSystemMenu()
         {
             string old = AppSettings.GetValue("DoubleForkWaitTime");
-            string shown = null;
+            string shown = null, refused = null;
             try
             {
                 FrmWaitTime f = FrmWaitTime.FormInstance;
@@ -130,13 +130,17 @@ namespace ControlSystem.Tests
                 {
                     TextBox box = DialogTests.Get<TextBox>(f, "tbWaitTime");
                     shown = box.Text;
+                    box.Text = "99999999999";   // more than an int holds: refused like 301
+                    DialogTests.Get<Button>(f, "button1").PerformClick();
+                    refused = box.Text;
                     box.Text = "45";
                     DialogTests.Get<Button>(f, "button1").PerformClick();
                 }))
                 {
-                    Assert.Equal(new[] { "保存成功！" }, Click("OK", "系统设置", "双叉任务等待时间"));
+                    Assert.Equal(new[] { "双叉任务等待时间输入范围:1～600之间的整数!", "保存成功！" }, Click("OK", "系统设置", "双叉任务等待时间"));
                 }
                 Assert.Equal(old, shown);
+                Assert.Equal(old, refused);
                 Assert.False(f.Visible);
                 Assert.Equal("45", AppSettings.GetValue("DoubleForkWaitTime"));
                 Assert.Equal("45", CStaticClass.DoubleForkWaitTime);
