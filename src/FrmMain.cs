@@ -328,15 +328,15 @@ namespace ControlSystem
                     mi2.Checked = false;
 
                     StringBuilder sb = new StringBuilder();
-                    minZ.Remove(0, minZ.Length);
-                    maxZ.Remove(0, maxZ.Length);
-                    // The clauses for the lanes that are still checked are rebuilt and appended
-                    // only if that text is not already in the filter.
+                    // The clauses for the lanes that are still checked are rebuilt, each from its
+                    // own bounds, and appended only if that text is not already in the filter.
                     for (int i = 0; i < MIStartRetrieveTask.DropDown.Items.Count; i++)
                     {
                         mi1 = (ToolStripMenuItem)MIStartRetrieveTask.DropDown.Items[i];
                         if (mi1.Checked && mi1.Name != tmi.Name && mi1.Name != "MCAll")
                         {
+                            minZ.Remove(0, minZ.Length);
+                            maxZ.Remove(0, maxZ.Length);
                             FlaneWay = Convert.ToInt32(mi1.Text.Split(ch)[1]);
                             dv = dbo.ExceSQL("select min(f_z) as minZ from st_cell where flaneway=" + FlaneWay.ToString()).Tables[0].DefaultView;
                             if (dv.Count > 0)

@@ -153,6 +153,27 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void LaneFilterKeepsEachStillCheckedLaneWhenOneIsUnchecked()
+        {
+            // two lanes beside the plant's 18001 (rows 1-2): 18002 in row 3, 18003 in row 5
+            dbo.ExecuteSql("INSERT INTO ST_CELL (FID, FWAREHOUSE, FCELLCODE, FLaneWay, FStack, F_Z, F_X, F_Y, FCELLSTATUS, FRUNSTATUS, FPALLETBARCODE, FDoubleFork) VALUES (9, '1', '03-02-01', 18002, 11001, 3, 2, 1, 0, 0, '-', '0'), (10, '1', '05-02-01', 18003, 11001, 5, 2, 1, 0, 0, '-', '0')");
+            ToolStripMenuItem start = main.menuStrip1.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "获取任务").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "开始获取任务");
+            EventHandler lane = (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), main, "ToolStripMenu_Click");
+            start.DropDownItems.Add(new ToolStripMenuItem("全部巷道", null, lane, "MCAll"));
+            foreach (string n in new[] { "18001", "18002", "18003" })
+                start.DropDownItems.Add(new ToolStripMenuItem("巷道:" + n, null, lane, "MC" + n));
+            Click("OK", "获取任务", "开始获取任务", "全部巷道");
+            Click("OK", "获取任务", "开始获取任务", "巷道:18001");   // 18002 and 18003 stay checked
+            string filter = CStaticClass.ManZWhere.ToString();
+            Click("OK", "获取任务", "停止获取任务");
+            DBOperator dboM = new DBOperator("ManConnString", "ManDBFactory");
+            int id = 1;
+            foreach (string[] t in new[] { new[] { "01-02-01", "12004" }, new[] { "12001", "03-02-01" }, new[] { "05-02-01", "12004" } })
+                dboM.ExecuteSql("INSERT INTO IO_CONTROL (CONTROL_ID, START_DEVICE_CODE, END_DEVICE_CODE, CONTROL_STATUS) VALUES (@p0, @p1, @p2, 99)", id++, t[0], t[1]);
+            Assert.Equal(new[] { 2, 3 }, dboM.ExceSQL("SELECT CONTROL_ID FROM IO_CONTROL WHERE 1=0" + filter + " ORDER BY CONTROL_ID").Tables[0].Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r[0])));
+        }
+
+        [Fact]
         public void MonitorDatabaseBackupWritesTheChosenFile()
         {
             string file = Path.GetFullPath("DRAROVEL-backup.db");
