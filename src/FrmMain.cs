@@ -993,6 +993,7 @@ namespace ControlSystem
                 return false;
             }
             object value = path.GetValue("");
+            path.Close();
             return value != null && value.ToString() != "";
         }
 
