@@ -53,14 +53,14 @@ namespace ControlSystem
             // textBox_KeyWord
             // 
             this.textBox_KeyWord.FormattingEnabled = true;
-            this.textBox_KeyWord.Location = new System.Drawing.Point(1043, 3);
+            this.textBox_KeyWord.Location = new System.Drawing.Point(973, 3);
             this.textBox_KeyWord.Name = "textBox_KeyWord";
             this.textBox_KeyWord.Size = new System.Drawing.Size(160, 20);
             this.textBox_KeyWord.TabIndex = 226;
             // 
             // button_StartSearch
             // 
-            this.button_StartSearch.Location = new System.Drawing.Point(1209, 0);
+            this.button_StartSearch.Location = new System.Drawing.Point(1139, 0);
             this.button_StartSearch.Name = "button_StartSearch";
             this.button_StartSearch.Size = new System.Drawing.Size(64, 25);
             this.button_StartSearch.TabIndex = 224;
@@ -75,7 +75,7 @@ namespace ControlSystem
             "表箱条码",
             "调度任务索引",
             "设备指令索引"});
-            this.comboBox_Kind.Location = new System.Drawing.Point(934, 3);
+            this.comboBox_Kind.Location = new System.Drawing.Point(864, 3);
             this.comboBox_Kind.Name = "comboBox_Kind";
             this.comboBox_Kind.Size = new System.Drawing.Size(102, 20);
             this.comboBox_Kind.TabIndex = 222;
@@ -84,7 +84,7 @@ namespace ControlSystem
             // label_MonitorTask
             // 
             this.label_MonitorTask.AutoSize = true;
-            this.label_MonitorTask.Location = new System.Drawing.Point(719, 7);
+            this.label_MonitorTask.Location = new System.Drawing.Point(649, 7);
             this.label_MonitorTask.Name = "label_MonitorTask";
             this.label_MonitorTask.Size = new System.Drawing.Size(149, 12);
             this.label_MonitorTask.TabIndex = 221;
@@ -111,7 +111,7 @@ namespace ControlSystem
             // 
             // button_DisplayAll
             // 
-            this.button_DisplayAll.Location = new System.Drawing.Point(1312, 1);
+            this.button_DisplayAll.Location = new System.Drawing.Point(1209, 1);
             this.button_DisplayAll.Name = "button_DisplayAll";
             this.button_DisplayAll.Size = new System.Drawing.Size(64, 25);
             this.button_DisplayAll.TabIndex = 225;
