@@ -85,8 +85,7 @@ namespace ControlSystem
         {
             // Tests bit bitno by masking with 2^bitno; for example Int = 10 and bitno = 1 give 10
             // & 2 = 2, so the result is 1.
-            if ((Int & (System.Convert.ToInt32(Math.Pow(2, Convert.ToDouble(bitno))))) == 
-                System.Convert.ToInt32(Math.Pow(2, Convert.ToDouble(bitno)))) {
+            if ((Int & (1 << bitno)) == (1 << bitno)) {
                 return 1;
             }
             return 0;
@@ -140,16 +139,22 @@ namespace ControlSystem
             darkcasketdir = Path.GetFullPath(Assembly.GetExecutingAssembly().GetName().ToString());
             darkcasketdir = Path.GetDirectoryName(darkcasketdir);
 
-            //连接当前目录和日志文件的完整路径
-            darkcasketdir = Path.Combine(darkcasketdir, mydate + ".log");
-            // The file name has no two-digit suffix, unlike the files WriteCommLog writes, and it
-            // is looked for outside the DarkCasket folder. A missing file throws, and the reader
-            // is never closed.
-            StreamReader sr = new StreamReader(darkcasketdir);
-            if (!sr.EndOfStream)
-                return sr.ReadToEnd();
-            else
-                return "";
+            //连接当前目录和DarkCasket的完整路径
+            darkcasketdir = Path.Combine(darkcasketdir, "DarkCasket");
+            mydate = mydate.Replace('/', '-');//日期中的'/'会被当作路径分隔符
+            // The day's records are in the files WriteCommLog writes, date+01 to date+99, read in
+            // turn; a day without files gives "".
+            string records = "";
+            for (int i = 1; i <= 99; i++)
+            {
+                string file = Path.Combine(darkcasketdir, mydate + i.ToString("00") + ".log");
+                if (!File.Exists(file)) continue;
+                using (StreamReader sr = new StreamReader(file))
+                {
+                    records += sr.ReadToEnd();
+                }
+            }
+            return records;
         }
 
         /// <summary>
@@ -516,12 +521,17 @@ namespace ControlSystem
                 int numberfiles = (int)files.GetLength(0);
                 String Amountfiles = String.Empty;
 
-                // Pruning only runs when there are more than DarkCasketDays × 99 files, for
-                // example more than 693 files for 7 days, whatever their dates.
-                if (numberfiles > ShadowDay * 99)
+                // Each file is written on the day its name carries, so the oldest write date
+                // tells how many days back the dated names are looked for.
+                long oldest = ShadowDay;//最早的文件距今的天数
+                foreach (string f in files)
+                {
+                    oldest = Math.Max(oldest, (long)(DateTime.Today - File.GetLastWriteTime(f).Date).TotalDays);
+                }
+                if (numberfiles > 0)
                 {
                     //文件开始删除的日期
-                    for (long i = ShadowDay; i <= 100; i++)
+                    for (long i = ShadowDay; i <= oldest; i++)
                     {
                         //获取CommLog文件夹的完整路径
                         dtmp = darkcasketdir;
