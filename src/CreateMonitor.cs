@@ -220,6 +220,12 @@ namespace ControlSystem
             #region 手动任务 写入调度任务表 监控任务表
             //是手工任务
             mIdx = GetManageHandIdx();
+            // GetManageHandIdx looks only at kind-4 rows, so a number that a kind-1 row written
+            // here before (or any other kind-1 task) already holds is passed over.
+            while (dbo.GetSingle("SELECT FID FROM T_Manage_Task WHERE F_ManageTaskKindIndex=1 AND FID=@p0", mIdx) != null)
+            {
+                mIdx++;
+            }
             int monitorIdx = ccf.GetMonitorIndex(mIdx, 4);
 
             // Unlike CreateMove, the monitor row and the manage task row here are written with

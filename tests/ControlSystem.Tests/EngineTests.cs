@@ -125,6 +125,19 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void AnInventoryPlanBesideAHandTaskGetsOneTaskPerStep()
+        {
+            dbo.ExceSQL("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FIntoStepOK, FSTARTDEVICE, FENDDEVICE) VALUES (20001, 4, '1', 12002, 12001)");
+            dboM.ExceSQL("INSERT INTO PurchaseOrders_Inv (CellNo, Aisle) VALUES ('01-02-01', '18001')");
+            dboM.ExceSQL("INSERT INTO IO_CONTROL (CONTROL_ID, RELATIVE_CONTROL_ID, MANAGE_ID, STOCK_BARCODE, MANAGE_TASK_TYPE, CONTROL_TASK_TYPE, CONTROL_TASK_LEVEL, START_WAREHOUSE_CODE, START_DEVICE_CODE, END_WAREHOUSE_CODE, END_DEVICE_CODE, CONTROL_BEGIN_TIME, CONTROL_STATUS, BOX_QUANTITY, UNPACK_QUANTITY) VALUES (13, -1, 13, '11001', '3', '1', 0, '1', '18001', '1', '18001', '2026-01-01 08:00:00', 0, 0, 0)");
+
+            WaitFor(() => Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=13")) == Model.CGeneralFunction.TASKRUN);
+            Assert.Equal(Model.CGeneralFunction.TASKRUN, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=13")));
+            Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(DISTINCT FID) FROM T_Manage_Task WHERE FMANAGEID=13")));
+            Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(*) FROM T_Monitor_Task WHERE F_ManageTaskIndex IN (SELECT FID FROM T_Manage_Task WHERE FMANAGEID=13)")));
+        }
+
+        [Fact]
         public void AgvStepGoesToTheAgvServerAndFinishesOnItsAnswer()
         {
             AgvStandIn agv = new AgvStandIn(new System.Net.IPEndPoint(System.Net.IPAddress.Parse("127.0.0.1"), 6000));
