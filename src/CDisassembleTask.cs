@@ -3672,31 +3672,31 @@ namespace ControlSystem
                     if (destination == "") return;
                 }
                 else return;
+            }
 
-                // The "u" format ends with 'Z'; cutting the last character leaves "yyyy-MM-dd
-                // HH:mm:ss".
-                string dtm = DateTime.Now.ToString("u");
-                dtm = dtm.Substring(0, dtm.Length - 1);
-                // The status change and the apply row share one transaction on the management
-                // database, so the request is not half sent.
-                dboM.TransBegin();
-                try
-                {
-                    dboM.ExceSQL(@" update IO_CONTROL set CONTROL_STATUS=" + Model.CGeneralFunction.TASKALTERROUTEAPPLY.ToString() + " where CONTROL_ID=" + dr["FID"]?.ToString());
-                    sql = "INSERT INTO IO_CONTROL_APPLY ( CONTROL_ID,CONTROL_APPLY_TYPE,WAREHOUSE_CODE, STOCK_BARCODE, DEVICE_CODE, APPLY_TASK_STATUS, CREATE_TIME,  CONTROL_APPLY_REMARK)VALUES (" +
-                        Convert.ToInt32(dr["FID"]).ToString() + @",2,'" + SqlText(dr["FSTARTWAREHOUSE"]) + @"','" + SqlText(dr["FPALLETBARCODE"]) + @"','" + SqlText(destination) + @"',0,'" + dtm + @"',null)";
-                    dboM.ExceSQL(sql);
-                    dboM.TransCommit();
+            // The "u" format ends with 'Z'; cutting the last character leaves "yyyy-MM-dd
+            // HH:mm:ss".
+            string dtm = DateTime.Now.ToString("u");
+            dtm = dtm.Substring(0, dtm.Length - 1);
+            // The status change and the apply row share one transaction on the management
+            // database, so the request is not half sent.
+            dboM.TransBegin();
+            try
+            {
+                dboM.ExceSQL(@" update IO_CONTROL set CONTROL_STATUS=" + Model.CGeneralFunction.TASKALTERROUTEAPPLY.ToString() + " where CONTROL_ID=" + dr["FID"]?.ToString());
+                sql = "INSERT INTO IO_CONTROL_APPLY ( CONTROL_ID,CONTROL_APPLY_TYPE,WAREHOUSE_CODE, STOCK_BARCODE, DEVICE_CODE, APPLY_TASK_STATUS, CREATE_TIME,  CONTROL_APPLY_REMARK)VALUES (" +
+                    Convert.ToInt32(dr["FID"]).ToString() + @",2,'" + SqlText(dr["FSTARTWAREHOUSE"]) + @"','" + SqlText(dr["FPALLETBARCODE"]) + @"','" + SqlText(destination) + @"',0,'" + dtm + @"',null)";
+                dboM.ExceSQL(sql);
+                dboM.TransCommit();
 
-                    // FIntoStepOK '-' takes the task out of the '0' queries until the management
-                    // system answers.
-                    dbo.ExceSQL(@"update T_Manage_Task set  FIntoStepOK='-' where (FID = " + Convert.ToInt32(dr["FID"]).ToString() + @") AND (F_ManageTASKKINDINDEX =1)");
-                }
-                catch (Exception e)
-                {
-                    _DisassembleTaskError = "拆分任务，向管理申请改道时：" + e.Message;
-                    dboM.TransRollback();
-                }
+                // FIntoStepOK '-' takes the task out of the '0' queries until the management
+                // system answers.
+                dbo.ExceSQL(@"update T_Manage_Task set  FIntoStepOK='-' where (FID = " + Convert.ToInt32(dr["FID"]).ToString() + @") AND (F_ManageTASKKINDINDEX =1)");
+            }
+            catch (Exception e)
+            {
+                _DisassembleTaskError = "拆分任务，向管理申请改道时：" + e.Message;
+                dboM.TransRollback();
             }
         }
         /// <summary>

@@ -125,6 +125,24 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void AnInboundTaskWithoutARouteToAnAbnormalStationAsksToBeRerouted()
+        {
+            dbo.ExceSQL("INSERT INTO T_Base_Destination (F_TASKKIND, F_DESTINATION, F_AbendStation) VALUES (1, 12006, 1)");
+            CStaticClass.DeviceErrorAutoModifyRoutePath = "1";
+            try
+            {
+                AddControlTask(12, "1", "12001", "12006");   // no route from 12001 to 12006
+                WaitFor(() => dboM.GetSingle("SELECT DEVICE_CODE FROM IO_CONTROL_APPLY WHERE CONTROL_ID=12") != null);
+                Assert.Equal("12006", dboM.GetSingle("SELECT DEVICE_CODE FROM IO_CONTROL_APPLY WHERE CONTROL_ID=12"));
+                Assert.Equal(Model.CGeneralFunction.TASKALTERROUTEAPPLY, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=12")));
+            }
+            finally
+            {
+                CStaticClass.DeviceErrorAutoModifyRoutePath = "0";
+            }
+        }
+
+        [Fact]
         public void AnInventoryPlanBesideAHandTaskGetsOneTaskPerStep()
         {
             dbo.ExceSQL("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FIntoStepOK, FSTARTDEVICE, FENDDEVICE) VALUES (20001, 4, '1', 12002, 12001)");
