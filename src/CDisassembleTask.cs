@@ -1650,8 +1650,8 @@ namespace ControlSystem
                                                 {
                                                     // These routings through 12013 get extra pre-checks
                                                     // appended as literal entries.
-                                                    if (nextDevice == 12015) beDetect += @"I12008;I12014;I12015";
-                                                    if (nextDevice == 12017) beDetect += @"I12008;I12009;I12016;I12017";
+                                                    if (nextDevice == 12015) beDetect += @";I12008;I12014;I12015";
+                                                    if (nextDevice == 12017) beDetect += @";I12008;I12009;I12016;I12017";
                                                 }
                                             }
                                             jumpAdd = prirtempS[0].ToString();
@@ -1889,9 +1889,7 @@ namespace ControlSystem
                                     string[] devInfo = ccf.GetCorrel_DeviceInfo(Convert.ToInt32(tempPrior[0]), true);
                                     if (devInfo != null)
                                     {
-                                        // This entry is appended without a ';' separator, unlike
-                                        // the pick side.
-                                        beDetect += "D-" + devInfo[1];
+                                        beDetect += ";D-" + devInfo[1];
                                     }
                                     beDetect = beDetect + ";" + GetBeDetectedDevices(tempPrior[0]) + ";N" + tempPrior[0].ToString();
                                 }

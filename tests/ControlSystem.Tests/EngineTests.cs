@@ -125,6 +125,38 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void ARouteThrough12013Toward12015KeepsItsPreChecksApart()
+        {
+            // the inbound route runs 12001 -> 12013 (with an outgoing sensor) -> 12015 -> stacker
+            dbo.ExceSQL("INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_BindingDeviceOut) VALUES (12013, '12013', 2, '12013.1')");
+            dbo.ExceSQL("INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex) VALUES (12015, '12015', 2)");
+            dbo.ExceSQL("UPDATE T_Base_Route_Device SET F_DeviceIndex=CASE F_SerialNumber WHEN 2 THEN 12013 WHEN 3 THEN 12015 ELSE 11001 END WHERE F_RouteIDSub=11 AND F_SerialNumber>1");
+            dbo.ExceSQL("INSERT INTO T_Base_Route_Device (F_RouteIDSub, F_RouteID, F_DeviceIndex, F_SerialNumber) VALUES (11, 1, 18001, 5)");
+            dbo.ExceSQL("UPDATE T_Base_Lane_Gate SET F_LaneGateDeviceIndex=12015 WHERE F_LaneGateDeviceIndex=12002");
+            Model.CGetInfo.AddDeviceInfo();
+            AddControlTask(9, "1", "12001", "01-02-01");
+
+            object detect = null;
+            WaitFor(() => (detect = dbo.GetSingle("SELECT F_AheadDetect FROM T_Monitor_Task WHERE F_ManageTaskIndex=9 AND F_DeviceIndex=12001")) != null);
+            Assert.Contains("D12013.1", detect.ToString().Split(';'));
+            Assert.Contains("I12008", detect.ToString().Split(';'));
+        }
+
+        [Fact]
+        public void TheCraneDropChecksTheBoundAndTheCorrelatedDeviceOfTheNextConveyor()
+        {
+            dbo.ExceSQL("UPDATE T_Base_Device SET F_BindingDevice='12003.1' WHERE F_DeviceIndex=12003");
+            dbo.ExceSQL("UPDATE T_Base_Lane_Gate SET F_CorrelDeviceIndex=12003, F_HighDetect='12003.2' WHERE F_LaneGateDeviceIndex=12003");
+            Model.CGetInfo.AddDeviceInfo();
+            AddControlTask(11, "2", "02-03-01", "12004");
+
+            object detect = null;
+            WaitFor(() => (detect = dbo.GetSingle("SELECT F_AheadDetect FROM T_Monitor_Task WHERE F_ManageTaskIndex=11 AND F_DeviceIndex=11001 AND F_DeviceCommandIndex=5")) != null);
+            Assert.Contains("D12003.1", detect.ToString().Split(';'));
+            Assert.Contains("D-12003.2", detect.ToString().Split(';'));
+        }
+
+        [Fact]
         public void AnInboundTaskWithoutARouteToAnAbnormalStationAsksToBeRerouted()
         {
             dbo.ExceSQL("INSERT INTO T_Base_Destination (F_TASKKIND, F_DESTINATION, F_AbendStation) VALUES (1, 12006, 1)");
