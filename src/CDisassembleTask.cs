@@ -2100,7 +2100,7 @@ namespace ControlSystem
                                     {
                                         beDetect = beDetect + ";D" + vlaue.ToString();
                                     }
-                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 2, Adll[0]))
+                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 7, Adll[0]))
                                     {
                                         curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                         sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_TxtParam,F_AheadDetect)VALUES (" +
