@@ -1650,8 +1650,8 @@ namespace ControlSystem
                                                 {
                                                     // These routings through 12013 get extra pre-checks
                                                     // appended as literal entries.
-                                                    if (nextDevice == 12015) beDetect += @"I12008;I12014;I12015";
-                                                    if (nextDevice == 12017) beDetect += @"I12008;I12009;I12016;I12017";
+                                                    if (nextDevice == 12015) beDetect += @";I12008;I12014;I12015";
+                                                    if (nextDevice == 12017) beDetect += @";I12008;I12009;I12016;I12017";
                                                 }
                                             }
                                             jumpAdd = prirtempS[0].ToString();
@@ -1889,9 +1889,7 @@ namespace ControlSystem
                                     string[] devInfo = ccf.GetCorrel_DeviceInfo(Convert.ToInt32(tempPrior[0]), true);
                                     if (devInfo != null)
                                     {
-                                        // This entry is appended without a ';' separator, unlike
-                                        // the pick side.
-                                        beDetect += "D-" + devInfo[1];
+                                        beDetect += ";D-" + devInfo[1];
                                     }
                                     beDetect = beDetect + ";" + GetBeDetectedDevices(tempPrior[0]) + ";N" + tempPrior[0].ToString();
                                 }
@@ -2102,7 +2100,7 @@ namespace ControlSystem
                                     {
                                         beDetect = beDetect + ";D" + vlaue.ToString();
                                     }
-                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 2, Adll[0]))
+                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 7, Adll[0]))
                                     {
                                         curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                         sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_TxtParam,F_AheadDetect)VALUES (" +
@@ -3672,31 +3670,31 @@ namespace ControlSystem
                     if (destination == "") return;
                 }
                 else return;
+            }
 
-                // The "u" format ends with 'Z'; cutting the last character leaves "yyyy-MM-dd
-                // HH:mm:ss".
-                string dtm = DateTime.Now.ToString("u");
-                dtm = dtm.Substring(0, dtm.Length - 1);
-                // The status change and the apply row share one transaction on the management
-                // database, so the request is not half sent.
-                dboM.TransBegin();
-                try
-                {
-                    dboM.ExceSQL(@" update IO_CONTROL set CONTROL_STATUS=" + Model.CGeneralFunction.TASKALTERROUTEAPPLY.ToString() + " where CONTROL_ID=" + dr["FID"]?.ToString());
-                    sql = "INSERT INTO IO_CONTROL_APPLY ( CONTROL_ID,CONTROL_APPLY_TYPE,WAREHOUSE_CODE, STOCK_BARCODE, DEVICE_CODE, APPLY_TASK_STATUS, CREATE_TIME,  CONTROL_APPLY_REMARK)VALUES (" +
-                        Convert.ToInt32(dr["FID"]).ToString() + @",2,'" + SqlText(dr["FSTARTWAREHOUSE"]) + @"','" + SqlText(dr["FPALLETBARCODE"]) + @"','" + SqlText(destination) + @"',0,'" + dtm + @"',null)";
-                    dboM.ExceSQL(sql);
-                    dboM.TransCommit();
+            // The "u" format ends with 'Z'; cutting the last character leaves "yyyy-MM-dd
+            // HH:mm:ss".
+            string dtm = DateTime.Now.ToString("u");
+            dtm = dtm.Substring(0, dtm.Length - 1);
+            // The status change and the apply row share one transaction on the management
+            // database, so the request is not half sent.
+            dboM.TransBegin();
+            try
+            {
+                dboM.ExceSQL(@" update IO_CONTROL set CONTROL_STATUS=" + Model.CGeneralFunction.TASKALTERROUTEAPPLY.ToString() + " where CONTROL_ID=" + dr["FID"]?.ToString());
+                sql = "INSERT INTO IO_CONTROL_APPLY ( CONTROL_ID,CONTROL_APPLY_TYPE,WAREHOUSE_CODE, STOCK_BARCODE, DEVICE_CODE, APPLY_TASK_STATUS, CREATE_TIME,  CONTROL_APPLY_REMARK)VALUES (" +
+                    Convert.ToInt32(dr["FID"]).ToString() + @",2,'" + SqlText(dr["FSTARTWAREHOUSE"]) + @"','" + SqlText(dr["FPALLETBARCODE"]) + @"','" + SqlText(destination) + @"',0,'" + dtm + @"',null)";
+                dboM.ExceSQL(sql);
+                dboM.TransCommit();
 
-                    // FIntoStepOK '-' takes the task out of the '0' queries until the management
-                    // system answers.
-                    dbo.ExceSQL(@"update T_Manage_Task set  FIntoStepOK='-' where (FID = " + Convert.ToInt32(dr["FID"]).ToString() + @") AND (F_ManageTASKKINDINDEX =1)");
-                }
-                catch (Exception e)
-                {
-                    _DisassembleTaskError = "拆分任务，向管理申请改道时：" + e.Message;
-                    dboM.TransRollback();
-                }
+                // FIntoStepOK '-' takes the task out of the '0' queries until the management
+                // system answers.
+                dbo.ExceSQL(@"update T_Manage_Task set  FIntoStepOK='-' where (FID = " + Convert.ToInt32(dr["FID"]).ToString() + @") AND (F_ManageTASKKINDINDEX =1)");
+            }
+            catch (Exception e)
+            {
+                _DisassembleTaskError = "拆分任务，向管理申请改道时：" + e.Message;
+                dboM.TransRollback();
             }
         }
         /// <summary>

@@ -126,6 +126,69 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void ARouteThrough12013Toward12015KeepsItsPreChecksApart()
+        {
+            // the inbound route runs 12001 -> 12013 (with an outgoing sensor) -> 12015 -> stacker
+            dbo.ExceSQL("INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_BindingDeviceOut) VALUES (12013, '12013', 2, '12013.1')");
+            dbo.ExceSQL("INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex) VALUES (12015, '12015', 2)");
+            dbo.ExceSQL("UPDATE T_Base_Route_Device SET F_DeviceIndex=CASE F_SerialNumber WHEN 2 THEN 12013 WHEN 3 THEN 12015 ELSE 11001 END WHERE F_RouteIDSub=11 AND F_SerialNumber>1");
+            dbo.ExceSQL("INSERT INTO T_Base_Route_Device (F_RouteIDSub, F_RouteID, F_DeviceIndex, F_SerialNumber) VALUES (11, 1, 18001, 5)");
+            dbo.ExceSQL("UPDATE T_Base_Lane_Gate SET F_LaneGateDeviceIndex=12015 WHERE F_LaneGateDeviceIndex=12002");
+            Model.CGetInfo.AddDeviceInfo();
+            AddControlTask(9, "1", "12001", "01-02-01");
+
+            object detect = null;
+            WaitFor(() => (detect = dbo.GetSingle("SELECT F_AheadDetect FROM T_Monitor_Task WHERE F_ManageTaskIndex=9 AND F_DeviceIndex=12001")) != null);
+            Assert.Contains("D12013.1", detect.ToString().Split(';'));
+            Assert.Contains("I12008", detect.ToString().Split(';'));
+        }
+
+        [Fact]
+        public void TheCraneDropChecksTheBoundAndTheCorrelatedDeviceOfTheNextConveyor()
+        {
+            dbo.ExceSQL("UPDATE T_Base_Device SET F_BindingDevice='12003.1' WHERE F_DeviceIndex=12003");
+            dbo.ExceSQL("UPDATE T_Base_Lane_Gate SET F_CorrelDeviceIndex=12003, F_HighDetect='12003.2' WHERE F_LaneGateDeviceIndex=12003");
+            Model.CGetInfo.AddDeviceInfo();
+            AddControlTask(11, "2", "02-03-01", "12004");
+
+            object detect = null;
+            WaitFor(() => (detect = dbo.GetSingle("SELECT F_AheadDetect FROM T_Monitor_Task WHERE F_ManageTaskIndex=11 AND F_DeviceIndex=11001 AND F_DeviceCommandIndex=5")) != null);
+            Assert.Contains("D12003.1", detect.ToString().Split(';'));
+            Assert.Contains("D-12003.2", detect.ToString().Split(';'));
+        }
+
+        [Fact]
+        public void AnInboundTaskWithoutARouteToAnAbnormalStationAsksToBeRerouted()
+        {
+            dbo.ExceSQL("INSERT INTO T_Base_Destination (F_TASKKIND, F_DESTINATION, F_AbendStation) VALUES (1, 12006, 1)");
+            CStaticClass.DeviceErrorAutoModifyRoutePath = "1";
+            try
+            {
+                AddControlTask(12, "1", "12001", "12006");   // no route from 12001 to 12006
+                WaitFor(() => dboM.GetSingle("SELECT DEVICE_CODE FROM IO_CONTROL_APPLY WHERE CONTROL_ID=12") != null);
+                Assert.Equal("12006", dboM.GetSingle("SELECT DEVICE_CODE FROM IO_CONTROL_APPLY WHERE CONTROL_ID=12"));
+                Assert.Equal(Model.CGeneralFunction.TASKALTERROUTEAPPLY, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=12")));
+            }
+            finally
+            {
+                CStaticClass.DeviceErrorAutoModifyRoutePath = "0";
+            }
+        }
+
+        [Fact]
+        public void AnInventoryPlanBesideAHandTaskGetsOneTaskPerStep()
+        {
+            dbo.ExceSQL("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FIntoStepOK, FSTARTDEVICE, FENDDEVICE) VALUES (20001, 4, '1', 12002, 12001)");
+            dboM.ExceSQL("INSERT INTO PurchaseOrders_Inv (CellNo, Aisle) VALUES ('01-02-01', '18001')");
+            dboM.ExceSQL("INSERT INTO IO_CONTROL (CONTROL_ID, RELATIVE_CONTROL_ID, MANAGE_ID, STOCK_BARCODE, MANAGE_TASK_TYPE, CONTROL_TASK_TYPE, CONTROL_TASK_LEVEL, START_WAREHOUSE_CODE, START_DEVICE_CODE, END_WAREHOUSE_CODE, END_DEVICE_CODE, CONTROL_BEGIN_TIME, CONTROL_STATUS, BOX_QUANTITY, UNPACK_QUANTITY) VALUES (13, -1, 13, '11001', '3', '1', 0, '1', '18001', '1', '18001', '2026-01-01 08:00:00', 0, 0, 0)");
+
+            WaitFor(() => Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=13")) == Model.CGeneralFunction.TASKRUN);
+            Assert.Equal(Model.CGeneralFunction.TASKRUN, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=13")));
+            Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(DISTINCT FID) FROM T_Manage_Task WHERE FMANAGEID=13")));
+            Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(*) FROM T_Monitor_Task WHERE F_ManageTaskIndex IN (SELECT FID FROM T_Manage_Task WHERE FMANAGEID=13)")));
+        }
+
+        [Fact]
         public void AgvStepGoesToTheAgvServerAndFinishesOnItsAnswer()
         {
             AgvStandIn agv = new AgvStandIn(new System.Net.IPEndPoint(System.Net.IPAddress.Parse("127.0.0.1"), 6000));
