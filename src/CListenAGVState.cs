@@ -392,11 +392,14 @@ namespace ControlSystem
                 TCPlocapPort = Convert.ToInt32(dv[0]["F_LocalPort"]);
                 myhost = IPAddress.Parse(TCPhost);
                 mypoint = new IPEndPoint(myhost, TCPlocapPort);
-                // The local socket is created and bound only once and then reused across
-                // reconnects. Binding again to the same endpoint would fail.
+                // The local socket is created once and reused across reconnects. It is bound
+                // until a bind succeeds, so a port briefly in use is bound on a later pass.
                 if (Localsocket == null)
                 {
                     Localsocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                }
+                if (!Localsocket.IsBound)
+                {
                     Localsocket.Bind(mypoint);  //绑定端口号和IP 
                 }
                 // The client link is initialised only when IfInit is false. The listener clears
@@ -469,7 +472,7 @@ namespace ControlSystem
                 mythread.IsBackground = true;
             }
 
-            if (mythread.ThreadState != ThreadState.Running)
+            if ((mythread.ThreadState & ThreadState.Unstarted) != 0)
             {
                 mythread.Start();
             }

@@ -142,6 +142,32 @@ namespace ControlSystem.Tests
                 agv.Stop();
             }
         }
+
+        [Fact]
+        public void AgvStepFinishesWhenTheListenerPortWasBusyAtTheFirstConnect()
+        {
+            Menu("MITurnOff_Click");
+            WaitFor(() => LoopsRunning() == 1);   // only the pick-up runs on
+            FieldInfo local = typeof(CListenAGVState).GetField("Localsocket", BindingFlags.Static | BindingFlags.NonPublic);
+            if (local.GetValue(null) != null) ((System.Net.Sockets.Socket)local.GetValue(null)).Close();
+            local.SetValue(null, null);   // unbound and unconnected, as at the program's start
+            typeof(CListenAGVState).GetField("ConnectedServer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            System.Net.Sockets.TcpListener busy = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 6001);   // device 1001's F_LocalPort
+            busy.Start();
+            Menu("MITurnOn_Click");
+            WaitFor(() => local.GetValue(null) != null);
+            Thread.Sleep(300);   // the first bind has met the busy port
+            busy.Stop();
+            AgvStepGoesToTheAgvServerAndFinishesOnItsAnswer();
+        }
+
+        [Fact]
+        public void StartingTheAgvListenerAgainWhileItRunsKeepsIt()
+        {
+            WaitFor(() => LoopsRunning() == 6);
+            CListenAGVState.StartListen();   // while its thread is alive
+            Assert.Equal(6, LoopsRunning());
+        }
     
         [Fact]
         public void DeviceErrorShowsInTheStatusLineAndTheAlarmLogAndTheTaskWaits()
