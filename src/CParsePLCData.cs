@@ -325,12 +325,10 @@ namespace ControlSystem
                                     // The task number is stored as two bytes, high byte first. For
                                     // example, bytes 0x01 and 0x2C give 256+44 = 300.
                                     returnState[2] = (AllReturns[iHIWordNumber + 2] << 8) + AllReturns[iHIWordNumber + 3];
-                                    // Byte +7 is the low byte, +6 is shifted 8 bits and +5 is
-                                    // shifted 16 bits, while byte +4 is added without a shift.
-                                    returnState[3] = (AllReturns[iHIWordNumber + 7]) + (AllReturns[iHIWordNumber + 6] << 8) + (AllReturns[iHIWordNumber + 5] << 16) + (AllReturns[iHIWordNumber + 4]);  //返回堆垛机X方向坐标
-                                    // The Y value is the plain sum of the four bytes, not a
-                                    // byte-composed number.
-                                    returnState[4] = (AllReturns[iHIWordNumber + 8]) + (AllReturns[iHIWordNumber + 9]) + (AllReturns[iHIWordNumber + 10]) + (AllReturns[iHIWordNumber + 11]);  //返回堆垛机Y方向坐标
+                                    // X and Y are four bytes each, high byte first: byte +7 is
+                                    // the low byte of X, +4 is shifted 24 bits; likewise +11 to +8.
+                                    returnState[3] = (AllReturns[iHIWordNumber + 7]) + (AllReturns[iHIWordNumber + 6] << 8) + (AllReturns[iHIWordNumber + 5] << 16) + (AllReturns[iHIWordNumber + 4] << 24);  //返回堆垛机X方向坐标
+                                    returnState[4] = (AllReturns[iHIWordNumber + 11]) + (AllReturns[iHIWordNumber + 10] << 8) + (AllReturns[iHIWordNumber + 9] << 16) + (AllReturns[iHIWordNumber + 8] << 24);  //返回堆垛机Y方向坐标
                                     returnState[5] = deviceIdx;
                                 }
                                 break;
@@ -346,7 +344,7 @@ namespace ControlSystem
                                 returnState[0] = AllReturns[iHIWordNumber];
                                 returnState[1] = AllReturns[iHIWordNumber + 1];
                                 returnState[2] = (AllReturns[iHIWordNumber + 2] << 8) + AllReturns[iHIWordNumber + 3];
-                                returnState[3] = (AllReturns[iHIWordNumber + 7]) + (AllReturns[iHIWordNumber + 6] << 8) + (AllReturns[iHIWordNumber + 5] << 16) + (AllReturns[iHIWordNumber + 4]);  //返回堆垛机X方向坐标
+                                returnState[3] = (AllReturns[iHIWordNumber + 7]) + (AllReturns[iHIWordNumber + 6] << 8) + (AllReturns[iHIWordNumber + 5] << 16) + (AllReturns[iHIWordNumber + 4] << 24);  //返回堆垛机X方向坐标
                                 returnState[4] = 0;
                                 returnState[5] = deviceIdx;
                                 break;

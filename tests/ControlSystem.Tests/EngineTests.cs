@@ -168,6 +168,14 @@ namespace ControlSystem.Tests
             CListenAGVState.StartListen();   // while its thread is alive
             Assert.Equal(6, LoopsRunning());
         }
+
+        [Fact]
+        public void StackerYPositionAbove255IsRead()
+        {
+            plc.Handle("PLC1 DB2 8 0 0 1 44");   // Y = 300
+            WaitFor(() => CParsePLCData.GetDeviceState(11001)?[4] == 300, 5000);
+            Assert.Equal(300, CParsePLCData.GetDeviceState(11001)[4]);
+        }
     
         [Fact]
         public void DeviceErrorShowsInTheStatusLineAndTheAlarmLogAndTheTaskWaits()
