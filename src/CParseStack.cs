@@ -272,10 +272,10 @@ namespace ControlSystem
                                         deviceState[2] = (CStaticClass.AllReturns[adr + 2] << 8) + CStaticClass.AllReturns[adr + 3];
                                         //X
                                         deviceState[3] = CStaticClass.AllReturns[adr + 7] + (CStaticClass.AllReturns[adr + 6] << 8) +
-                                            (CStaticClass.AllReturns[adr + 5] << 16) + CStaticClass.AllReturns[adr + 4];
+                                            (CStaticClass.AllReturns[adr + 5] << 16) + (CStaticClass.AllReturns[adr + 4] << 24);
                                         //Y
                                         deviceState[4] = CStaticClass.AllReturns[adr + 11] + (CStaticClass.AllReturns[adr + 10] << 8) +
-                                             (CStaticClass.AllReturns[adr + 9] << 16) + CStaticClass.AllReturns[adr + 8];
+                                             (CStaticClass.AllReturns[adr + 9] << 16) + (CStaticClass.AllReturns[adr + 8] << 24);
                                         //设备索引必填
                                         deviceState[5] = deviceIdx;
                                         break;
@@ -308,7 +308,7 @@ namespace ControlSystem
                                         deviceState[2] = (CStaticClass.AllReturns[adr + 2] << 8) + CStaticClass.AllReturns[adr + 3];
                                         //X
                                         deviceState[3] = CStaticClass.AllReturns[adr + 7] + (CStaticClass.AllReturns[adr + 6] << 8) +
-                                            (CStaticClass.AllReturns[adr + 5] << 16) + CStaticClass.AllReturns[adr + 4];
+                                            (CStaticClass.AllReturns[adr + 5] << 16) + (CStaticClass.AllReturns[adr + 4] << 24);
                                         //Y
                                         deviceState[4] = 0;
                                         //设备索引必填
@@ -443,10 +443,10 @@ namespace ControlSystem
                                         deviceState[2] = (CStaticClass.AllReturns[adr + 2] << 8) + CStaticClass.AllReturns[adr + 3];
                                         //X
                                         deviceState[3] = CStaticClass.AllReturns[adr + 7] + (CStaticClass.AllReturns[adr + 6] << 8) +
-                                            (CStaticClass.AllReturns[adr + 5] << 16) + CStaticClass.AllReturns[adr + 4];
+                                            (CStaticClass.AllReturns[adr + 5] << 16) + (CStaticClass.AllReturns[adr + 4] << 24);
                                         //Y
                                         deviceState[4] = CStaticClass.AllReturns[adr + 11] + (CStaticClass.AllReturns[adr + 10] << 8) +
-                                             (CStaticClass.AllReturns[adr + 9] << 16) + CStaticClass.AllReturns[adr + 8];
+                                             (CStaticClass.AllReturns[adr + 9] << 16) + (CStaticClass.AllReturns[adr + 8] << 24);
                                         //设备索引必填
                                         deviceState[5] = deviceIdx;
                                         break;
@@ -479,7 +479,7 @@ namespace ControlSystem
                                         deviceState[2] = (CStaticClass.AllReturns[adr + 2] << 8) + CStaticClass.AllReturns[adr + 3];
                                         //X
                                         deviceState[3] = CStaticClass.AllReturns[adr + 7] + (CStaticClass.AllReturns[adr + 6] << 8) +
-                                            (CStaticClass.AllReturns[adr + 5] << 16) + CStaticClass.AllReturns[adr + 4];
+                                            (CStaticClass.AllReturns[adr + 5] << 16) + (CStaticClass.AllReturns[adr + 4] << 24);
                                         //Y
                                         deviceState[4] = 0;
                                         //设备索引必填
