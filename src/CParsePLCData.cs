@@ -579,8 +579,8 @@ namespace ControlSystem
                             devinfo.YCoor = returnState[4];
                         }
 
-                        // An unreadable binding sensor returns -1. For example, -1 plus 1 from the
-                        // other sensor gives 0, so goods are reported absent.
+                        // An unreadable binding sensor returns -1. Goods are reported when either
+                        // sensor reads 1, whatever the other one reads.
                         int bindingDeviceValuein = 0, bindingDeviceValueout = 0;
                         if (devinfo.BindingDevice != null)
                         {
@@ -591,7 +591,7 @@ namespace ControlSystem
                             bindingDeviceValueout = GetDevicePhotoelectric(devinfo.BindingDeviceOut);
                         }
 
-                        if (bindingDeviceValuein + bindingDeviceValueout >= 1)
+                        if (bindingDeviceValuein == 1 || bindingDeviceValueout == 1)
                         {
                             devinfo.HaveGoods = true;
                         }

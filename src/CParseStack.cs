@@ -645,9 +645,9 @@ namespace ControlSystem
                             outDevState = GetDevicePhotoelectric(BindingDeviceIndex, BindingDeviceChannel);
                         }
 
-                        // The two readings can include -1 for errors. A 1 paired with -1 sums to 0
-                        // and reports no goods. Two 1s or a 1 with a 0 report goods.
-                        if (inDevState + outDevState >= 1)
+                        // The two readings can include -1 for errors. Goods are reported when
+                        // either sensor reads 1, whatever the other one reads.
+                        if (inDevState == 1 || outDevState == 1)
                         {
                             devInfo.HaveGoods = true;
                         }
@@ -1017,7 +1017,7 @@ namespace ControlSystem
                                 outDevState = GetDevicePhotoelectric(BindingDeviceIndex, BindingDeviceChannel);
                             }
 
-                            if (inDevState + outDevState >= 1)
+                            if (inDevState == 1 || outDevState == 1)
                             {
                                 devInfo.HaveGoods = true;
                             }
