@@ -451,8 +451,7 @@ namespace ControlSystem
                                         deviceState[5] = deviceIdx;
                                         break;
                                     }
-                                // In this route variant kind 3 has no case. It returns an all-zero
-                                // array whose error code 0 counts as normal.
+                                case "3":
                                 case "2"://PLC 前穿梭车
                                     {
                                         //设备状态
@@ -1158,15 +1157,8 @@ namespace ControlSystem
                                     // device 12 reads 124 and 1210.
                                     devInfo.RunState = CParseStack.GetDevicePhotoelectricRoute(System.Convert.ToInt32(devInfo.DeviceIndex.ToString() + "4"));
 
-                                    if (devInfo.ErrorCode != 0)
-                                    {
-                                        AlterRoute(devInfo.DeviceIndex, 0);
-                                    }
-                                    // ErrorCode is forced to 0 before the fault sensor test. The
-                                    // later check for 97 therefore always sees 0 and calls
-                                    // AlterRoute with 97 on every pass while the sensor is set.
-                                    devInfo.ErrorCode = 0;
-
+                                    // The cached code follows the fault sensor: 97 while it is set,
+                                    // 0 once it clears, so each change alters the routes once.
                                     if (CParseStack.GetDevicePhotoelectricRoute(System.Convert.ToInt32(devInfo.DeviceIndex.ToString() + "10")) == 1)
                                     {
                                         if (updaterouteerrorcode)
@@ -1178,6 +1170,7 @@ namespace ControlSystem
                                         {
                                             AlterRoute(devInfo.DeviceIndex, 97);
                                         }
+                                        devInfo.ErrorCode = 97;
                                     }
                                     else
                                     {
@@ -1185,7 +1178,11 @@ namespace ControlSystem
                                         {
                                             AlterRoute(devInfo.DeviceIndex, 0);
                                         }
-
+                                        if (devInfo.ErrorCode != 0)
+                                        {
+                                            AlterRoute(devInfo.DeviceIndex, 0);
+                                        }
+                                        devInfo.ErrorCode = 0;
                                     }
 
                                 }
