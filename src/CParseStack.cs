@@ -272,10 +272,10 @@ namespace ControlSystem
                                         deviceState[2] = (CStaticClass.AllReturns[adr + 2] << 8) + CStaticClass.AllReturns[adr + 3];
                                         //X
                                         deviceState[3] = CStaticClass.AllReturns[adr + 7] + (CStaticClass.AllReturns[adr + 6] << 8) +
-                                            (CStaticClass.AllReturns[adr + 5] << 16) + CStaticClass.AllReturns[adr + 4];
+                                            (CStaticClass.AllReturns[adr + 5] << 16) + (CStaticClass.AllReturns[adr + 4] << 24);
                                         //Y
                                         deviceState[4] = CStaticClass.AllReturns[adr + 11] + (CStaticClass.AllReturns[adr + 10] << 8) +
-                                             (CStaticClass.AllReturns[adr + 9] << 16) + CStaticClass.AllReturns[adr + 8];
+                                             (CStaticClass.AllReturns[adr + 9] << 16) + (CStaticClass.AllReturns[adr + 8] << 24);
                                         //设备索引必填
                                         deviceState[5] = deviceIdx;
                                         break;
@@ -308,7 +308,7 @@ namespace ControlSystem
                                         deviceState[2] = (CStaticClass.AllReturns[adr + 2] << 8) + CStaticClass.AllReturns[adr + 3];
                                         //X
                                         deviceState[3] = CStaticClass.AllReturns[adr + 7] + (CStaticClass.AllReturns[adr + 6] << 8) +
-                                            (CStaticClass.AllReturns[adr + 5] << 16) + CStaticClass.AllReturns[adr + 4];
+                                            (CStaticClass.AllReturns[adr + 5] << 16) + (CStaticClass.AllReturns[adr + 4] << 24);
                                         //Y
                                         deviceState[4] = 0;
                                         //设备索引必填
@@ -443,16 +443,15 @@ namespace ControlSystem
                                         deviceState[2] = (CStaticClass.AllReturns[adr + 2] << 8) + CStaticClass.AllReturns[adr + 3];
                                         //X
                                         deviceState[3] = CStaticClass.AllReturns[adr + 7] + (CStaticClass.AllReturns[adr + 6] << 8) +
-                                            (CStaticClass.AllReturns[adr + 5] << 16) + CStaticClass.AllReturns[adr + 4];
+                                            (CStaticClass.AllReturns[adr + 5] << 16) + (CStaticClass.AllReturns[adr + 4] << 24);
                                         //Y
                                         deviceState[4] = CStaticClass.AllReturns[adr + 11] + (CStaticClass.AllReturns[adr + 10] << 8) +
-                                             (CStaticClass.AllReturns[adr + 9] << 16) + CStaticClass.AllReturns[adr + 8];
+                                             (CStaticClass.AllReturns[adr + 9] << 16) + (CStaticClass.AllReturns[adr + 8] << 24);
                                         //设备索引必填
                                         deviceState[5] = deviceIdx;
                                         break;
                                     }
-                                // In this route variant kind 3 has no case. It returns an all-zero
-                                // array whose error code 0 counts as normal.
+                                case "3":
                                 case "2"://PLC 前穿梭车
                                     {
                                         //设备状态
@@ -479,7 +478,7 @@ namespace ControlSystem
                                         deviceState[2] = (CStaticClass.AllReturns[adr + 2] << 8) + CStaticClass.AllReturns[adr + 3];
                                         //X
                                         deviceState[3] = CStaticClass.AllReturns[adr + 7] + (CStaticClass.AllReturns[adr + 6] << 8) +
-                                            (CStaticClass.AllReturns[adr + 5] << 16) + CStaticClass.AllReturns[adr + 4];
+                                            (CStaticClass.AllReturns[adr + 5] << 16) + (CStaticClass.AllReturns[adr + 4] << 24);
                                         //Y
                                         deviceState[4] = 0;
                                         //设备索引必填
@@ -645,9 +644,9 @@ namespace ControlSystem
                             outDevState = GetDevicePhotoelectric(BindingDeviceIndex, BindingDeviceChannel);
                         }
 
-                        // The two readings can include -1 for errors. A 1 paired with -1 sums to 0
-                        // and reports no goods. Two 1s or a 1 with a 0 report goods.
-                        if (inDevState + outDevState >= 1)
+                        // The two readings can include -1 for errors. Goods are reported when
+                        // either sensor reads 1, whatever the other one reads.
+                        if (inDevState == 1 || outDevState == 1)
                         {
                             devInfo.HaveGoods = true;
                         }
@@ -1017,7 +1016,7 @@ namespace ControlSystem
                                 outDevState = GetDevicePhotoelectric(BindingDeviceIndex, BindingDeviceChannel);
                             }
 
-                            if (inDevState + outDevState >= 1)
+                            if (inDevState == 1 || outDevState == 1)
                             {
                                 devInfo.HaveGoods = true;
                             }
@@ -1158,15 +1157,8 @@ namespace ControlSystem
                                     // device 12 reads 124 and 1210.
                                     devInfo.RunState = CParseStack.GetDevicePhotoelectricRoute(System.Convert.ToInt32(devInfo.DeviceIndex.ToString() + "4"));
 
-                                    if (devInfo.ErrorCode != 0)
-                                    {
-                                        AlterRoute(devInfo.DeviceIndex, 0);
-                                    }
-                                    // ErrorCode is forced to 0 before the fault sensor test. The
-                                    // later check for 97 therefore always sees 0 and calls
-                                    // AlterRoute with 97 on every pass while the sensor is set.
-                                    devInfo.ErrorCode = 0;
-
+                                    // The cached code follows the fault sensor: 97 while it is set,
+                                    // 0 once it clears, so each change alters the routes once.
                                     if (CParseStack.GetDevicePhotoelectricRoute(System.Convert.ToInt32(devInfo.DeviceIndex.ToString() + "10")) == 1)
                                     {
                                         if (updaterouteerrorcode)
@@ -1178,6 +1170,7 @@ namespace ControlSystem
                                         {
                                             AlterRoute(devInfo.DeviceIndex, 97);
                                         }
+                                        devInfo.ErrorCode = 97;
                                     }
                                     else
                                     {
@@ -1185,7 +1178,11 @@ namespace ControlSystem
                                         {
                                             AlterRoute(devInfo.DeviceIndex, 0);
                                         }
-
+                                        if (devInfo.ErrorCode != 0)
+                                        {
+                                            AlterRoute(devInfo.DeviceIndex, 0);
+                                        }
+                                        devInfo.ErrorCode = 0;
                                     }
 
                                 }
