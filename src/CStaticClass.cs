@@ -1240,11 +1240,12 @@ namespace ControlSystem
                     devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
                     if (devinfo.Dbw2Address != -1)
                     {
-                        // The text starts 4 bytes after the flag. Both this index and the flag
-                        // index use the absolute Dbw2Address, not an offset from the base device.
-                        var dbw2Address = devinfo.Dbw2Address + 4;
+                        devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
+                        // The text starts 4 bytes after the flag. Both are indexed from the
+                        // connection's base device, as AllReturns starts there.
+                        var dbw2Address = devinfo.Dbw2Address - devinfo28.Dbw2Address + 4;
                         decimal dbw2getlength = devinfo.Dbw2Getlength;
-                        string readstate = AllReturns[devinfo.Dbw2Address].ToString();
+                        string readstate = AllReturns[dbw2Address - 4].ToString();
                         String returnstatus = String.Empty;
                         if (readstate != "2")
                         {

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -81,6 +82,14 @@ namespace ControlSystem.Tests
                 id, "P" + id, taskType, start, end);
         }
 
+        /// <summary>A device that the plant data lacks, on an S7 connection; the engine knows it from the next poll.</summary>
+        void AddDevice(int index, int kind, string connection, int dbw1, int dbw2, decimal length, string correl = "0", int visual = 0)
+        {
+            dbo.ExceSQL("INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_IfCorrelDoubleFork, F_DeviceVisual, F_ControlName, F_Picture) VALUES (@p0, @p1, @p2, 'OPCClient', @p3, @p4, @p5, @p6, @p7, @p8, @p1, 'conveyor.gif')",
+                index, "pb" + index, kind, connection, dbw1, dbw2, length, correl, visual);
+            Model.CGetInfo.AddDeviceInfo();
+        }
+
         /// <summary>Waits until the device gets the task's next step, then reports it done and goes idle again.</summary>
         void RunStep(int device, int offset, string idleTail = "")
         {
@@ -122,6 +131,20 @@ namespace ControlSystem.Tests
             WaitFor(() => Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=2")) == Model.CGeneralFunction.TASKFINISH);
             Assert.Equal(Model.CGeneralFunction.TASKFINISH, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=2")));
             Assert.Equal(0, Convert.ToInt32(dbo.GetSingle("SELECT FCELLSTATUS FROM ST_CELL WHERE FCELLCODE='02-03-01'")));
+        }
+
+        [Theory]
+        [InlineData(0, "P1001")]     // the label padded with NUL, as the scanner sends it
+        [InlineData(100, "P1002")]   // on a connection whose feedback block starts at DB2 address 100
+        public void AScannedPalletReleasesItsWaitingTask(int block, string label)
+        {
+            Menu("MIStopRetriveTask_Click");   // the released task stays as it is
+            AddDevice(65533, 28, "PLC2", -1, block, 16);
+            AddDevice(13001, 7, "PLC2", -1, block + 4, 10);   // scanner: flag 2 at +0, the label from +4
+            dbo.ExceSQL("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FPALLETBARCODE, FCONTROLTASKTYPE, FSTARTDEVICE, FENDDEVICE, FSTATUS) VALUES (9, 1, @p0, 1, 12001, 18001, -1)", label);
+            plc.Handle("PLC2 DB2 " + (block + 4) + " 2 0 0 0 " + string.Join(" ", label.Select(c => (int)c)) + " 0");
+            WaitFor(() => Convert.ToInt32(dbo.GetSingle("SELECT FSTATUS FROM T_Manage_Task WHERE FID=9")) == 0, 5000);
+            Assert.Equal(0, Convert.ToInt32(dbo.GetSingle("SELECT FSTATUS FROM T_Manage_Task WHERE FID=9")));
         }
 
         [Fact]
