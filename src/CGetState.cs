@@ -343,6 +343,7 @@ namespace ControlSystem
                                                             if (NoerrInd == CGeneralFunction.TASKSTOPOUTPUT)//人工暂停出库任务
                                                             {
                                                                 dboM.ExceSQL("update IO_Control set ERROR_TEXT='人工暂停出库任务' where CONTROL_ID=" + tmofid);
+                                                                ClearZero = NoerrInd;
                                                             }
 
 
@@ -444,6 +445,7 @@ namespace ControlSystem
                                                             if (NoerrInd == CGeneralFunction.TASKSTOPOUTPUT)//人工暂停出库任务
                                                             {
                                                                 dboM.ExceSQL("update IO_Control set ERROR_TEXT='人工暂停出库任务' where CONTROL_ID=" + tmofid);
+                                                                ClearZero = NoerrInd;
                                                             }
                                         switch (CStaticClass.ManDBFactory)
                                         {
@@ -1893,11 +1895,12 @@ namespace ControlSystem
                             {
                                 // On a correlated conveyor the paired upper or lower device is
                                 // polled before this completion so its state is handled first; -1
-                                // means there is no pair.
+                                // means there is no pair. The pair is polled with this device as
+                                // RouteIDSub, so it does not poll this device back.
                                 int tmpidx = ccf.GetUpAndDownDevices(DeviceIdx, devinfo.Dbw1Address);
-                                if (-1 != tmpidx)
+                                if (-1 != tmpidx && tmpidx != RouteIDSub)
                                 {
-                                    GetKindDeviceState(0,tmpidx,0);
+                                    GetKindDeviceState(0,tmpidx,DeviceIdx);
                                 }
                             }
                             this.ActionComplete(DeviceIdx, TaskIdx, 1);

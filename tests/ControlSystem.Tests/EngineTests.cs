@@ -133,6 +133,19 @@ namespace ControlSystem.Tests
             Assert.Equal(0, Convert.ToInt32(dbo.GetSingle("SELECT FCELLSTATUS FROM ST_CELL WHERE FCELLCODE='02-03-01'")));
         }
 
+        [Fact]
+        public void APausedOutboundTaskKeepsItsCellWhenItsLastStepFinishes()
+        {
+            AddControlTask(10, "2", "02-03-01", "12004");
+            RunStep(11001, 0, " 0 0 0 1");
+            RunStep(11001, 0, " 0 0 0 1");
+            dbo.ExceSQL("UPDATE T_Manage_Task SET FExceptionNO=@p0 WHERE FID=10", Model.CGeneralFunction.TASKSTOPOUTPUT);   // 人工暂停出库
+            RunStep(12003, 24);
+
+            Assert.Equal(Model.CGeneralFunction.TASKSTOPOUTPUT, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=10")));
+            Assert.Equal(1, Convert.ToInt32(dbo.GetSingle("SELECT FCELLSTATUS FROM ST_CELL WHERE FCELLCODE='02-03-01'")));
+        }
+
         [Theory]
         [InlineData(0, "P1001")]     // the label padded with NUL, as the scanner sends it
         [InlineData(100, "P1002")]   // on a connection whose feedback block starts at DB2 address 100
@@ -145,6 +158,20 @@ namespace ControlSystem.Tests
             plc.Handle("PLC2 DB2 " + (block + 4) + " 2 0 0 0 " + string.Join(" ", label.Select(c => (int)c)) + " 0");
             WaitFor(() => Convert.ToInt32(dbo.GetSingle("SELECT FSTATUS FROM T_Manage_Task WHERE FID=9")) == 0, 5000);
             Assert.Equal(0, Convert.ToInt32(dbo.GetSingle("SELECT FSTATUS FROM T_Manage_Task WHERE FID=9")));
+        }
+
+        [Fact]
+        public void PairedConveyorsFinishingAtTheSamePollBothFinish()
+        {
+            dbo.ExceSQL("UPDATE T_Base_Device SET F_DBWGetLength=66 WHERE F_DeviceIndex=65534");
+            AddDevice(12101, 2, "PLC1", 70, 54, 6, "1");   // the pair shares its DB1 address
+            AddDevice(12102, 2, "PLC1", 70, 60, 6, "1");
+            dbo.ExceSQL("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FCONTROLTASKTYPE, FSTARTDEVICE, FENDDEVICE) VALUES (9, 4, 1, 12101, 12102)");
+            dbo.ExceSQL("INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_DeviceCommandIndex, F_Status) VALUES (9, 4, 901, 12101, 6, 1), (9, 4, 902, 12102, 6, 1)");
+            plc.Handle("PLC1 DB2 54 0 2 3 133 0 0 0 2 3 134");   // 901 and 902 done
+            WaitFor(() => dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_ManageTaskIndex=9") == null);
+            Assert.Null(dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_ManageTaskIndex=9"));
+            Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(*) FROM T_BAK_Monitor_Task WHERE F_ManageTaskIndex=9")));
         }
 
         [Fact]
