@@ -2020,7 +2020,7 @@ namespace ControlSystem
                     int gg = 0;
                     for (int jj = 0; jj < dv1.Count; jj++)
                     {
-                        bout = Convert.ToInt32(dv1[jj]["F_DBWAddress"]) - Convert.ToInt32(dvdw[0]["F_DBWAddress"]);
+                        bout = Convert.ToInt32(dv1[jj]["F_DBW2Address"]) - Convert.ToInt32(dvdw[0]["F_DBW2Address"]);
                         // F_DBWGetLength times 16 minus 1 gives a bit number; values above 7 fall
                         // in the next byte, e.g. 0.75 gives bit 11, so offset +1 and bit 3.
                         if (Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1) > 7)

@@ -236,6 +236,20 @@ namespace ControlSystem.Tests
         }
 
         [Fact]
+        public void ASensorShowsItsSignalOnTheMonitorPanel()
+        {
+            dbo.ExceSQL("UPDATE T_Base_Device SET F_DBWGetLength=55 WHERE F_DeviceIndex=65534");
+            AddDevice(13101, 18, "PLC1", -1, 54, 0.125m, "0", 1);   // bit 1 of byte 54
+            Panel sensor = new Panel { Visible = false };   // its picture, as the panel would have made it at start
+            DialogTests.Get<System.Collections.Generic.Dictionary<string, Control>>(FrmControlMonitor.FormInstance, "devices")["pb13101"] = sensor;
+            plc.Handle("PLC1 DB2 54 2");
+            new CGetState().GetAllLESwitch();
+            WaitFor(() => sensor.Visible, 2000);
+            Assert.True(sensor.Visible);
+            Assert.NotNull(sensor.BackgroundImage);
+        }
+
+        [Fact]
         public void StoppingRetrievalLeavesNewTasksWhileTheCommandSwitchStaysOn()
         {
             WaitFor(() => LoopsRunning() == 6);
