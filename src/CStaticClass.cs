@@ -495,9 +495,8 @@ namespace ControlSystem
                 }
                 else
                 {
-                    // When no kind-28 device exists, the dictionary itself becomes null, not
-                    // empty, and later Count calls on it throw.
-                    MutiS7ConnReturns = null;
+                    // When no kind-28 device exists, the dictionary is emptied.
+                    MutiS7ConnReturns = new Dictionary<string, int[]>();
 
                 }
             }
@@ -1100,17 +1099,17 @@ namespace ControlSystem
                                 break;
 
                             // Stacker layout: [0]=read flag, [1]=state, [2]=task (two bytes
-                            // big-endian), [3]=column from bytes 4-7, [4]=sum of bytes 8-11,
-                            // [5]=device.
+                            // big-endian), [3]=column from bytes 4-7, [4]=layer from bytes 8-11
+                            // (both big-endian), [5]=device.
                             case "1"://堆垛机
                                 currentstatus = new Int32[6];
                                 currentstatus[0] = AllReturns[dbw2Address];
                                 currentstatus[1] = AllReturns[dbw2Address + 1];
                                 currentstatus[2] = ((AllReturns[dbw2Address + 2]) << 8) + (AllReturns[dbw2Address + 3]);
-                                // Bytes 7, 6 and 5 are weighted 1, 256 and 65536, while byte 4 is
-                                // added unweighted.
-                                currentstatus[3] = AllReturns[dbw2Address + 7] + ((AllReturns[dbw2Address + 6]) << 8) + ((AllReturns[dbw2Address + 5]) << 16) + AllReturns[dbw2Address + 4];
-                                currentstatus[4] = (AllReturns[dbw2Address + 8]) + (AllReturns[dbw2Address + 9]) + (AllReturns[dbw2Address + 10]) + (AllReturns[dbw2Address + 11]);
+                                // Bytes 7, 6, 5 and 4 are weighted 1, 256, 65536 and 16777216,
+                                // and bytes 11 to 8 likewise.
+                                currentstatus[3] = AllReturns[dbw2Address + 7] + ((AllReturns[dbw2Address + 6]) << 8) + ((AllReturns[dbw2Address + 5]) << 16) + ((AllReturns[dbw2Address + 4]) << 24);
+                                currentstatus[4] = (AllReturns[dbw2Address + 11]) + ((AllReturns[dbw2Address + 10]) << 8) + ((AllReturns[dbw2Address + 9]) << 16) + ((AllReturns[dbw2Address + 8]) << 24);
                                 currentstatus[5] = deviceIdx;
                                 // Only read flag, state and task are compared, so coordinate
                                 // changes alone are not logged or stored.
@@ -1151,7 +1150,7 @@ namespace ControlSystem
                                 currentstatus[2] = ((AllReturns[dbw2Address + 2]) << 8) + (AllReturns[dbw2Address + 3]);
                                 // Kind 4 uses the same column encoding as the stacker and always
                                 // reports 0 in slot 4.
-                                currentstatus[3] = AllReturns[dbw2Address + 7] + ((AllReturns[dbw2Address + 6]) << 8) + ((AllReturns[dbw2Address + 5]) << 16) + AllReturns[dbw2Address + 4];
+                                currentstatus[3] = AllReturns[dbw2Address + 7] + ((AllReturns[dbw2Address + 6]) << 8) + ((AllReturns[dbw2Address + 5]) << 16) + ((AllReturns[dbw2Address + 4]) << 24);
                                 currentstatus[4] = 0;
                                 currentstatus[5] = deviceIdx;
                                 if (!IsEquals(devinfo.ReturnMessage, currentstatus, 3))
@@ -1267,13 +1266,14 @@ namespace ControlSystem
 
                             case "21":
                                 sss.Remove(0, sss.Length);
-                                // Kind 21 reads 116 characters starting at offset +1 and only logs
-                                // them, so the method returns an empty string for this kind.
+                                // Kind 21 reads 116 characters starting at offset +1 and returns
+                                // them in upper case.
                                 for (var i = 1; i <= 116; i++)
                                 {
                                     sss.Append(Convert.ToChar(AllReturns[dbw2Address + i]));
                                 }
-                                CCarryConvert.WriteDarkCasket("OPCClient", "读PLC群读条码", deviceIdx.ToString(), "读标志1**条码：" + (sss.ToString().ToUpper()));
+                                returnstatus = sss.ToString().ToUpper();
+                                CCarryConvert.WriteDarkCasket("OPCClient", "读PLC群读条码", deviceIdx.ToString(), "读标志1**条码：" + returnstatus);
                                 break;
 
                         }
@@ -1679,9 +1679,10 @@ namespace ControlSystem
                         close = 1;
                         open = 7;//开
                     }
-                    // The command is sent only when the signal was read and differs from the
-                    // wanted state, so a light already in that state is not commanded again.
-                    if (openlightsignal != -1 && close != openlightsignal)
+                    // The command is sent only when the signal was read (-1 and -2 are failures)
+                    // and differs from the wanted state, so a light already in that state is not
+                    // commanded again.
+                    if (openlightsignal >= 0 && close != openlightsignal)
                     {
                         sdo = CommModeCreate.CreateSendDeviceOrder(IntInLightOnOffDeviceIndex);
                         sdo.SendDeviceOrder(1, 30001, open, IntInLightOnOffDeviceIndex, 0);
