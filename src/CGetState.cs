@@ -84,9 +84,8 @@ namespace ControlSystem
                         string barcode = CStaticClass.GetStringData(deviceidx);
                         if (!string.IsNullOrEmpty(barcode))
                         {
-                            // This stripped copy is not used again; the dedup key and the SQL
-                            // below use the raw barcode, so trailing NUL padding from the device
-                            // makes two reads of one label count as different keys.
+                            // The device pads the barcode with NUL characters; the dedup key and
+                            // the SQL below use this stripped copy.
                             var nullBarcode = barcode.Replace("\0", "");
                             #region 空条码处理
                             //空条码
@@ -105,9 +104,9 @@ namespace ControlSystem
                             // Each barcode is acted on at most once every 12 seconds; a rescan
                             // within that window is ignored, so a pallet lingering at the scanner
                             // does not re-release its task or queue repeated moves.
-                            if (!_lastExecTimeDict.ContainsKey(barcode) || (nowTime - _lastExecTimeDict[barcode]).TotalSeconds >= 12)
+                            if (!_lastExecTimeDict.ContainsKey(nullBarcode) || (nowTime - _lastExecTimeDict[nullBarcode]).TotalSeconds >= 12)
                             {
-                                _lastExecTimeDict[barcode] = nowTime;
+                                _lastExecTimeDict[nullBarcode] = nowTime;
                                 shouldExec = true;
                             }
                             if (shouldExec)
@@ -115,7 +114,7 @@ namespace ControlSystem
                                 // A waiting task (FSTATUS=-1) for this pallet is released to 0;
                                 // single quotes are doubled so the barcode cannot break out of the
                                 // SQL string literal.
-                                DataView aa = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=-1 and FPALLETBARCODE ='" + barcode.Replace("'", "''") + "'").Tables[0].DefaultView;
+                                DataView aa = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=-1 and FPALLETBARCODE ='" + nullBarcode.Replace("'", "''") + "'").Tables[0].DefaultView;
                                 if (aa.Count > 0)
                                 {
                                     dbo.ExceSQL("update T_Manage_Task set FSTATUS=0 where FID=" + Convert.ToInt32(aa[0]["FID"]).ToString());
@@ -344,6 +343,7 @@ namespace ControlSystem
                                                             if (NoerrInd == CGeneralFunction.TASKSTOPOUTPUT)//人工暂停出库任务
                                                             {
                                                                 dboM.ExceSQL("update IO_Control set ERROR_TEXT='人工暂停出库任务' where CONTROL_ID=" + tmofid);
+                                                                ClearZero = NoerrInd;
                                                             }
 
 
@@ -445,6 +445,7 @@ namespace ControlSystem
                                                             if (NoerrInd == CGeneralFunction.TASKSTOPOUTPUT)//人工暂停出库任务
                                                             {
                                                                 dboM.ExceSQL("update IO_Control set ERROR_TEXT='人工暂停出库任务' where CONTROL_ID=" + tmofid);
+                                                                ClearZero = NoerrInd;
                                                             }
                                         switch (CStaticClass.ManDBFactory)
                                         {
@@ -1894,11 +1895,12 @@ namespace ControlSystem
                             {
                                 // On a correlated conveyor the paired upper or lower device is
                                 // polled before this completion so its state is handled first; -1
-                                // means there is no pair.
+                                // means there is no pair. The pair is polled with this device as
+                                // RouteIDSub, so it does not poll this device back.
                                 int tmpidx = ccf.GetUpAndDownDevices(DeviceIdx, devinfo.Dbw1Address);
-                                if (-1 != tmpidx)
+                                if (-1 != tmpidx && tmpidx != RouteIDSub)
                                 {
-                                    GetKindDeviceState(0,tmpidx,0);
+                                    GetKindDeviceState(0,tmpidx,DeviceIdx);
                                 }
                             }
                             this.ActionComplete(DeviceIdx, TaskIdx, 1);
@@ -2018,7 +2020,7 @@ namespace ControlSystem
                     int gg = 0;
                     for (int jj = 0; jj < dv1.Count; jj++)
                     {
-                        bout = Convert.ToInt32(dv1[jj]["F_DBWAddress"]) - Convert.ToInt32(dvdw[0]["F_DBWAddress"]);
+                        bout = Convert.ToInt32(dv1[jj]["F_DBW2Address"]) - Convert.ToInt32(dvdw[0]["F_DBW2Address"]);
                         // F_DBWGetLength times 16 minus 1 gives a bit number; values above 7 fall
                         // in the next byte, e.g. 0.75 gives bit 11, so offset +1 and bit 3.
                         if (Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1) > 7)

@@ -82,6 +82,14 @@ namespace ControlSystem.Tests
                 id, "P" + id, taskType, start, end);
         }
 
+        /// <summary>A device that the plant data lacks, on an S7 connection; the engine knows it from the next poll.</summary>
+        void AddDevice(int index, int kind, string connection, int dbw1, int dbw2, decimal length, string correl = "0", int visual = 0)
+        {
+            dbo.ExceSQL("INSERT INTO T_Base_Device (F_DeviceIndex, F_DeviceName, F_DeviceKindIndex, F_CommType, F_S7Connection, F_DBW1Address, F_DBW2Address, F_DBWGetLength, F_IfCorrelDoubleFork, F_DeviceVisual, F_ControlName, F_Picture) VALUES (@p0, @p1, @p2, 'OPCClient', @p3, @p4, @p5, @p6, @p7, @p8, @p1, 'conveyor.gif')",
+                index, "pb" + index, kind, connection, dbw1, dbw2, length, correl, visual);
+            Model.CGetInfo.AddDeviceInfo();
+        }
+
         /// <summary>Waits until the device gets the task's next step, then reports it done and goes idle again.</summary>
         void RunStep(int device, int offset, string idleTail = "")
         {
@@ -186,6 +194,47 @@ namespace ControlSystem.Tests
             Assert.Equal(Model.CGeneralFunction.TASKRUN, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=13")));
             Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(DISTINCT FID) FROM T_Manage_Task WHERE FMANAGEID=13")));
             Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(*) FROM T_Monitor_Task WHERE F_ManageTaskIndex IN (SELECT FID FROM T_Manage_Task WHERE FMANAGEID=13)")));
+        }
+
+        [Fact]
+        public void APausedOutboundTaskKeepsItsCellWhenItsLastStepFinishes()
+        {
+            AddControlTask(10, "2", "02-03-01", "12004");
+            RunStep(11001, 0, " 0 0 0 1");
+            RunStep(11001, 0, " 0 0 0 1");
+            dbo.ExceSQL("UPDATE T_Manage_Task SET FExceptionNO=@p0 WHERE FID=10", Model.CGeneralFunction.TASKSTOPOUTPUT);   // 人工暂停出库
+            RunStep(12003, 24);
+
+            Assert.Equal(Model.CGeneralFunction.TASKSTOPOUTPUT, Convert.ToInt32(dboM.GetSingle("SELECT CONTROL_STATUS FROM IO_CONTROL WHERE CONTROL_ID=10")));
+            Assert.Equal(1, Convert.ToInt32(dbo.GetSingle("SELECT FCELLSTATUS FROM ST_CELL WHERE FCELLCODE='02-03-01'")));
+        }
+
+        [Theory]
+        [InlineData(0, "P1001")]     // the label padded with NUL, as the scanner sends it
+        [InlineData(100, "P1002")]   // on a connection whose feedback block starts at DB2 address 100
+        public void AScannedPalletReleasesItsWaitingTask(int block, string label)
+        {
+            Menu("MIStopRetriveTask_Click");   // the released task stays as it is
+            AddDevice(65533, 28, "PLC2", -1, block, 16);
+            AddDevice(13001, 7, "PLC2", -1, block + 4, 10);   // scanner: flag 2 at +0, the label from +4
+            dbo.ExceSQL("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FPALLETBARCODE, FCONTROLTASKTYPE, FSTARTDEVICE, FENDDEVICE, FSTATUS) VALUES (9, 1, @p0, 1, 12001, 18001, -1)", label);
+            plc.Handle("PLC2 DB2 " + (block + 4) + " 2 0 0 0 " + string.Join(" ", label.Select(c => (int)c)) + " 0");
+            WaitFor(() => Convert.ToInt32(dbo.GetSingle("SELECT FSTATUS FROM T_Manage_Task WHERE FID=9")) == 0, 5000);
+            Assert.Equal(0, Convert.ToInt32(dbo.GetSingle("SELECT FSTATUS FROM T_Manage_Task WHERE FID=9")));
+        }
+
+        [Fact]
+        public void PairedConveyorsFinishingAtTheSamePollBothFinish()
+        {
+            dbo.ExceSQL("UPDATE T_Base_Device SET F_DBWGetLength=66 WHERE F_DeviceIndex=65534");
+            AddDevice(12101, 2, "PLC1", 70, 54, 6, "1");   // the pair shares its DB1 address
+            AddDevice(12102, 2, "PLC1", 70, 60, 6, "1");
+            dbo.ExceSQL("INSERT INTO T_Manage_Task (FID, F_ManageTaskKindIndex, FCONTROLTASKTYPE, FSTARTDEVICE, FENDDEVICE) VALUES (9, 4, 1, 12101, 12102)");
+            dbo.ExceSQL("INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex, F_DeviceIndex, F_DeviceCommandIndex, F_Status) VALUES (9, 4, 901, 12101, 6, 1), (9, 4, 902, 12102, 6, 1)");
+            plc.Handle("PLC1 DB2 54 0 2 3 133 0 0 0 2 3 134");   // 901 and 902 done
+            WaitFor(() => dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_ManageTaskIndex=9") == null);
+            Assert.Null(dbo.GetSingle("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE F_ManageTaskIndex=9"));
+            Assert.Equal(2, Convert.ToInt32(dbo.GetSingle("SELECT COUNT(*) FROM T_BAK_Monitor_Task WHERE F_ManageTaskIndex=9")));
         }
 
         [Fact]
@@ -298,6 +347,20 @@ namespace ControlSystem.Tests
             plc.Handle("PLC1 DB2 12 0 31 0 0");   // 12001: 电机过载
             WaitFor(() => ((Bitmap)conveyor.BackgroundImage).GetPixel(5, 5) == err);
             Assert.Equal(err, ((Bitmap)conveyor.BackgroundImage).GetPixel(5, 5));
+        }
+
+        [Fact]
+        public void ASensorShowsItsSignalOnTheMonitorPanel()
+        {
+            dbo.ExceSQL("UPDATE T_Base_Device SET F_DBWGetLength=55 WHERE F_DeviceIndex=65534");
+            AddDevice(13101, 18, "PLC1", -1, 54, 0.125m, "0", 1);   // bit 1 of byte 54
+            Panel sensor = new Panel { Visible = false };   // its picture, as the panel would have made it at start
+            DialogTests.Get<System.Collections.Generic.Dictionary<string, Control>>(FrmControlMonitor.FormInstance, "devices")["pb13101"] = sensor;
+            plc.Handle("PLC1 DB2 54 2");
+            new CGetState().GetAllLESwitch();
+            WaitFor(() => sensor.Visible, 2000);
+            Assert.True(sensor.Visible);
+            Assert.NotNull(sensor.BackgroundImage);
         }
 
         [Fact]
