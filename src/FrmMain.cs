@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using DBFactory;
 using CommonClassLib;
-using DotNetSAPI;
+using DotNetSpeech;
 using Model;
 using SocketsTCPIP;
 using System.Runtime.InteropServices;
@@ -73,7 +73,7 @@ namespace ControlSystem
         /// <summary>
         /// 语音类型
         /// </summary>
-        DotNetSAPI.SpeechVoiceSpeakFlags SpFlags = DotNetSAPI.SpeechVoiceSpeakFlags.SVSFlagsAsync;
+        DotNetSpeech.SpeechVoiceSpeakFlags SpFlags = DotNetSpeech.SpeechVoiceSpeakFlags.SVSFlagsAsync;
 
         /// <summary>
         /// 语音对像

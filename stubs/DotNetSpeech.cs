@@ -1,6 +1,6 @@
-// Stands in for DotNetSAPI, the COM interop assembly of the Microsoft Speech API (SAPI 5), which is not to be
+// Stands in for DotNetSpeech, the COM interop assembly of the Microsoft Speech API (SAPI 5), which is not to be
 // had here. FrmMain creates a voice but never speaks, so only the types it names are here.
-namespace DotNetSAPI
+namespace DotNetSpeech
 {
     public interface SpVoice
     {
