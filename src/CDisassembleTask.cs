@@ -2867,7 +2867,7 @@ namespace ControlSystem
         /// <returns></returns>
         private static List<int> GetCurConveyorNextDevice(int CurRouteIDSub, int CurSerialNumber)
         {
-            List<int> betorDevice = new List<int>();
+            List<int> nextConveyor = new List<int>();
             DataView dv;
             string strsql;
             try
@@ -2882,13 +2882,13 @@ namespace ControlSystem
                 dv = dbo.ExceSQL(strsql).Tables[0].DefaultView;
                 if (dv.Count > 0)
                 {
-                    betorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
-                    betorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
-                    betorDevice.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
-                    betorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
+                    nextConveyor.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
+                    nextConveyor.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
+                    nextConveyor.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
+                    nextConveyor.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
                 }
 
-                return betorDevice;
+                return nextConveyor;
                 #endregion
             }
             catch (Exception e)
@@ -2898,7 +2898,7 @@ namespace ControlSystem
             }
             finally
             {
-                betorDevice = null;
+                nextConveyor = null;
                 dv = null;
                 strsql = null;
             }
