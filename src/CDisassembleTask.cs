@@ -2912,7 +2912,7 @@ namespace ControlSystem
         /// <returns></returns>
         private static List<int> GetNextKeyDevice(int CurRouteIDSub, int CurSerialNumber)
         {
-            List<int> priorKeyDevice = new List<int>();
+            List<int> keyDevice = new List<int>();
             DataView dv, tdv;
             string strsql;
             try
@@ -2922,11 +2922,11 @@ namespace ControlSystem
                     @" and F_RouteIDSub=" + CurRouteIDSub.ToString() + @" and F_SerialNumber=" + CurSerialNumber.ToString() + @" and F_KeyDevice = '1'").Tables[0].DefaultView;
                 if (dv.Count > 0)
                 {
-                    priorKeyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
-                    priorKeyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
-                    priorKeyDevice.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
-                    priorKeyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
-                    return priorKeyDevice;
+                    keyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
+                    keyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
+                    keyDevice.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
+                    keyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
+                    return keyDevice;
                 }
 
                 //获得下一个关键设备
@@ -2939,13 +2939,13 @@ namespace ControlSystem
                 tdv = dbo.ExceSQL(strsql).Tables[0].DefaultView;
                 if (tdv.Count > 0)
                 {
-                    priorKeyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceIndex"]));
-                    priorKeyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceKindIndex"]));
-                    priorKeyDevice.Add(Convert.ToInt32(tdv[0]["F_SerialNumber"]));
-                    priorKeyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceOrder"]));
+                    keyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceIndex"]));
+                    keyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceKindIndex"]));
+                    keyDevice.Add(Convert.ToInt32(tdv[0]["F_SerialNumber"]));
+                    keyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceOrder"]));
                 }
 
-                return priorKeyDevice;
+                return keyDevice;
                 #endregion
             }
             catch (Exception e)
@@ -2955,7 +2955,7 @@ namespace ControlSystem
             }
             finally
             {
-                priorKeyDevice = null;
+                keyDevice = null;
                 dv = null;
                 tdv = null;
                 strsql = null;
