@@ -2966,7 +2966,7 @@ namespace ControlSystem
         #region 获得路线上某个设备的后面排在它最近（由近到远）的设备信息
         public static List<int> GetNextDevice(int CurRouteIDSub, int CurSerialNumber)
         {
-            List<int> priorDevice = new List<int>();
+            List<int> nextDevice = new List<int>();
             DataView dv;
             string strsql;
             try
@@ -2981,13 +2981,13 @@ namespace ControlSystem
                 dv = dbo.ExceSQL(strsql).Tables[0].DefaultView;
                 if (dv.Count > 0)
                 {
-                    priorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
-                    priorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
-                    priorDevice.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
-                    priorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
+                    nextDevice.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
+                    nextDevice.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
+                    nextDevice.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
+                    nextDevice.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
                 }
 
-                return priorDevice;
+                return nextDevice;
                 #endregion
             }
             catch (Exception e)
@@ -2997,7 +2997,7 @@ namespace ControlSystem
             }
             finally
             {
-                priorDevice = null;
+                nextDevice = null;
                 dv = null;
                 strsql = null;
             }
