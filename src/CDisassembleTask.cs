@@ -1562,7 +1562,7 @@ namespace ControlSystem
                         // where the pick and drop coordinates come from.
                         prirtempS = GetPriorDevice(routeIDSub, tempKey[2]);  //获取关键设备的上一个出命令设备
 
-                        int Manuindex = 0;
+                        int handoverIndex = 0;
                         int[] Adll = new int[6];
                         int assocIndex = 0;
                         int orderadd = 0;
@@ -1661,7 +1661,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam,F_UseAwayFork)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + "," + nextDevice.ToString() + ",'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) +"','" + SqlText(drv["FUseAwayFork"]) + "')";
@@ -1711,7 +1711,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, nextDevice, tempS[3], 0) && nextDevice != 12032)
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                             }
                                         }
                                     }
@@ -1739,7 +1739,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + ",0,'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
@@ -2062,7 +2062,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + "," + nextDevice.ToString() + ",'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
@@ -2109,12 +2109,12 @@ namespace ControlSystem
                                         dbo.ExceSQL(sql);
 
                                         // jumpAdd is never null here, so the handover row at
-                                        // Manuindex always gets F_AheadTrigger "device-index"
+                                        // handoverIndex always gets F_AheadTrigger "device-index"
                                         // pointing at this robot row.
                                         if (jumpAdd != null)
                                         {
                                             jumpAdd = prirtempS[0].ToString() + "-" + curIndex.ToString();
-                                            dbo.ExceSQL("update T_Monitor_Task set F_AheadTrigger='" + jumpAdd + "' where F_MonitorIndex=" + Manuindex.ToString());
+                                            dbo.ExceSQL("update T_Monitor_Task set F_AheadTrigger='" + jumpAdd + "' where F_MonitorIndex=" + handoverIndex.ToString());
                                         }
                                     }
 
@@ -2338,7 +2338,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + "," + nextDevice.ToString() + ",'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
@@ -2563,7 +2563,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + "," + nextDevice.ToString() + ",'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
@@ -2681,7 +2681,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam,F_NumParam5,F_NumParam6)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," +
                                                     tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
@@ -2757,7 +2757,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + "," + nextDevice.ToString() + ",'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
