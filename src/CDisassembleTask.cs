@@ -1565,7 +1565,7 @@ namespace ControlSystem
                         int handoverIndex = 0;
                         int[] Adll = new int[6];
                         int assocIndex = 0;
-                        int orderadd = 0;
+                        int rgvOrder = 0;
                         int tidx;
                         int agvOrder;
                         int[] addL;
@@ -2157,12 +2157,12 @@ namespace ControlSystem
                                     }
                                     // GetRGVOrder gives 2 or 4 for a pick and 3 or 5 for a drop,
                                     // based on F_IFChannelLeft; 0 when the gate is not listed.
-                                    orderadd = GetRGVOrder(prirtempS[0], true);
-                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], orderadd, 0))
+                                    rgvOrder = GetRGVOrder(prirtempS[0], true);
+                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], rgvOrder, 0))
                                     {
                                         curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                         sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_TxtParam)VALUES (" +
-                                            ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + (orderadd).ToString() + "," + routeIDSub.ToString() + "," +
+                                            ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + (rgvOrder).ToString() + "," + routeIDSub.ToString() + "," +
                                             status.ToString() + "," + prirtempS[0].ToString() + ",0,0,0,0,0,'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
                                         dbo.ExceSQL(sql);
                                         dbo.ExceSQL("update T_Monitor_Task set F_Associate=" + curIndex.ToString() + " where F_MonitorIndex=" + assocIndex.ToString());
@@ -2210,12 +2210,12 @@ namespace ControlSystem
                                 {
                                     beDetect = beDetect + ";D-" + vlaue.ToString() + ";" + GetBeDetectedDevices(tempKey[0]);
                                 }
-                                orderadd = GetRGVOrder(tempPrior[0], false);
-                                if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], orderadd, 0))
+                                rgvOrder = GetRGVOrder(tempPrior[0], false);
+                                if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], rgvOrder, 0))
                                 {
                                     curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                     sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_TxtParam)VALUES (" +
-                                        ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + (orderadd).ToString() + "," + routeIDSub.ToString() + "," +
+                                        ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + (rgvOrder).ToString() + "," + routeIDSub.ToString() + "," +
                                         status.ToString() + "," + tempPrior[0].ToString() + ",0,0,0,0,0,'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
                                     dbo.ExceSQL(sql);
                                     assocIndex = curIndex;
