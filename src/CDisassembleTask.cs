@@ -1566,7 +1566,7 @@ namespace ControlSystem
                         int[] Adll = new int[6];
                         int assocIndex = 0;
                         int rgvOrder = 0;
-                        int tidx;
+                        int laneway;
                         int agvOrder;
                         int[] addL;
                         int[] addAShelfLayer;
@@ -1916,12 +1916,12 @@ namespace ControlSystem
                                 // filled in from the crane that this route uses; tasks that
                                 // already have values keep them.
                                 tDV = dbo.ExceSQL(@"SELECT F_LaneDeviceIndex,F_StackIndex  FROM T_Base_LaneInfo where F_StackIndex=" + tempKey[0].ToString()).Tables[0].DefaultView;
-                                tidx = 0;
+                                laneway = 0;
                                 if (tDV.Count > 0)
                                 {
-                                    tidx = Convert.ToInt32(tDV[0]["F_LaneDeviceIndex"]);
+                                    laneway = Convert.ToInt32(tDV[0]["F_LaneDeviceIndex"]);
                                 }
-                                dbo.ExceSQL("update T_Manage_Task set FLANEWAY=" + tidx.ToString() + ",FSTACK=" + tempKey[0].ToString() + " where (FLANEWAY=-1) and (FSTACK=-1) and (F_ManageTaskKindIndex=" + Mankind.ToString() + ") and FID=" + ManFID.ToString());
+                                dbo.ExceSQL("update T_Manage_Task set FLANEWAY=" + laneway.ToString() + ",FSTACK=" + tempKey[0].ToString() + " where (FLANEWAY=-1) and (FSTACK=-1) and (F_ManageTaskKindIndex=" + Mankind.ToString() + ") and FID=" + ManFID.ToString());
                                 break;
                             case 2://设备种类：输送机
                             case 3://设备种类：摆渡车
