@@ -1563,7 +1563,7 @@ namespace ControlSystem
                         prirtempS = GetPriorDevice(routeIDSub, tempKey[2]);  //获取关键设备的上一个出命令设备
 
                         int handoverIndex = 0;
-                        int[] Adll = new int[6];
+                        int[] numParams = new int[6];
                         int assocIndex = 0;
                         int rgvOrder = 0;
                         int laneway;
@@ -1750,7 +1750,7 @@ namespace ControlSystem
                                     #endregion
 
                                     // addL holds the pick side in positions 0 to 2 and the drop
-                                    // side in 3 to 5; Adll takes the pick side here and the drop
+                                    // side in 3 to 5; numParams takes the pick side here and the drop
                                     // side from addAShelfLayer below.
                                     addL = new int[6];
                                     // A neighbour of kind 10 means the coordinates come from the
@@ -1765,9 +1765,9 @@ namespace ControlSystem
                                         addL = GetStackCoordinateFromLaneGate(tempKey[0], prirtempS[0], true);
                                     }
 
-                                    Adll[0] = addL[0];
-                                    Adll[1] = addL[1];
-                                    Adll[2] = addL[2];
+                                    numParams[0] = addL[0];
+                                    numParams[1] = addL[1];
+                                    numParams[2] = addL[2];
                                 }
 
                                 #region 判断下级设备坐标
@@ -1782,9 +1782,9 @@ namespace ControlSystem
                                     {
                                         addAShelfLayer = GetStackCoordinateFromLaneGate(tempKey[0], tempPrior[0], false);
                                     }
-                                    Adll[3] = addAShelfLayer[3];
-                                    Adll[4] = addAShelfLayer[4];
-                                    Adll[5] = addAShelfLayer[5];
+                                    numParams[3] = addAShelfLayer[3];
+                                    numParams[4] = addAShelfLayer[4];
+                                    numParams[5] = addAShelfLayer[5];
                                 }
                                 #endregion
 
@@ -1858,7 +1858,7 @@ namespace ControlSystem
                                     curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                     sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_RunningLock,F_TxtParam,F_UseAwayFork)VALUES (" +
                                         ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + ",4," + routeIDSub.ToString() + "," +
-                                        status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + beDetect + "','" +
+                                        status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + beDetect + "','" +
                                         arrowAdd + "','" + SqlText(drv["FPALLETBARCODE"]) + "','" + SqlText(drv["FUseAwayFork"]) + "')";
                                     dbo.ExceSQL(sql);
                                 }
@@ -1907,7 +1907,7 @@ namespace ControlSystem
                                     curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                     sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_RunningLock,F_TxtParam,F_UseAwayFork)VALUES (" +
                                             ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + ",5," + routeIDSub.ToString() + "," +
-                                            status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + beDetect + "','" +
+                                            status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + beDetect + "','" +
                                             arrowAdd + "','" + SqlText(drv["FPALLETBARCODE"]) + "','" + SqlText(drv["FUseAwayFork"]) + "')";
                                     dbo.ExceSQL(sql);
                                 }
@@ -2074,12 +2074,12 @@ namespace ControlSystem
                                     // For the robot, the pick source is the device in front;
                                     // F_NumParam1 carries it and the existence check for command 7
                                     // matches on it through ArrowAddress.
-                                    Adll[0] = prirtempS[0];
-                                    Adll[1] = 0;
-                                    Adll[2] = 0;
-                                    Adll[3] = 0;
-                                    Adll[4] = 0;
-                                    Adll[5] = 0;
+                                    numParams[0] = prirtempS[0];
+                                    numParams[1] = 0;
+                                    numParams[2] = 0;
+                                    numParams[3] = 0;
+                                    numParams[4] = 0;
+                                    numParams[5] = 0;
 
                                     beDetect = "";
                                     vlaue = GetBindingDeviceIndex(tempPrior[0]);
@@ -2100,12 +2100,12 @@ namespace ControlSystem
                                     {
                                         beDetect = beDetect + ";D" + vlaue.ToString();
                                     }
-                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 7, Adll[0]))
+                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 7, numParams[0]))
                                     {
                                         curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                         sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_TxtParam,F_AheadDetect)VALUES (" +
                                             ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + ",7," + routeIDSub.ToString() + "," +
-                                            status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + SqlText(drv["FPALLETBARCODE"]) + "','" + beDetect + "')";
+                                            status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + SqlText(drv["FPALLETBARCODE"]) + "','" + beDetect + "')";
                                         dbo.ExceSQL(sql);
 
                                         // jumpAdd is never null here, so the handover row at
@@ -2171,20 +2171,20 @@ namespace ControlSystem
                                 //以下重新开局检测一个任务
                                 if (tempPrior.Count > 0)
                                 {
-                                    Adll[0] = tempPrior[0];
-                                    Adll[1] = 0;
-                                    Adll[2] = 0;
-                                    Adll[3] = 0;
-                                    Adll[4] = 0;
-                                    Adll[5] = 0;
+                                    numParams[0] = tempPrior[0];
+                                    numParams[1] = 0;
+                                    numParams[2] = 0;
+                                    numParams[3] = 0;
+                                    numParams[4] = 0;
+                                    numParams[5] = 0;
                                 }
                                 beDetect = GetBeDetectedDevices(tempKey[0]);
-                                if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 7, Adll[0]))
+                                if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 7, numParams[0]))
                                 {
                                     curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                     sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_TxtParam,F_AheadDetect)VALUES (" +
                                         ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + ",7," + routeIDSub.ToString() + "," +
-                                        status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + SqlText(drv["FPALLETBARCODE"]) + "','" + beDetect + "')";
+                                        status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + SqlText(drv["FPALLETBARCODE"]) + "','" + beDetect + "')";
                                     dbo.ExceSQL(sql);
                                 }
 
@@ -2360,9 +2360,9 @@ namespace ControlSystem
                                         addL[1] = prirtempS[0];
                                     }
 
-                                    Adll[0] = addL[0];
-                                    Adll[1] = addL[1];
-                                    Adll[2] = addL[2];
+                                    numParams[0] = addL[0];
+                                    numParams[1] = addL[1];
+                                    numParams[2] = addL[2];
                                 }
 
                                 if (tempPrior.Count > 0)
@@ -2376,9 +2376,9 @@ namespace ControlSystem
                                     {
                                         addAShelfLayer[4] = tempPrior[0];
                                     }
-                                    Adll[3] = addAShelfLayer[3];
-                                    Adll[4] = addAShelfLayer[4];
-                                    Adll[5] = addAShelfLayer[5];
+                                    numParams[3] = addAShelfLayer[3];
+                                    numParams[4] = addAShelfLayer[4];
+                                    numParams[5] = addAShelfLayer[5];
                                 }
 
                                 #region AGV 更新动作
@@ -2431,7 +2431,7 @@ namespace ControlSystem
                                         curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                         sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_RunningLock,F_TxtParam,F_UseAwayFork)VALUES (" +
                                             ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + agvOrder.ToString() + "," + routeIDSub.ToString() + "," +
-                                            status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + beDetect + "','" +
+                                            status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + beDetect + "','" +
                                             arrowAdd + "','" + SqlText(drv["FPALLETBARCODE"]) + "','" + SqlText(drv["FUseAwayFork"]) + "')";
                                         dbo.ExceSQL(sql);
                                     }
@@ -2447,7 +2447,7 @@ namespace ControlSystem
                                     curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                     sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_RunningLock,F_TxtParam,F_UseAwayFork)VALUES (" +
                                         ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + agvOrder.ToString() + "," + routeIDSub.ToString() + "," +
-                                        status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + beDetect + "','" +
+                                        status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + beDetect + "','" +
                                         arrowAdd + "','" + SqlText(drv["FPALLETBARCODE"]) + "','" + SqlText(drv["FUseAwayFork"]) + "')";
                                     dbo.ExceSQL(sql);
                                 }
@@ -2491,7 +2491,7 @@ namespace ControlSystem
                                         curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                         sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_RunningLock,F_TxtParam,F_UseAwayFork)VALUES (" +
                                             ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + agvOrder.ToString() + "," + routeIDSub.ToString() + "," +
-                                             status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + beDetect + "','" +
+                                             status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + beDetect + "','" +
                                              arrowAdd + "','" + SqlText(drv["FPALLETBARCODE"]) + "','" + SqlText(drv["FUseAwayFork"]) + "')";
                                         dbo.ExceSQL(sql);
                                     }
