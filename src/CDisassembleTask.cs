@@ -1819,7 +1819,7 @@ namespace ControlSystem
                                     else beDetect = null;
                                     // When GetCorrel_DeviceInfo returns entries, their second
                                     // element is added as a negated pre-check.
-                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(Convert.ToInt32(prirtempS[0]), true);
+                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(prirtempS[0], true);
                                     if (devInfo != null)
                                     {
                                         beDetect += ";D-" + devInfo[1];
@@ -1836,7 +1836,7 @@ namespace ControlSystem
                                     {
                                         beDetect = beDetect + ";D" + vlaue.ToString();
                                     }
-                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(Convert.ToInt32(tempPrior[0]), true);
+                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(tempPrior[0], true);
                                     if (devInfo != null)
                                     {
                                         beDetect += ";D-" + devInfo[1];
@@ -1886,7 +1886,7 @@ namespace ControlSystem
                                         beDetect = "D" + vlaue.ToString();
                                     }
                                     else beDetect = null;
-                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(Convert.ToInt32(tempPrior[0]), true);
+                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(tempPrior[0], true);
                                     if (devInfo != null)
                                     {
                                         beDetect += ";D-" + devInfo[1];
@@ -3529,7 +3529,7 @@ namespace ControlSystem
             try
             {
                 if (Order == -1) return true;
-                switch (Convert.ToInt32(ccf.GetDeviceKindIdx(DeviceIndex)))
+                switch (ccf.GetDeviceKindIdx(DeviceIndex))
                 {
                     case 1:
                         strsql = "SELECT F_MonitorIndex FROM T_Monitor_Task WHERE (F_ManageTaskIndex = " + ManFID.ToString() + ") AND (F_ManageTASKKINDINDEX = " + Mankind.ToString() + ") AND (F_DeviceIndex = " +
