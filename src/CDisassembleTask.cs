@@ -1562,11 +1562,11 @@ namespace ControlSystem
                         // where the pick and drop coordinates come from.
                         prirtempS = GetPriorDevice(routeIDSub, tempKey[2]);  //获取关键设备的上一个出命令设备
 
-                        int Manuindex = 0;
-                        int[] Adll = new int[6];
+                        int handoverIndex = 0;
+                        int[] numParams = new int[6];
                         int assocIndex = 0;
-                        int orderadd = 0;
-                        int tidx;
+                        int rgvOrder = 0;
+                        int laneway;
                         int agvOrder;
                         int[] addL;
                         int[] addAShelfLayer;
@@ -1661,7 +1661,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam,F_UseAwayFork)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + "," + nextDevice.ToString() + ",'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) +"','" + SqlText(drv["FUseAwayFork"]) + "')";
@@ -1711,7 +1711,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, nextDevice, tempS[3], 0) && nextDevice != 12032)
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                             }
                                         }
                                     }
@@ -1739,7 +1739,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + ",0,'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
@@ -1750,7 +1750,7 @@ namespace ControlSystem
                                     #endregion
 
                                     // addL holds the pick side in positions 0 to 2 and the drop
-                                    // side in 3 to 5; Adll takes the pick side here and the drop
+                                    // side in 3 to 5; numParams takes the pick side here and the drop
                                     // side from addAShelfLayer below.
                                     addL = new int[6];
                                     // A neighbour of kind 10 means the coordinates come from the
@@ -1765,9 +1765,9 @@ namespace ControlSystem
                                         addL = GetStackCoordinateFromLaneGate(tempKey[0], prirtempS[0], true);
                                     }
 
-                                    Adll[0] = addL[0];
-                                    Adll[1] = addL[1];
-                                    Adll[2] = addL[2];
+                                    numParams[0] = addL[0];
+                                    numParams[1] = addL[1];
+                                    numParams[2] = addL[2];
                                 }
 
                                 #region 判断下级设备坐标
@@ -1782,9 +1782,9 @@ namespace ControlSystem
                                     {
                                         addAShelfLayer = GetStackCoordinateFromLaneGate(tempKey[0], tempPrior[0], false);
                                     }
-                                    Adll[3] = addAShelfLayer[3];
-                                    Adll[4] = addAShelfLayer[4];
-                                    Adll[5] = addAShelfLayer[5];
+                                    numParams[3] = addAShelfLayer[3];
+                                    numParams[4] = addAShelfLayer[4];
+                                    numParams[5] = addAShelfLayer[5];
                                 }
                                 #endregion
 
@@ -1819,7 +1819,7 @@ namespace ControlSystem
                                     else beDetect = null;
                                     // When GetCorrel_DeviceInfo returns entries, their second
                                     // element is added as a negated pre-check.
-                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(Convert.ToInt32(prirtempS[0]), true);
+                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(prirtempS[0], true);
                                     if (devInfo != null)
                                     {
                                         beDetect += ";D-" + devInfo[1];
@@ -1836,7 +1836,7 @@ namespace ControlSystem
                                     {
                                         beDetect = beDetect + ";D" + vlaue.ToString();
                                     }
-                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(Convert.ToInt32(tempPrior[0]), true);
+                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(tempPrior[0], true);
                                     if (devInfo != null)
                                     {
                                         beDetect += ";D-" + devInfo[1];
@@ -1858,7 +1858,7 @@ namespace ControlSystem
                                     curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                     sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_RunningLock,F_TxtParam,F_UseAwayFork)VALUES (" +
                                         ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + ",4," + routeIDSub.ToString() + "," +
-                                        status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + beDetect + "','" +
+                                        status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + beDetect + "','" +
                                         arrowAdd + "','" + SqlText(drv["FPALLETBARCODE"]) + "','" + SqlText(drv["FUseAwayFork"]) + "')";
                                     dbo.ExceSQL(sql);
                                 }
@@ -1886,7 +1886,7 @@ namespace ControlSystem
                                         beDetect = "D" + vlaue.ToString();
                                     }
                                     else beDetect = null;
-                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(Convert.ToInt32(tempPrior[0]), true);
+                                    string[] devInfo = ccf.GetCorrel_DeviceInfo(tempPrior[0], true);
                                     if (devInfo != null)
                                     {
                                         beDetect += ";D-" + devInfo[1];
@@ -1907,7 +1907,7 @@ namespace ControlSystem
                                     curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                     sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_RunningLock,F_TxtParam,F_UseAwayFork)VALUES (" +
                                             ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + ",5," + routeIDSub.ToString() + "," +
-                                            status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + beDetect + "','" +
+                                            status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + beDetect + "','" +
                                             arrowAdd + "','" + SqlText(drv["FPALLETBARCODE"]) + "','" + SqlText(drv["FUseAwayFork"]) + "')";
                                     dbo.ExceSQL(sql);
                                 }
@@ -1916,12 +1916,12 @@ namespace ControlSystem
                                 // filled in from the crane that this route uses; tasks that
                                 // already have values keep them.
                                 tDV = dbo.ExceSQL(@"SELECT F_LaneDeviceIndex,F_StackIndex  FROM T_Base_LaneInfo where F_StackIndex=" + tempKey[0].ToString()).Tables[0].DefaultView;
-                                tidx = 0;
+                                laneway = 0;
                                 if (tDV.Count > 0)
                                 {
-                                    tidx = Convert.ToInt32(tDV[0]["F_LaneDeviceIndex"]);
+                                    laneway = Convert.ToInt32(tDV[0]["F_LaneDeviceIndex"]);
                                 }
-                                dbo.ExceSQL("update T_Manage_Task set FLANEWAY=" + tidx.ToString() + ",FSTACK=" + tempKey[0].ToString() + " where (FLANEWAY=-1) and (FSTACK=-1) and (F_ManageTaskKindIndex=" + Mankind.ToString() + ") and FID=" + ManFID.ToString());
+                                dbo.ExceSQL("update T_Manage_Task set FLANEWAY=" + laneway.ToString() + ",FSTACK=" + tempKey[0].ToString() + " where (FLANEWAY=-1) and (FSTACK=-1) and (F_ManageTaskKindIndex=" + Mankind.ToString() + ") and FID=" + ManFID.ToString());
                                 break;
                             case 2://设备种类：输送机
                             case 3://设备种类：摆渡车
@@ -2062,7 +2062,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + "," + nextDevice.ToString() + ",'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
@@ -2074,12 +2074,12 @@ namespace ControlSystem
                                     // For the robot, the pick source is the device in front;
                                     // F_NumParam1 carries it and the existence check for command 7
                                     // matches on it through ArrowAddress.
-                                    Adll[0] = prirtempS[0];
-                                    Adll[1] = 0;
-                                    Adll[2] = 0;
-                                    Adll[3] = 0;
-                                    Adll[4] = 0;
-                                    Adll[5] = 0;
+                                    numParams[0] = prirtempS[0];
+                                    numParams[1] = 0;
+                                    numParams[2] = 0;
+                                    numParams[3] = 0;
+                                    numParams[4] = 0;
+                                    numParams[5] = 0;
 
                                     beDetect = "";
                                     vlaue = GetBindingDeviceIndex(tempPrior[0]);
@@ -2100,21 +2100,21 @@ namespace ControlSystem
                                     {
                                         beDetect = beDetect + ";D" + vlaue.ToString();
                                     }
-                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 7, Adll[0]))
+                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 7, numParams[0]))
                                     {
                                         curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                         sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_TxtParam,F_AheadDetect)VALUES (" +
                                             ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + ",7," + routeIDSub.ToString() + "," +
-                                            status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + SqlText(drv["FPALLETBARCODE"]) + "','" + beDetect + "')";
+                                            status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + SqlText(drv["FPALLETBARCODE"]) + "','" + beDetect + "')";
                                         dbo.ExceSQL(sql);
 
                                         // jumpAdd is never null here, so the handover row at
-                                        // Manuindex always gets F_AheadTrigger "device-index"
+                                        // handoverIndex always gets F_AheadTrigger "device-index"
                                         // pointing at this robot row.
                                         if (jumpAdd != null)
                                         {
                                             jumpAdd = prirtempS[0].ToString() + "-" + curIndex.ToString();
-                                            dbo.ExceSQL("update T_Monitor_Task set F_AheadTrigger='" + jumpAdd + "' where F_MonitorIndex=" + Manuindex.ToString());
+                                            dbo.ExceSQL("update T_Monitor_Task set F_AheadTrigger='" + jumpAdd + "' where F_MonitorIndex=" + handoverIndex.ToString());
                                         }
                                     }
 
@@ -2157,12 +2157,12 @@ namespace ControlSystem
                                     }
                                     // GetRGVOrder gives 2 or 4 for a pick and 3 or 5 for a drop,
                                     // based on F_IFChannelLeft; 0 when the gate is not listed.
-                                    orderadd = GetRGVOrder(prirtempS[0], true);
-                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], orderadd, 0))
+                                    rgvOrder = GetRGVOrder(prirtempS[0], true);
+                                    if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], rgvOrder, 0))
                                     {
                                         curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                         sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_TxtParam)VALUES (" +
-                                            ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + (orderadd).ToString() + "," + routeIDSub.ToString() + "," +
+                                            ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + (rgvOrder).ToString() + "," + routeIDSub.ToString() + "," +
                                             status.ToString() + "," + prirtempS[0].ToString() + ",0,0,0,0,0,'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
                                         dbo.ExceSQL(sql);
                                         dbo.ExceSQL("update T_Monitor_Task set F_Associate=" + curIndex.ToString() + " where F_MonitorIndex=" + assocIndex.ToString());
@@ -2171,20 +2171,20 @@ namespace ControlSystem
                                 //以下重新开局检测一个任务
                                 if (tempPrior.Count > 0)
                                 {
-                                    Adll[0] = tempPrior[0];
-                                    Adll[1] = 0;
-                                    Adll[2] = 0;
-                                    Adll[3] = 0;
-                                    Adll[4] = 0;
-                                    Adll[5] = 0;
+                                    numParams[0] = tempPrior[0];
+                                    numParams[1] = 0;
+                                    numParams[2] = 0;
+                                    numParams[3] = 0;
+                                    numParams[4] = 0;
+                                    numParams[5] = 0;
                                 }
                                 beDetect = GetBeDetectedDevices(tempKey[0]);
-                                if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 7, Adll[0]))
+                                if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], 7, numParams[0]))
                                 {
                                     curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                     sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_TxtParam,F_AheadDetect)VALUES (" +
                                         ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + ",7," + routeIDSub.ToString() + "," +
-                                        status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + SqlText(drv["FPALLETBARCODE"]) + "','" + beDetect + "')";
+                                        status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + SqlText(drv["FPALLETBARCODE"]) + "','" + beDetect + "')";
                                     dbo.ExceSQL(sql);
                                 }
 
@@ -2210,12 +2210,12 @@ namespace ControlSystem
                                 {
                                     beDetect = beDetect + ";D-" + vlaue.ToString() + ";" + GetBeDetectedDevices(tempKey[0]);
                                 }
-                                orderadd = GetRGVOrder(tempPrior[0], false);
-                                if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], orderadd, 0))
+                                rgvOrder = GetRGVOrder(tempPrior[0], false);
+                                if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempKey[0], rgvOrder, 0))
                                 {
                                     curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                     sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_TxtParam)VALUES (" +
-                                        ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + (orderadd).ToString() + "," + routeIDSub.ToString() + "," +
+                                        ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + (rgvOrder).ToString() + "," + routeIDSub.ToString() + "," +
                                         status.ToString() + "," + tempPrior[0].ToString() + ",0,0,0,0,0,'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
                                     dbo.ExceSQL(sql);
                                     assocIndex = curIndex;
@@ -2338,7 +2338,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + "," + nextDevice.ToString() + ",'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
@@ -2360,9 +2360,9 @@ namespace ControlSystem
                                         addL[1] = prirtempS[0];
                                     }
 
-                                    Adll[0] = addL[0];
-                                    Adll[1] = addL[1];
-                                    Adll[2] = addL[2];
+                                    numParams[0] = addL[0];
+                                    numParams[1] = addL[1];
+                                    numParams[2] = addL[2];
                                 }
 
                                 if (tempPrior.Count > 0)
@@ -2376,9 +2376,9 @@ namespace ControlSystem
                                     {
                                         addAShelfLayer[4] = tempPrior[0];
                                     }
-                                    Adll[3] = addAShelfLayer[3];
-                                    Adll[4] = addAShelfLayer[4];
-                                    Adll[5] = addAShelfLayer[5];
+                                    numParams[3] = addAShelfLayer[3];
+                                    numParams[4] = addAShelfLayer[4];
+                                    numParams[5] = addAShelfLayer[5];
                                 }
 
                                 #region AGV 更新动作
@@ -2431,7 +2431,7 @@ namespace ControlSystem
                                         curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                         sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_RunningLock,F_TxtParam,F_UseAwayFork)VALUES (" +
                                             ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + agvOrder.ToString() + "," + routeIDSub.ToString() + "," +
-                                            status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + beDetect + "','" +
+                                            status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + beDetect + "','" +
                                             arrowAdd + "','" + SqlText(drv["FPALLETBARCODE"]) + "','" + SqlText(drv["FUseAwayFork"]) + "')";
                                         dbo.ExceSQL(sql);
                                     }
@@ -2447,7 +2447,7 @@ namespace ControlSystem
                                     curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                     sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_RunningLock,F_TxtParam,F_UseAwayFork)VALUES (" +
                                         ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + agvOrder.ToString() + "," + routeIDSub.ToString() + "," +
-                                        status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + beDetect + "','" +
+                                        status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + beDetect + "','" +
                                         arrowAdd + "','" + SqlText(drv["FPALLETBARCODE"]) + "','" + SqlText(drv["FUseAwayFork"]) + "')";
                                     dbo.ExceSQL(sql);
                                 }
@@ -2491,7 +2491,7 @@ namespace ControlSystem
                                         curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
                                         sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam2, F_NumParam3, F_NumParam4,F_NumParam5, F_NumParam6,F_AheadDetect,F_RunningLock,F_TxtParam,F_UseAwayFork)VALUES (" +
                                             ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempKey[0].ToString() + "," + agvOrder.ToString() + "," + routeIDSub.ToString() + "," +
-                                             status.ToString() + "," + Adll[0].ToString() + "," + Adll[1].ToString() + "," + Adll[2].ToString() + "," + Adll[3].ToString() + "," + Adll[4].ToString() + "," + Adll[5].ToString() + ",'" + beDetect + "','" +
+                                             status.ToString() + "," + numParams[0].ToString() + "," + numParams[1].ToString() + "," + numParams[2].ToString() + "," + numParams[3].ToString() + "," + numParams[4].ToString() + "," + numParams[5].ToString() + ",'" + beDetect + "','" +
                                              arrowAdd + "','" + SqlText(drv["FPALLETBARCODE"]) + "','" + SqlText(drv["FUseAwayFork"]) + "')";
                                         dbo.ExceSQL(sql);
                                     }
@@ -2563,7 +2563,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + "," + nextDevice.ToString() + ",'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
@@ -2681,7 +2681,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam,F_NumParam5,F_NumParam6)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," +
                                                     tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
@@ -2757,7 +2757,7 @@ namespace ControlSystem
                                             if (!DeviceAndOrderExitInMonitor(Mankind, ManFID, tempS[0], tempS[3], 0))
                                             {
                                                 curIndex = ccf.GetMonitorIndex(ManFID, Mankind);
-                                                Manuindex = curIndex;
+                                                handoverIndex = curIndex;
                                                 sql = @"INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTASKKINDINDEX, F_MonitorIndex,F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex, F_RouteID, F_Status,F_NumParam1, F_NumParam4, F_AheadDetect,F_TxtParam)VALUES (" +
                                                     ManFID.ToString() + "," + Mankind.ToString() + "," + curIndex.ToString() + "," + drv["FTASKLEVEL"]?.ToString() + "," + tempS[0].ToString() + "," + tempS[3].ToString() + "," + routeIDSub.ToString() + "," +
                                                     status.ToString() + "," + tempS[0].ToString() + "," + nextDevice.ToString() + ",'" + beDetect + "','" + SqlText(drv["FPALLETBARCODE"]) + "')";
@@ -2867,7 +2867,7 @@ namespace ControlSystem
         /// <returns></returns>
         private static List<int> GetCurConveyorNextDevice(int CurRouteIDSub, int CurSerialNumber)
         {
-            List<int> betorDevice = new List<int>();
+            List<int> nextConveyor = new List<int>();
             DataView dv;
             string strsql;
             try
@@ -2882,13 +2882,13 @@ namespace ControlSystem
                 dv = dbo.ExceSQL(strsql).Tables[0].DefaultView;
                 if (dv.Count > 0)
                 {
-                    betorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
-                    betorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
-                    betorDevice.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
-                    betorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
+                    nextConveyor.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
+                    nextConveyor.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
+                    nextConveyor.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
+                    nextConveyor.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
                 }
 
-                return betorDevice;
+                return nextConveyor;
                 #endregion
             }
             catch (Exception e)
@@ -2898,7 +2898,7 @@ namespace ControlSystem
             }
             finally
             {
-                betorDevice = null;
+                nextConveyor = null;
                 dv = null;
                 strsql = null;
             }
@@ -2912,7 +2912,7 @@ namespace ControlSystem
         /// <returns></returns>
         private static List<int> GetNextKeyDevice(int CurRouteIDSub, int CurSerialNumber)
         {
-            List<int> priorKeyDevice = new List<int>();
+            List<int> keyDevice = new List<int>();
             DataView dv, tdv;
             string strsql;
             try
@@ -2922,11 +2922,11 @@ namespace ControlSystem
                     @" and F_RouteIDSub=" + CurRouteIDSub.ToString() + @" and F_SerialNumber=" + CurSerialNumber.ToString() + @" and F_KeyDevice = '1'").Tables[0].DefaultView;
                 if (dv.Count > 0)
                 {
-                    priorKeyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
-                    priorKeyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
-                    priorKeyDevice.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
-                    priorKeyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
-                    return priorKeyDevice;
+                    keyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
+                    keyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
+                    keyDevice.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
+                    keyDevice.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
+                    return keyDevice;
                 }
 
                 //获得下一个关键设备
@@ -2939,13 +2939,13 @@ namespace ControlSystem
                 tdv = dbo.ExceSQL(strsql).Tables[0].DefaultView;
                 if (tdv.Count > 0)
                 {
-                    priorKeyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceIndex"]));
-                    priorKeyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceKindIndex"]));
-                    priorKeyDevice.Add(Convert.ToInt32(tdv[0]["F_SerialNumber"]));
-                    priorKeyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceOrder"]));
+                    keyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceIndex"]));
+                    keyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceKindIndex"]));
+                    keyDevice.Add(Convert.ToInt32(tdv[0]["F_SerialNumber"]));
+                    keyDevice.Add(Convert.ToInt32(tdv[0]["F_DeviceOrder"]));
                 }
 
-                return priorKeyDevice;
+                return keyDevice;
                 #endregion
             }
             catch (Exception e)
@@ -2955,7 +2955,7 @@ namespace ControlSystem
             }
             finally
             {
-                priorKeyDevice = null;
+                keyDevice = null;
                 dv = null;
                 tdv = null;
                 strsql = null;
@@ -2966,7 +2966,7 @@ namespace ControlSystem
         #region 获得路线上某个设备的后面排在它最近（由近到远）的设备信息
         public static List<int> GetNextDevice(int CurRouteIDSub, int CurSerialNumber)
         {
-            List<int> priorDevice = new List<int>();
+            List<int> nextDevice = new List<int>();
             DataView dv;
             string strsql;
             try
@@ -2981,13 +2981,13 @@ namespace ControlSystem
                 dv = dbo.ExceSQL(strsql).Tables[0].DefaultView;
                 if (dv.Count > 0)
                 {
-                    priorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
-                    priorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
-                    priorDevice.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
-                    priorDevice.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
+                    nextDevice.Add(Convert.ToInt32(dv[0]["F_DeviceIndex"]));
+                    nextDevice.Add(Convert.ToInt32(dv[0]["F_DeviceKindIndex"]));
+                    nextDevice.Add(Convert.ToInt32(dv[0]["F_SerialNumber"]));
+                    nextDevice.Add(Convert.ToInt32(dv[0]["F_DeviceOrder"]));
                 }
 
-                return priorDevice;
+                return nextDevice;
                 #endregion
             }
             catch (Exception e)
@@ -2997,7 +2997,7 @@ namespace ControlSystem
             }
             finally
             {
-                priorDevice = null;
+                nextDevice = null;
                 dv = null;
                 strsql = null;
             }
@@ -3529,7 +3529,7 @@ namespace ControlSystem
             try
             {
                 if (Order == -1) return true;
-                switch (Convert.ToInt32(ccf.GetDeviceKindIdx(DeviceIndex)))
+                switch (ccf.GetDeviceKindIdx(DeviceIndex))
                 {
                     case 1:
                         strsql = "SELECT F_MonitorIndex FROM T_Monitor_Task WHERE (F_ManageTaskIndex = " + ManFID.ToString() + ") AND (F_ManageTASKKINDINDEX = " + Mankind.ToString() + ") AND (F_DeviceIndex = " +
