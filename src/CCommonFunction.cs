@@ -1931,7 +1931,7 @@ namespace ControlSystem
             {
                 // GetDeviceInfo must return an object. This also leaves devinfo pointing at
                 // devIdx, which SendOrderSuccess relies on.
-                devinfo = (Model.MDevice)Model.CGetInfo.GetDeviceInfo(devIdx);
+                devinfo = Model.CGetInfo.GetDeviceInfo(devIdx);
                 return devinfo.DeviceKind;
             }
             catch (Exception er)
