@@ -3254,7 +3254,6 @@ namespace ControlSystem
         /// </summary>
         public void ReportDeviceState()
         {
-            Model.MDevice mdInfo;
             int iLastRunState = 0;
             foreach (Model.MDevice mDevice in Model.CGetInfo.DeviceInfo.Values)
             {
@@ -3286,8 +3285,7 @@ namespace ControlSystem
                             string sTime = System.DateTime.Now.ToString("u");
                             sTime = sTime.Substring(0, sTime.Length - 1);
                             mDevice.LastRunState = iLastRunState;
-                            mdInfo = mDevice;
-                            Model.CGetInfo.SetDeviceLastRunState(mdInfo);
+                            Model.CGetInfo.SetDeviceLastRunState(mDevice);
                         }
                         catch (Exception er)
                         {
