@@ -84,7 +84,7 @@ namespace ControlSystem
                 int[] tWarTmp = new int[6], fWarTmpArry = new int[6];
                 string sOperater;
                 string sParm;
-                int oPlan, iPlan;
+                int endDevice, ioType;
                 string sCreateMonitorTask;
                 string[] ARRY;
                 
@@ -324,14 +324,14 @@ namespace ControlSystem
                                     // T_Manage_Task表的完成状态置为'1'
                                     dbo.ExceSQL("update T_Manage_Task set FIntoStepOK='1' where FID=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString());
 
-                                    oPlan = Convert.ToInt32(dTemp[0]["FENDDEVICE"]);
+                                    endDevice = Convert.ToInt32(dTemp[0]["FENDDEVICE"]);
                                     // GetIOType returns a string. An empty string here makes
                                     // Convert.ToInt32 throw.
-                                    iPlan = Convert.ToInt32(GetIOType(dTemp[0]["FCONTROLTASKTYPE"].ToString()));
+                                    ioType = Convert.ToInt32(GetIOType(dTemp[0]["FCONTROLTASKTYPE"].ToString()));
 
                                     // IfStartNode=false makes the search continue after this
                                     // device rather than start from the route's first step.
-                                    StepsRouteSearch(false, managerTaskIndex, managerTaskKindIndex, iPlan, Convert.ToInt32(drv["F_DeviceIndex"]), oPlan);
+                                    StepsRouteSearch(false, managerTaskIndex, managerTaskKindIndex, ioType, Convert.ToInt32(drv["F_DeviceIndex"]), endDevice);
                                 }
                             }
                         }
