@@ -81,7 +81,7 @@ namespace ControlSystem
 
 
                 DataView dTemp;
-                int[] tWarTmp = new int[6], fWarTmpArry = new int[6];
+                int[] stackerCoords = new int[6], vehicleCoords = new int[6];
                 string sOperater;
                 string sParm;
                 int endDevice, ioType;
@@ -200,8 +200,8 @@ namespace ControlSystem
                         // The stacker needs six coordinates: pickup z, x, y in [0..2] and drop-off
                         // z, x, y in [3..5]. null means the route or manage task could not supply
                         // them.
-                        tWarTmp = GetCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出巷道坐标
-                        if (tWarTmp == null)
+                        stackerCoords = GetCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出巷道坐标
+                        if (stackerCoords == null)
                         {
                             _DisassembleTaskError = "分解堆垛机任务时，无法获得堆垛机设备的取、送地址坐标！";
                             return false;
@@ -213,7 +213,7 @@ namespace ControlSystem
                             // The device, command and detail values go through Convert.ToInt16. A
                             // value above 32767 throws OverflowException, which the outer catch
                             // rethrows.
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + tWarTmp[0].ToString() + "," + tWarTmp[1].ToString() + "," + tWarTmp[2].ToString() + "," + tWarTmp[3].ToString() + "," + tWarTmp[4].ToString() + "," + tWarTmp[5].ToString() + ")";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + stackerCoords[0].ToString() + "," + stackerCoords[1].ToString() + "," + stackerCoords[2].ToString() + "," + stackerCoords[3].ToString() + "," + stackerCoords[4].ToString() + "," + stackerCoords[5].ToString() + ")";
                             dbo.ExceSQL(sOperater);
                         }
                         else
@@ -226,8 +226,8 @@ namespace ControlSystem
                     {
                         // The AGV coordinates come from the F_Address entries in T_Base_AGV_Gate
                         // for the carrier devices before and after this one on the route.
-                        fWarTmpArry = GetAGVCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出AGV绝对坐标
-                        if (fWarTmpArry == null)
+                        vehicleCoords = GetAGVCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出AGV绝对坐标
+                        if (vehicleCoords == null)
                         {
                             _DisassembleTaskError = "分解AGV任务时，无法获得AGV设备的取、送地址坐标！";
                             return false;
@@ -236,7 +236,7 @@ namespace ControlSystem
                         Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
                         if (Monitortaskindex > 0)
                         {
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + fWarTmpArry[0].ToString() + "," + fWarTmpArry[1].ToString() + "," + fWarTmpArry[2].ToString() + "," + fWarTmpArry[3].ToString() + "," + fWarTmpArry[4].ToString() + "," + fWarTmpArry[5].ToString() + ")";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + vehicleCoords[0].ToString() + "," + vehicleCoords[1].ToString() + "," + vehicleCoords[2].ToString() + "," + vehicleCoords[3].ToString() + "," + vehicleCoords[4].ToString() + "," + vehicleCoords[5].ToString() + ")";
                             dbo.ExceSQL(sOperater);
                         }
                         else
@@ -249,8 +249,8 @@ namespace ControlSystem
                     {
                         // For an RGV only the pickup address [1] and the drop-off address [4] are
                         // filled in; the other params are written as 0.
-                        fWarTmpArry = GetRGVCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出RGV绝对坐标
-                        if (fWarTmpArry == null)
+                        vehicleCoords = GetRGVCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出RGV绝对坐标
+                        if (vehicleCoords == null)
                         {
                             _DisassembleTaskError = "分解RGV任务时，无法获得RGV设备的取、送地址坐标！";
                             return false;
@@ -259,7 +259,7 @@ namespace ControlSystem
                         Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
                         if (Monitortaskindex > 0)
                         {
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + fWarTmpArry[0].ToString() + "," + fWarTmpArry[1].ToString() + "," + fWarTmpArry[2].ToString() + "," + fWarTmpArry[3].ToString() + "," + fWarTmpArry[4].ToString() + "," + fWarTmpArry[5].ToString() + ")";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + vehicleCoords[0].ToString() + "," + vehicleCoords[1].ToString() + "," + vehicleCoords[2].ToString() + "," + vehicleCoords[3].ToString() + "," + vehicleCoords[4].ToString() + "," + vehicleCoords[5].ToString() + ")";
                             dbo.ExceSQL(sOperater);
                         }
                         else
