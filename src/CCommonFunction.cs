@@ -73,7 +73,7 @@ namespace ControlSystem
                 // commands for the same device.
                 string[] sOrders = drv["F_Orders"].ToString().Split(sep);
 
-                string tds;
+                string deviceCommand;
 
 
                 int Monitortaskindex = 0;
@@ -86,21 +86,21 @@ namespace ControlSystem
                 string sParm;
                 int endDevice, ioType;
                 string sCreateMonitorTask;
-                string[] ARRY;
+                string[] deviceCommandParts;
                 
 
                 #region 创建调度任务具有独立性的子任务
                 //这些任务可以在引起监控任务的设备动作之外的设备响应指令
 
                 //阻塞任务
-                tds = GetBlockDevice(Convert.ToInt32(drv["F_DetailIndex"]));
+                deviceCommand = GetBlockDevice(Convert.ToInt32(drv["F_DetailIndex"]));
                 // The blocking entry has the form "device-command". Both parts must convert to
                 // Int32, or the conversion throws and the outer catch rethrows.
-                if (tds != null && tds != "")
+                if (deviceCommand != null && deviceCommand != "")
                 {
                     //防止在相同条件下，内部搬运任务出现重复的监控任务
-                    ARRY = tds.Split(csep);
-                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(ARRY[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(ARRY[1]).ToString();
+                    deviceCommandParts = deviceCommand.Split(csep);
+                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(deviceCommandParts[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(deviceCommandParts[1]).ToString();
                     dTemp = dbo.ExceSQL(sCreateMonitorTask).Tables[0].DefaultView;
                     // If this manage task already has a command for the same device and command
                     // number, e.g. from an earlier detail with the same blocking device, no second
@@ -112,7 +112,7 @@ namespace ControlSystem
                         {
                             // Independent commands get level 1, detail index 0, status 0 and state 0.
                             // They carry no coordinates.
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(deviceCommandParts[0]).ToString() + "," + Convert.ToInt32(deviceCommandParts[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
                             dbo.ExceSQL(sOperater);
                         }
                         else
@@ -126,20 +126,20 @@ namespace ControlSystem
                 }
 
                 //前置触发任务
-                tds = GetAheadTriggerDevice(Convert.ToInt32(drv["F_DetailIndex"]));
-                if (tds != null && tds != "")
+                deviceCommand = GetAheadTriggerDevice(Convert.ToInt32(drv["F_DetailIndex"]));
+                if (deviceCommand != null && deviceCommand != "")
                 {
                     // This uses the same "device-command" format and the same duplicate check as
                     // the blocking entry above.
-                    ARRY = tds.Split(csep);
-                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(ARRY[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(ARRY[1]).ToString();
+                    deviceCommandParts = deviceCommand.Split(csep);
+                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(deviceCommandParts[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(deviceCommandParts[1]).ToString();
                     dTemp = dbo.ExceSQL(sCreateMonitorTask).Tables[0].DefaultView;
                     if (dTemp.Count == 0)
                     {
                         Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
                         if (Monitortaskindex > 0)
                         {
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(deviceCommandParts[0]).ToString() + "," + Convert.ToInt32(deviceCommandParts[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
                             dbo.ExceSQL(sOperater);
                         }
                         else
@@ -151,21 +151,21 @@ namespace ControlSystem
                 }
 
                 //关联任务
-                tds = GetAssociateDevice(Convert.ToInt32(dbo.GetSingle("SELECT MIN(F_MonitorIndex) FROM T_Monitor_Task WHERE F_ManageTaskIndex=@p0 AND F_ManageTaskKindIndex=@p1 AND F_DetailIndex=@p2", managerTaskIndex, managerTaskKindIndex, Convert.ToInt32(drv["F_DetailIndex"]))));
-                if (tds != null && tds != "")
+                deviceCommand = GetAssociateDevice(Convert.ToInt32(dbo.GetSingle("SELECT MIN(F_MonitorIndex) FROM T_Monitor_Task WHERE F_ManageTaskIndex=@p0 AND F_ManageTaskKindIndex=@p1 AND F_DetailIndex=@p2", managerTaskIndex, managerTaskKindIndex, Convert.ToInt32(drv["F_DetailIndex"]))));
+                if (deviceCommand != null && deviceCommand != "")
                 {
                     // GetAssociateDevice is given this manage task's command of this detail (0
                     // when it has none yet), so only its own associate is followed. The result has
                     // the "device-command" form.
-                    ARRY = tds.Split(csep);
-                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(ARRY[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(ARRY[1]).ToString();
+                    deviceCommandParts = deviceCommand.Split(csep);
+                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(deviceCommandParts[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(deviceCommandParts[1]).ToString();
                     dTemp = dbo.ExceSQL(sCreateMonitorTask).Tables[0].DefaultView;
                     if (dTemp.Count == 0)
                     {
                         Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
                         if (Monitortaskindex > 0)
                         {
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(deviceCommandParts[0]).ToString() + "," + Convert.ToInt32(deviceCommandParts[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
                             dbo.ExceSQL(sOperater);
                         }
                         else
