@@ -652,7 +652,7 @@ namespace ControlSystem
             if (uView.Count > 0)
             {
                 int i = 0;
-                string[] cARRY;
+                string[] cellParts;
 
                 string KindIndex = GetIOType(uView[0]["FCONTROLTASKTYPE"].ToString());
                 if (KindIndex == "")
@@ -689,10 +689,10 @@ namespace ControlSystem
                                 if (dataSet1.Tables[0].DefaultView.Count > 0)
                                 {
                                     // F_ZXY is "z-x-y" and needs at least three numeric parts.
-                                    cARRY = dataSet1.Tables[0].DefaultView[0]["F_ZXY"].ToString().Split(csep);
-                                    wordResult[0] = Convert.ToInt32(cARRY[0]);
-                                    wordResult[1] = Convert.ToInt32(cARRY[1]);
-                                    wordResult[2] = Convert.ToInt32(cARRY[2]);
+                                    cellParts = dataSet1.Tables[0].DefaultView[0]["F_ZXY"].ToString().Split(csep);
+                                    wordResult[0] = Convert.ToInt32(cellParts[0]);
+                                    wordResult[1] = Convert.ToInt32(cellParts[1]);
+                                    wordResult[2] = Convert.ToInt32(cellParts[2]);
 
 
 
@@ -710,10 +710,10 @@ namespace ControlSystem
                         csep[0] = '-';
                         // The drop-off comes from FENDCELL in "z-x-y" form. It must have three
                         // parts, or an IndexOutOfRangeException is thrown.
-                        cARRY = uView[0]["FENDCELL"].ToString().Split(csep);
+                        cellParts = uView[0]["FENDCELL"].ToString().Split(csep);
                         for (int j = 0; j <= 2; j++)
                         {
-                            wordResult[j + 3] = Convert.ToInt32(cARRY[j]);
+                            wordResult[j + 3] = Convert.ToInt32(cellParts[j]);
                         }
 
 
@@ -731,10 +731,10 @@ namespace ControlSystem
                                 dataSet1 = dbo.ExceSQL("select * from T_Base_Lane_Gate where F_LaneGateDeviceIndex=" + Convert.ToInt32(dataSet2.Tables[0].DefaultView[0]["F_DeviceIndex"]).ToString());
                                 if (dataSet1.Tables[0].DefaultView.Count > 0)
                                 {
-                                    cARRY = dataSet1.Tables[0].DefaultView[0]["F_ZXY"].ToString().Split(csep);
-                                    wordResult[3] = Convert.ToInt32(cARRY[0]);
-                                    wordResult[4] = Convert.ToInt32(cARRY[1]);
-                                    wordResult[5] = Convert.ToInt32(cARRY[2]);
+                                    cellParts = dataSet1.Tables[0].DefaultView[0]["F_ZXY"].ToString().Split(csep);
+                                    wordResult[3] = Convert.ToInt32(cellParts[0]);
+                                    wordResult[4] = Convert.ToInt32(cellParts[1]);
+                                    wordResult[5] = Convert.ToInt32(cellParts[2]);
                                 }
                                 else
                                     return null;
@@ -752,10 +752,10 @@ namespace ControlSystem
 
                         //取货地址取F_StartCell
                         csep[0] = '-';
-                        cARRY = uView[0]["FSTARTCELL"].ToString().Split(csep);
+                        cellParts = uView[0]["FSTARTCELL"].ToString().Split(csep);
                         for (int j = 0; j <= 2; j++)
                         {
-                            wordResult[j] = Convert.ToInt32(cARRY[j]);
+                            wordResult[j] = Convert.ToInt32(cellParts[j]);
                         }
 
                         break;
@@ -763,18 +763,18 @@ namespace ControlSystem
                         csep[0] = '-';
                         // A side transfer takes both ends straight from the manage task's cells
                         // and never looks at the route.
-                        cARRY = uView[0]["FSTARTCELL"].ToString().Split(csep);
+                        cellParts = uView[0]["FSTARTCELL"].ToString().Split(csep);
                         for (int j = 0; j <= 2; j++)
                         {
-                            wordResult[j] = Convert.ToInt32(cARRY[j]);
+                            wordResult[j] = Convert.ToInt32(cellParts[j]);
                         }
 
 
                         csep[0] = '-';
-                        cARRY = uView[0]["FENDCELL"].ToString().Split(csep);
+                        cellParts = uView[0]["FENDCELL"].ToString().Split(csep);
                         for (int j = 0; j <= 2; j++)
                         {
-                            wordResult[j + 3] = Convert.ToInt32(cARRY[j]);
+                            wordResult[j + 3] = Convert.ToInt32(cellParts[j]);
                         }
 
 
