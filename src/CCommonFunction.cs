@@ -2002,7 +2002,7 @@ namespace ControlSystem
 
             try
             {
-                int dTkin = GetDeviceKindIdx(deviceidx);
+                int deviceKind = GetDeviceKindIdx(deviceidx);
                 int order = GetDeviceOrderFromMonitor(MonirotIdx);
                 // The "u" pattern formats the local time as-is and appends 'Z'. Trimming the last
                 // character removes the 'Z'.
@@ -2017,7 +2017,7 @@ namespace ControlSystem
                 // also left unlocked.
                 if (taskKindIndex != 4) // 不是回区域任务时锁定
                 {
-                    switch (dTkin)
+                    switch (deviceKind)
                     {
                         case 5://带立即回复指令的设备
                         case 6://带立即回复指令的设备
@@ -2037,7 +2037,7 @@ namespace ControlSystem
                 #endregion
 
                 // 如果是堆垛机执行指令
-                if (dTkin == 1)
+                if (deviceKind == 1)
                 {
                     dView = dbo.ExceSQL("SELECT F_LaneDeviceIndex,F_StackIndex  FROM T_Base_LaneInfo where F_StackIndex=" + deviceidx.ToString()).Tables[0].DefaultView;//找相应堆垛机的巷道口
                     int lanewayindex = 0;
@@ -2054,7 +2054,7 @@ namespace ControlSystem
 
                 if (taskKindIndex != 4) // 不是回区域任务时锁定
                 {
-                    if (dTkin == 4 || dTkin == 1) // 判定是堆垛机或RGV
+                    if (deviceKind == 4 || deviceKind == 1) // 判定是堆垛机或RGV
                     {
                         // The reservation is the kind and the fid joined as text, e.g. kind 1 and
                         // fid 23 give 123.
