@@ -1993,8 +1993,8 @@ namespace ControlSystem
         /// <param name="detailidx"></param>
         public void SendOrderSuccess(int taskKindIndex, int Managefid, int MonirotIdx, int deviceidx, int detailidx)
         {
-            string mr = "";
-            string tds = "";
+            string associateDevice = "";
+            string lockedDevices = "";
             char[] sep = new char[1];
             sep[0] = ';';
             string[] sOrders;
@@ -2079,29 +2079,29 @@ namespace ControlSystem
                 }
 
                 //获得需要联动的设备
-                mr = GetAssociateDevice(MonirotIdx);
-                if (mr == "")
-                    mr = null;
-                if (mr != null)
+                associateDevice = GetAssociateDevice(MonirotIdx);
+                if (associateDevice == "")
+                    associateDevice = null;
+                if (associateDevice != null)
                 {
                     sep[0] = '-';
-                    sOrders = mr.Split(sep);
+                    sOrders = associateDevice.Split(sep);
                     // Only the device part of the associate's "device-command" is kept, so it can
                     // be excluded from locking.
-                    mr = sOrders[0];
+                    associateDevice = sOrders[0];
                 }
 
                 //被锁定设备的状态锁定为执行
                 sep[0] = ';';
-                tds = GetLockedDeviceIndex(MonirotIdx);
-                if (tds != "")
+                lockedDevices = GetLockedDeviceIndex(MonirotIdx);
+                if (lockedDevices != "")
                 {
-                    sOrders = tds.Split(sep);
+                    sOrders = lockedDevices.Split(sep);
                     for (int i = sOrders.GetLowerBound(0); i <= sOrders.GetUpperBound(0); i++)
                     {
-                        // With no associate, mr is null and Convert.ToInt32 gives 0. Every listed
-                        // device must convert, or the method throws.
-                        dbo.ExceSQL("update T_Base_device set F_LockedState=" + MonirotIdx.ToString() + " where F_DeviceIndex=" + Convert.ToInt32(sOrders[i]).ToString() + "and F_DeviceIndex<>" + Convert.ToInt32(mr).ToString());
+                        // With no associate, associateDevice is null and Convert.ToInt32 gives 0. Every
+                        // listed device must convert, or the method throws.
+                        dbo.ExceSQL("update T_Base_device set F_LockedState=" + MonirotIdx.ToString() + " where F_DeviceIndex=" + Convert.ToInt32(sOrders[i]).ToString() + "and F_DeviceIndex<>" + Convert.ToInt32(associateDevice).ToString());
                     }
                 }
 
