@@ -2367,7 +2367,7 @@ namespace ControlSystem
             DataView dView = null;
             // The layout is [0] child index, [1..6] NumParam1..6, [7] command, [8] device kind,
             // [9] device.
-            int[] u = new int[10];
+            int[] childInfo = new int[10];
             DataView ChildV = null;
 
             try
@@ -2378,15 +2378,15 @@ namespace ControlSystem
                 if (ChildV.Count > 0)
                 {
                     tmp = Convert.ToInt32(ChildV[0]["F_DeviceKindIndex"]);
-                    u[9] = Convert.ToInt32(ChildV[0]["F_DeviceIndex"]);
-                    u[8] = tmp;
-                    u[7] = Convert.ToInt32(ChildV[0]["F_DeviceCommandIndex"]);
-                    u[1] = Convert.ToInt32(ChildV[0]["F_NumParam1"]);
-                    u[2] = Convert.ToInt32(ChildV[0]["F_NumParam2"]);
-                    u[3] = Convert.ToInt32(ChildV[0]["F_NumParam3"]);
-                    u[4] = Convert.ToInt32(ChildV[0]["F_NumParam4"]);
-                    u[5] = Convert.ToInt32(ChildV[0]["F_NumParam5"]);
-                    u[6] = Convert.ToInt32(ChildV[0]["F_NumParam6"]);
+                    childInfo[9] = Convert.ToInt32(ChildV[0]["F_DeviceIndex"]);
+                    childInfo[8] = tmp;
+                    childInfo[7] = Convert.ToInt32(ChildV[0]["F_DeviceCommandIndex"]);
+                    childInfo[1] = Convert.ToInt32(ChildV[0]["F_NumParam1"]);
+                    childInfo[2] = Convert.ToInt32(ChildV[0]["F_NumParam2"]);
+                    childInfo[3] = Convert.ToInt32(ChildV[0]["F_NumParam3"]);
+                    childInfo[4] = Convert.ToInt32(ChildV[0]["F_NumParam4"]);
+                    childInfo[5] = Convert.ToInt32(ChildV[0]["F_NumParam5"]);
+                    childInfo[6] = Convert.ToInt32(ChildV[0]["F_NumParam6"]);
                 }
                 else
                 {
@@ -2403,18 +2403,18 @@ namespace ControlSystem
                     if (ichild >= 64000)
                     {
                         UpdateMonitorChildIndex(Convert.ToInt32(tmp.ToString() + "01"));
-                        u[0] = Convert.ToInt32(tmp.ToString() + "01");
+                        childInfo[0] = Convert.ToInt32(tmp.ToString() + "01");
 
-                        return u;
+                        return childInfo;
                     }
                     UpdateMonitorChildIndex(ichild);
-                    u[0] = ichild;
-                    return u;
+                    childInfo[0] = ichild;
+                    return childInfo;
                 }
 
                 UpdateMonitorChildIndex(Convert.ToInt32(tmp.ToString() + "01"));
-                u[0] = Convert.ToInt32(tmp.ToString() + "01");
-                return u;
+                childInfo[0] = Convert.ToInt32(tmp.ToString() + "01");
+                return childInfo;
             }
             catch (Exception er)
             {
@@ -2425,9 +2425,9 @@ namespace ControlSystem
             {
                 ChildV = null;
                 dView = null;
-                // Setting u to null only clears the local variable. The array already returned is
-                // unaffected.
-                u = null;
+                // Setting childInfo to null only clears the local variable. The array already
+                // returned is unaffected.
+                childInfo = null;
 
             }
         }
