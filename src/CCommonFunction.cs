@@ -2374,12 +2374,12 @@ namespace ControlSystem
             {
                 ChildV = dbo.ExceSQL("SELECT T_Base_Device.F_DeviceIndex,T_Base_Device.F_DeviceKindIndex,T_Monitor_Task.F_DeviceCommandIndex,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6 FROM T_Monitor_Task,T_Base_Device WHERE (T_Monitor_Task.F_MonitorIndex = " + monitorTaskIndex.ToString() + ") and  (T_Monitor_Task.F_DeviceIndex = T_Base_Device.F_DeviceIndex)").Tables[0].DefaultView;
 
-                int tmp;
+                int deviceKind;
                 if (ChildV.Count > 0)
                 {
-                    tmp = Convert.ToInt32(ChildV[0]["F_DeviceKindIndex"]);
+                    deviceKind = Convert.ToInt32(ChildV[0]["F_DeviceKindIndex"]);
                     childInfo[9] = Convert.ToInt32(ChildV[0]["F_DeviceIndex"]);
-                    childInfo[8] = tmp;
+                    childInfo[8] = deviceKind;
                     childInfo[7] = Convert.ToInt32(ChildV[0]["F_DeviceCommandIndex"]);
                     childInfo[1] = Convert.ToInt32(ChildV[0]["F_NumParam1"]);
                     childInfo[2] = Convert.ToInt32(ChildV[0]["F_NumParam2"]);
@@ -2402,8 +2402,8 @@ namespace ControlSystem
                     // kind 1 restarts at 101. An empty counter uses the same restart value.
                     if (ichild >= 64000)
                     {
-                        UpdateMonitorChildIndex(Convert.ToInt32(tmp.ToString() + "01"));
-                        childInfo[0] = Convert.ToInt32(tmp.ToString() + "01");
+                        UpdateMonitorChildIndex(Convert.ToInt32(deviceKind.ToString() + "01"));
+                        childInfo[0] = Convert.ToInt32(deviceKind.ToString() + "01");
 
                         return childInfo;
                     }
@@ -2412,8 +2412,8 @@ namespace ControlSystem
                     return childInfo;
                 }
 
-                UpdateMonitorChildIndex(Convert.ToInt32(tmp.ToString() + "01"));
-                childInfo[0] = Convert.ToInt32(tmp.ToString() + "01");
+                UpdateMonitorChildIndex(Convert.ToInt32(deviceKind.ToString() + "01"));
+                childInfo[0] = Convert.ToInt32(deviceKind.ToString() + "01");
                 return childInfo;
             }
             catch (Exception er)
