@@ -2460,15 +2460,15 @@ namespace ControlSystem
             try
             {
                 int[] Coordinates = GetCoordinatesFromMonitorTask(MonitorTask);
-                string wtmp = "";
+                string zxy = "";
 
                 if (Coordinates != null)
                 {
                     // Each coordinate is padded to two digits to match the F_ZXY text, e.g. 1, 5,
                     // 12 -> "01-05-12". Values of three or more digits stay as they are.
-                    wtmp = (Coordinates[0].ToString().Length == 1 ? "0" + Coordinates[0].ToString() : Coordinates[0].ToString()) + "-" + (Coordinates[1].ToString().Length == 1 ? "0" + Coordinates[1].ToString() : Coordinates[1].ToString()) + "-" + (Coordinates[2].ToString().Length == 1 ? "0" + Coordinates[2].ToString() : Coordinates[2].ToString());
+                    zxy = (Coordinates[0].ToString().Length == 1 ? "0" + Coordinates[0].ToString() : Coordinates[0].ToString()) + "-" + (Coordinates[1].ToString().Length == 1 ? "0" + Coordinates[1].ToString() : Coordinates[1].ToString()) + "-" + (Coordinates[2].ToString().Length == 1 ? "0" + Coordinates[2].ToString() : Coordinates[2].ToString());
 
-                    dView = dbo.ExceSQL("SELECT F_LaneGateDeviceIndex,F_CorrelDeviceIndex FROM T_Base_Lane_Gate where (T_Base_Lane_Gate.F_ZXY = '" + wtmp + "')").Tables[0].DefaultView;
+                    dView = dbo.ExceSQL("SELECT F_LaneGateDeviceIndex,F_CorrelDeviceIndex FROM T_Base_Lane_Gate where (T_Base_Lane_Gate.F_ZXY = '" + zxy + "')").Tables[0].DefaultView;
                     if (dView.Count > 0)
                     {
                         // A gate that is its own correl device gives 0. No gate gives -1.
@@ -2512,13 +2512,13 @@ namespace ControlSystem
             try
             {
                 int[] Coordinates = GetCoordinatesFromMonitorTask(MonitorTask);
-                string wtmp = "";
+                string zxy = "";
 
                 if (Coordinates != null)
                 {
-                    wtmp = (Coordinates[0].ToString().Length == 1 ? "0" + Coordinates[0].ToString() : Coordinates[0].ToString()) + "-" + (Coordinates[1].ToString().Length == 1 ? "0" + Coordinates[1].ToString() : Coordinates[1].ToString()) + "-" + (Coordinates[2].ToString().Length == 1 ? "0" + Coordinates[2].ToString() : Coordinates[2].ToString());
+                    zxy = (Coordinates[0].ToString().Length == 1 ? "0" + Coordinates[0].ToString() : Coordinates[0].ToString()) + "-" + (Coordinates[1].ToString().Length == 1 ? "0" + Coordinates[1].ToString() : Coordinates[1].ToString()) + "-" + (Coordinates[2].ToString().Length == 1 ? "0" + Coordinates[2].ToString() : Coordinates[2].ToString());
 
-                    dView = dbo.ExceSQL("SELECT * FROM T_Base_Lane_Gate where (T_Base_Lane_Gate.F_ZXY = '" + wtmp + "')").Tables[0].DefaultView;
+                    dView = dbo.ExceSQL("SELECT * FROM T_Base_Lane_Gate where (T_Base_Lane_Gate.F_ZXY = '" + zxy + "')").Tables[0].DefaultView;
                     if (dView.Count > 0)
                     {
                         result[0] = dView[0]["F_LaneGateDeviceIndex"].ToString();
