@@ -2871,22 +2871,22 @@ namespace ControlSystem
         {
 
             char[] sep = { '-' };
-            string[] s11 = FCELLCODE.Split(sep);
+            string[] cellParts = FCELLCODE.Split(sep);
 
             // At least three parts (z-x-y) are required, and all of them must be numeric.
-            if (s11.GetUpperBound(0) < 2)//说明传进来的货位cellcode不是一个标准完整的货位,
+            if (cellParts.GetUpperBound(0) < 2)//说明传进来的货位cellcode不是一个标准完整的货位,
                 return false;
 
-            int[] g11 = new int[s11.GetUpperBound(0) + 1];
+            int[] g11 = new int[cellParts.GetUpperBound(0) + 1];
             int ii;
             DataView dataView = null;
 
 
             try
             {
-                for (ii = s11.GetLowerBound(0); ii <= s11.GetUpperBound(0); ii++)
+                for (ii = cellParts.GetLowerBound(0); ii <= cellParts.GetUpperBound(0); ii++)
                 {
-                    g11[ii] = Convert.ToInt32(s11[ii]);
+                    g11[ii] = Convert.ToInt32(cellParts[ii]);
                 }
                 // Only the first three parts are used, as z, x and y.
                 dataView = dbo.ExceSQL("SELECT FWAREHOUSE, FCELLCODE, FCELLSTATUS  FROM ST_CELL Where FWAREHOUSE='" + SqlText(FWAREHOUSE)
@@ -2925,21 +2925,21 @@ namespace ControlSystem
         public bool QueryCellStatusIfAccord(string FWAREHOUSE, int FLaneWay, string FCELLCODE, string IOType)
         {
             char[] sep = { '-' };
-            string[] s11 = FCELLCODE.Split(sep);
+            string[] cellParts = FCELLCODE.Split(sep);
 
-            if (s11.GetUpperBound(0) < 2)//说明传进来的货位cellcode不是一个标准完整的货位,
+            if (cellParts.GetUpperBound(0) < 2)//说明传进来的货位cellcode不是一个标准完整的货位,
                 return false;
 
-            int[] g11 = new int[s11.GetUpperBound(0) + 1];
+            int[] g11 = new int[cellParts.GetUpperBound(0) + 1];
             int ii;
             DataView dataView = null;
 
 
             try
             {
-                for (ii = s11.GetLowerBound(0); ii <= s11.GetUpperBound(0); ii++)
+                for (ii = cellParts.GetLowerBound(0); ii <= cellParts.GetUpperBound(0); ii++)
                 {
-                    g11[ii] = Convert.ToInt32(s11[ii]);
+                    g11[ii] = Convert.ToInt32(cellParts[ii]);
                 }
 
                 // IOType "1" needs an empty cell (status '0'). Any other value needs an occupied
@@ -2991,16 +2991,16 @@ namespace ControlSystem
         public void SetCellStatus(string FWAREHOUSE, int FLaneWay, string FCELLCODE, string FCELLSTATUS)
         {
             char[] sep = { '-' };
-            string[] s11 = FCELLCODE.Split(sep);
+            string[] cellParts = FCELLCODE.Split(sep);
             // The code is not checked for three parts here, unlike the Query methods, so a short
             // code throws IndexOutOfRangeException.
-            int[] g11 = new int[s11.GetUpperBound(0) + 1];
+            int[] g11 = new int[cellParts.GetUpperBound(0) + 1];
             try
             {
                 int ii;
-                for (ii = s11.GetLowerBound(0); ii <= s11.GetUpperBound(0); ii++)
+                for (ii = cellParts.GetLowerBound(0); ii <= cellParts.GetUpperBound(0); ii++)
                 {
-                    g11[ii] = Convert.ToInt32(s11[ii]);
+                    g11[ii] = Convert.ToInt32(cellParts[ii]);
                 }
 
                 dbo.ExceSQL("UPDATE ST_CELL SET  FCELLSTATUS ='" + SqlText(FCELLSTATUS) + "' where  FWAREHOUSE='" + SqlText(FWAREHOUSE)
@@ -3016,7 +3016,7 @@ namespace ControlSystem
             finally
             {
                 sep = null;
-                s11 = null;
+                cellParts = null;
                 g11 = null;
             }
         }
@@ -3031,14 +3031,14 @@ namespace ControlSystem
         public bool QueryRunStatusIfAccord(string FWAREHOUSE, int FLaneWay, string FCELLCODE)
         {
             char[] sep = { '-' };
-            string[] s11 = FCELLCODE.Split(sep);
-            int[] g11 = new int[s11.GetUpperBound(0) + 1];
+            string[] cellParts = FCELLCODE.Split(sep);
+            int[] g11 = new int[cellParts.GetUpperBound(0) + 1];
             DataView dataView;
             try
             {
-                for (int z = s11.GetLowerBound(0); z <= s11.GetUpperBound(0); z++)
+                for (int z = cellParts.GetLowerBound(0); z <= cellParts.GetUpperBound(0); z++)
                 {
-                    g11[z] = Convert.ToInt32(s11[z]);
+                    g11[z] = Convert.ToInt32(cellParts[z]);
                 }
 
                 dataView = dbo.ExceSQL("SELECT FWAREHOUSE, FCELLCODE, FCELLSTATUS  FROM ST_CELL Where FWAREHOUSE='" + SqlText(FWAREHOUSE) + "'"
@@ -3058,7 +3058,7 @@ namespace ControlSystem
             finally
             {
                 sep = null;
-                s11 = null;
+                cellParts = null;
                 g11 = null;
                 dataView = null;
             }
@@ -3074,14 +3074,14 @@ namespace ControlSystem
         public void SetRunStatus(string FWAREHOUSE, int FLaneWay, string FCELLCODE, string FRUNSTATUS)
         {
             char[] sep = { '-' };
-            string[] s11 = FCELLCODE.Split(sep);
-            int[] g11 = new int[s11.GetUpperBound(0) + 1];
+            string[] cellParts = FCELLCODE.Split(sep);
+            int[] g11 = new int[cellParts.GetUpperBound(0) + 1];
 
             try
             {
-                for (int i = s11.GetLowerBound(0); i <= s11.GetUpperBound(0); i++)
+                for (int i = cellParts.GetLowerBound(0); i <= cellParts.GetUpperBound(0); i++)
                 {
-                    g11[i] = Convert.ToInt32(s11[i]);
+                    g11[i] = Convert.ToInt32(cellParts[i]);
                 }
 
 
@@ -3098,7 +3098,7 @@ namespace ControlSystem
             finally
             {
                 sep = null;
-                s11 = null;
+                cellParts = null;
                 g11 = null;
             }
         }
