@@ -2877,7 +2877,7 @@ namespace ControlSystem
             if (cellParts.GetUpperBound(0) < 2)//说明传进来的货位cellcode不是一个标准完整的货位,
                 return false;
 
-            int[] g11 = new int[cellParts.GetUpperBound(0) + 1];
+            int[] cellCoords = new int[cellParts.GetUpperBound(0) + 1];
             int ii;
             DataView dataView = null;
 
@@ -2886,12 +2886,12 @@ namespace ControlSystem
             {
                 for (ii = cellParts.GetLowerBound(0); ii <= cellParts.GetUpperBound(0); ii++)
                 {
-                    g11[ii] = Convert.ToInt32(cellParts[ii]);
+                    cellCoords[ii] = Convert.ToInt32(cellParts[ii]);
                 }
                 // Only the first three parts are used, as z, x and y.
                 dataView = dbo.ExceSQL("SELECT FWAREHOUSE, FCELLCODE, FCELLSTATUS  FROM ST_CELL Where FWAREHOUSE='" + SqlText(FWAREHOUSE)
                     + "'  and FLaneWay=" + FLaneWay.ToString()
-                    + "  and F_Z=" + g11[0].ToString() + " and F_X=" + g11[1].ToString() + " and F_Y=" + g11[2].ToString() + "  ").Tables[0].DefaultView
+                    + "  and F_Z=" + cellCoords[0].ToString() + " and F_X=" + cellCoords[1].ToString() + " and F_Y=" + cellCoords[2].ToString() + "  ").Tables[0].DefaultView
                     ;
                 if (dataView.Count > 0)
                 {
@@ -2930,7 +2930,7 @@ namespace ControlSystem
             if (cellParts.GetUpperBound(0) < 2)//说明传进来的货位cellcode不是一个标准完整的货位,
                 return false;
 
-            int[] g11 = new int[cellParts.GetUpperBound(0) + 1];
+            int[] cellCoords = new int[cellParts.GetUpperBound(0) + 1];
             int ii;
             DataView dataView = null;
 
@@ -2939,7 +2939,7 @@ namespace ControlSystem
             {
                 for (ii = cellParts.GetLowerBound(0); ii <= cellParts.GetUpperBound(0); ii++)
                 {
-                    g11[ii] = Convert.ToInt32(cellParts[ii]);
+                    cellCoords[ii] = Convert.ToInt32(cellParts[ii]);
                 }
 
                 // IOType "1" needs an empty cell (status '0'). Any other value needs an occupied
@@ -2948,7 +2948,7 @@ namespace ControlSystem
                 {
                     dataView = dbo.ExceSQL("SELECT FWAREHOUSE, FCELLCODE, FCELLSTATUS  FROM ST_CELL Where FWAREHOUSE='" + SqlText(FWAREHOUSE)
                                         + "'  and FLaneWay=" + FLaneWay.ToString()
-                                        + "  and F_Z=" + g11[0].ToString() + " and F_X=" + g11[1].ToString() + " and F_Y=" + g11[2].ToString() + "  and FCELLSTATUS='0'").Tables[0].DefaultView;
+                                        + "  and F_Z=" + cellCoords[0].ToString() + " and F_X=" + cellCoords[1].ToString() + " and F_Y=" + cellCoords[2].ToString() + "  and FCELLSTATUS='0'").Tables[0].DefaultView;
 
                     if (dataView.Count > 0)
                     {
@@ -2960,7 +2960,7 @@ namespace ControlSystem
                 {
                     dataView = dbo.ExceSQL("SELECT FWAREHOUSE, FCELLCODE, FCELLSTATUS  FROM ST_CELL Where FWAREHOUSE='" + SqlText(FWAREHOUSE)
                         + "'  and FLaneWay=" + FLaneWay.ToString()
-                        + "  and F_Z='" + g11[0].ToString() + "' and F_X='" + g11[1].ToString() + "' and F_Y='" + g11[2].ToString() + "'  and FCELLSTATUS='1'").Tables[0].DefaultView;
+                        + "  and F_Z='" + cellCoords[0].ToString() + "' and F_X='" + cellCoords[1].ToString() + "' and F_Y='" + cellCoords[2].ToString() + "'  and FCELLSTATUS='1'").Tables[0].DefaultView;
                     if (dataView.Count > 0)
                     {
                         return true;
@@ -2994,18 +2994,18 @@ namespace ControlSystem
             string[] cellParts = FCELLCODE.Split(sep);
             // The code is not checked for three parts here, unlike the Query methods, so a short
             // code throws IndexOutOfRangeException.
-            int[] g11 = new int[cellParts.GetUpperBound(0) + 1];
+            int[] cellCoords = new int[cellParts.GetUpperBound(0) + 1];
             try
             {
                 int ii;
                 for (ii = cellParts.GetLowerBound(0); ii <= cellParts.GetUpperBound(0); ii++)
                 {
-                    g11[ii] = Convert.ToInt32(cellParts[ii]);
+                    cellCoords[ii] = Convert.ToInt32(cellParts[ii]);
                 }
 
                 dbo.ExceSQL("UPDATE ST_CELL SET  FCELLSTATUS ='" + SqlText(FCELLSTATUS) + "' where  FWAREHOUSE='" + SqlText(FWAREHOUSE)
                          + "'  and FLaneWay=" + FLaneWay.ToString()
-                         + "  and F_Z='" + g11[0].ToString() + "' and F_X='" + g11[1].ToString() + "' and F_Y='" + g11[2].ToString() + "' ");
+                         + "  and F_Z='" + cellCoords[0].ToString() + "' and F_X='" + cellCoords[1].ToString() + "' and F_Y='" + cellCoords[2].ToString() + "' ");
 
 
             }
@@ -3017,7 +3017,7 @@ namespace ControlSystem
             {
                 sep = null;
                 cellParts = null;
-                g11 = null;
+                cellCoords = null;
             }
         }
 
@@ -3032,18 +3032,18 @@ namespace ControlSystem
         {
             char[] sep = { '-' };
             string[] cellParts = FCELLCODE.Split(sep);
-            int[] g11 = new int[cellParts.GetUpperBound(0) + 1];
+            int[] cellCoords = new int[cellParts.GetUpperBound(0) + 1];
             DataView dataView;
             try
             {
                 for (int z = cellParts.GetLowerBound(0); z <= cellParts.GetUpperBound(0); z++)
                 {
-                    g11[z] = Convert.ToInt32(cellParts[z]);
+                    cellCoords[z] = Convert.ToInt32(cellParts[z]);
                 }
 
                 dataView = dbo.ExceSQL("SELECT FWAREHOUSE, FCELLCODE, FCELLSTATUS  FROM ST_CELL Where FWAREHOUSE='" + SqlText(FWAREHOUSE) + "'"
                     + " and FLaneWay=" + FLaneWay.ToString()
-                    + "  and F_Z='" + g11[0].ToString() + "' and F_X='" + g11[1].ToString() + "' and F_Y='" + g11[2].ToString() + "' and FRUNSTATUS='0'").Tables[0].DefaultView
+                    + "  and F_Z='" + cellCoords[0].ToString() + "' and F_X='" + cellCoords[1].ToString() + "' and F_Y='" + cellCoords[2].ToString() + "' and FRUNSTATUS='0'").Tables[0].DefaultView
                     ;
                 if (dataView.Count > 0)
                 {
@@ -3059,7 +3059,7 @@ namespace ControlSystem
             {
                 sep = null;
                 cellParts = null;
-                g11 = null;
+                cellCoords = null;
                 dataView = null;
             }
         }
@@ -3075,19 +3075,19 @@ namespace ControlSystem
         {
             char[] sep = { '-' };
             string[] cellParts = FCELLCODE.Split(sep);
-            int[] g11 = new int[cellParts.GetUpperBound(0) + 1];
+            int[] cellCoords = new int[cellParts.GetUpperBound(0) + 1];
 
             try
             {
                 for (int i = cellParts.GetLowerBound(0); i <= cellParts.GetUpperBound(0); i++)
                 {
-                    g11[i] = Convert.ToInt32(cellParts[i]);
+                    cellCoords[i] = Convert.ToInt32(cellParts[i]);
                 }
 
 
                 dbo.ExceSQL("UPDATE ST_CELL SET  FRUNSTATUS  ='" + SqlText(FRUNSTATUS) + "' where  FWAREHOUSE='" + SqlText(FWAREHOUSE)
                    + "' and FLaneWay=" + FLaneWay.ToString()
-                   + " and F_Z='" + g11[0].ToString() + "' and F_X='" + g11[1].ToString() + "' and F_Y='" + g11[2].ToString() + "'");
+                   + " and F_Z='" + cellCoords[0].ToString() + "' and F_X='" + cellCoords[1].ToString() + "' and F_Y='" + cellCoords[2].ToString() + "'");
 
             }
 
@@ -3099,7 +3099,7 @@ namespace ControlSystem
             {
                 sep = null;
                 cellParts = null;
-                g11 = null;
+                cellCoords = null;
             }
         }
 
