@@ -3355,8 +3355,8 @@ namespace ControlSystem
                 {
                     char[] sep = { ';' };
                     string[] sDev = Devices.Split(sep);
-                    int aa = sDev.Length;
-                    for (int z = 0; z < aa; z++)
+                    int deviceCount = sDev.Length;
+                    for (int z = 0; z < deviceCount; z++)
                     {
 
                         int devicdx = Convert.ToInt32(sDev[z]);
