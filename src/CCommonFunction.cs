@@ -73,7 +73,7 @@ namespace ControlSystem
                 // commands for the same device.
                 string[] sOrders = drv["F_Orders"].ToString().Split(sep);
 
-                string tds;
+                string deviceCommand;
 
 
                 int Monitortaskindex = 0;
@@ -81,26 +81,26 @@ namespace ControlSystem
 
 
                 DataView dTemp;
-                int[] tWarTmp = new int[6], fWarTmpArry = new int[6];
+                int[] stackerCoords = new int[6], vehicleCoords = new int[6];
                 string sOperater;
                 string sParm;
-                int oPlan, iPlan;
+                int endDevice, ioType;
                 string sCreateMonitorTask;
-                string[] ARRY;
+                string[] deviceCommandParts;
                 
 
                 #region 创建调度任务具有独立性的子任务
                 //这些任务可以在引起监控任务的设备动作之外的设备响应指令
 
                 //阻塞任务
-                tds = GetBlockDevice(Convert.ToInt32(drv["F_DetailIndex"]));
+                deviceCommand = GetBlockDevice(Convert.ToInt32(drv["F_DetailIndex"]));
                 // The blocking entry has the form "device-command". Both parts must convert to
                 // Int32, or the conversion throws and the outer catch rethrows.
-                if (tds != null && tds != "")
+                if (deviceCommand != null && deviceCommand != "")
                 {
                     //防止在相同条件下，内部搬运任务出现重复的监控任务
-                    ARRY = tds.Split(csep);
-                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(ARRY[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(ARRY[1]).ToString();
+                    deviceCommandParts = deviceCommand.Split(csep);
+                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(deviceCommandParts[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(deviceCommandParts[1]).ToString();
                     dTemp = dbo.ExceSQL(sCreateMonitorTask).Tables[0].DefaultView;
                     // If this manage task already has a command for the same device and command
                     // number, e.g. from an earlier detail with the same blocking device, no second
@@ -112,7 +112,7 @@ namespace ControlSystem
                         {
                             // Independent commands get level 1, detail index 0, status 0 and state 0.
                             // They carry no coordinates.
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(deviceCommandParts[0]).ToString() + "," + Convert.ToInt32(deviceCommandParts[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
                             dbo.ExceSQL(sOperater);
                         }
                         else
@@ -126,20 +126,20 @@ namespace ControlSystem
                 }
 
                 //前置触发任务
-                tds = GetAheadTriggerDevice(Convert.ToInt32(drv["F_DetailIndex"]));
-                if (tds != null && tds != "")
+                deviceCommand = GetAheadTriggerDevice(Convert.ToInt32(drv["F_DetailIndex"]));
+                if (deviceCommand != null && deviceCommand != "")
                 {
                     // This uses the same "device-command" format and the same duplicate check as
                     // the blocking entry above.
-                    ARRY = tds.Split(csep);
-                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(ARRY[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(ARRY[1]).ToString();
+                    deviceCommandParts = deviceCommand.Split(csep);
+                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(deviceCommandParts[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(deviceCommandParts[1]).ToString();
                     dTemp = dbo.ExceSQL(sCreateMonitorTask).Tables[0].DefaultView;
                     if (dTemp.Count == 0)
                     {
                         Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
                         if (Monitortaskindex > 0)
                         {
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(deviceCommandParts[0]).ToString() + "," + Convert.ToInt32(deviceCommandParts[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
                             dbo.ExceSQL(sOperater);
                         }
                         else
@@ -151,21 +151,21 @@ namespace ControlSystem
                 }
 
                 //关联任务
-                tds = GetAssociateDevice(Convert.ToInt32(dbo.GetSingle("SELECT MIN(F_MonitorIndex) FROM T_Monitor_Task WHERE F_ManageTaskIndex=@p0 AND F_ManageTaskKindIndex=@p1 AND F_DetailIndex=@p2", managerTaskIndex, managerTaskKindIndex, Convert.ToInt32(drv["F_DetailIndex"]))));
-                if (tds != null && tds != "")
+                deviceCommand = GetAssociateDevice(Convert.ToInt32(dbo.GetSingle("SELECT MIN(F_MonitorIndex) FROM T_Monitor_Task WHERE F_ManageTaskIndex=@p0 AND F_ManageTaskKindIndex=@p1 AND F_DetailIndex=@p2", managerTaskIndex, managerTaskKindIndex, Convert.ToInt32(drv["F_DetailIndex"]))));
+                if (deviceCommand != null && deviceCommand != "")
                 {
                     // GetAssociateDevice is given this manage task's command of this detail (0
                     // when it has none yet), so only its own associate is followed. The result has
                     // the "device-command" form.
-                    ARRY = tds.Split(csep);
-                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(ARRY[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(ARRY[1]).ToString();
+                    deviceCommandParts = deviceCommand.Split(csep);
+                    sCreateMonitorTask = "SELECT F_ManageTaskIndex, F_ManageTaskKindIndex, F_DetailIndex FROM T_Monitor_Task Where F_ManageTaskIndex=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString() + " and F_DeviceIndex=" + Convert.ToInt32(deviceCommandParts[0]).ToString() + " and F_DeviceCommandIndex=" + Convert.ToInt32(deviceCommandParts[1]).ToString();
                     dTemp = dbo.ExceSQL(sCreateMonitorTask).Tables[0].DefaultView;
                     if (dTemp.Count == 0)
                     {
                         Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
                         if (Monitortaskindex > 0)
                         {
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(ARRY[0]).ToString() + "," + Convert.ToInt32(ARRY[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt32(deviceCommandParts[0]).ToString() + "," + Convert.ToInt32(deviceCommandParts[1]).ToString() + ",0,0,0,'" + System.DateTime.Now.ToString() + "')";
                             dbo.ExceSQL(sOperater);
                         }
                         else
@@ -200,8 +200,8 @@ namespace ControlSystem
                         // The stacker needs six coordinates: pickup z, x, y in [0..2] and drop-off
                         // z, x, y in [3..5]. null means the route or manage task could not supply
                         // them.
-                        tWarTmp = GetCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出巷道坐标
-                        if (tWarTmp == null)
+                        stackerCoords = GetCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出巷道坐标
+                        if (stackerCoords == null)
                         {
                             _DisassembleTaskError = "分解堆垛机任务时，无法获得堆垛机设备的取、送地址坐标！";
                             return false;
@@ -213,7 +213,7 @@ namespace ControlSystem
                             // The device, command and detail values go through Convert.ToInt16. A
                             // value above 32767 throws OverflowException, which the outer catch
                             // rethrows.
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + tWarTmp[0].ToString() + "," + tWarTmp[1].ToString() + "," + tWarTmp[2].ToString() + "," + tWarTmp[3].ToString() + "," + tWarTmp[4].ToString() + "," + tWarTmp[5].ToString() + ")";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + stackerCoords[0].ToString() + "," + stackerCoords[1].ToString() + "," + stackerCoords[2].ToString() + "," + stackerCoords[3].ToString() + "," + stackerCoords[4].ToString() + "," + stackerCoords[5].ToString() + ")";
                             dbo.ExceSQL(sOperater);
                         }
                         else
@@ -226,8 +226,8 @@ namespace ControlSystem
                     {
                         // The AGV coordinates come from the F_Address entries in T_Base_AGV_Gate
                         // for the carrier devices before and after this one on the route.
-                        fWarTmpArry = GetAGVCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出AGV绝对坐标
-                        if (fWarTmpArry == null)
+                        vehicleCoords = GetAGVCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出AGV绝对坐标
+                        if (vehicleCoords == null)
                         {
                             _DisassembleTaskError = "分解AGV任务时，无法获得AGV设备的取、送地址坐标！";
                             return false;
@@ -236,7 +236,7 @@ namespace ControlSystem
                         Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
                         if (Monitortaskindex > 0)
                         {
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + fWarTmpArry[0].ToString() + "," + fWarTmpArry[1].ToString() + "," + fWarTmpArry[2].ToString() + "," + fWarTmpArry[3].ToString() + "," + fWarTmpArry[4].ToString() + "," + fWarTmpArry[5].ToString() + ")";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + vehicleCoords[0].ToString() + "," + vehicleCoords[1].ToString() + "," + vehicleCoords[2].ToString() + "," + vehicleCoords[3].ToString() + "," + vehicleCoords[4].ToString() + "," + vehicleCoords[5].ToString() + ")";
                             dbo.ExceSQL(sOperater);
                         }
                         else
@@ -249,8 +249,8 @@ namespace ControlSystem
                     {
                         // For an RGV only the pickup address [1] and the drop-off address [4] are
                         // filled in; the other params are written as 0.
-                        fWarTmpArry = GetRGVCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出RGV绝对坐标
-                        if (fWarTmpArry == null)
+                        vehicleCoords = GetRGVCoordinate(drv, managerTaskIndex, managerTaskKindIndex); //取出RGV绝对坐标
+                        if (vehicleCoords == null)
                         {
                             _DisassembleTaskError = "分解RGV任务时，无法获得RGV设备的取、送地址坐标！";
                             return false;
@@ -259,7 +259,7 @@ namespace ControlSystem
                         Monitortaskindex = GetMonitorIndex(managerTaskIndex, managerTaskKindIndex);
                         if (Monitortaskindex > 0)
                         {
-                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + fWarTmpArry[0].ToString() + "," + fWarTmpArry[1].ToString() + "," + fWarTmpArry[2].ToString() + "," + fWarTmpArry[3].ToString() + "," + fWarTmpArry[4].ToString() + "," + fWarTmpArry[5].ToString() + ")";
+                            sOperater = "INSERT INTO T_Monitor_Task (F_ManageTaskIndex, F_ManageTaskKindIndex, F_MonitorIndex,  F_MonitorTaskLevel, F_DeviceIndex, F_DeviceCommandIndex,F_DetailIndex,F_Status, F_DeviceStateIndex, F_StartTime,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6) VALUES (" + managerTaskIndex.ToString() + "," + managerTaskKindIndex.ToString() + "," + Monitortaskindex.ToString() + ",1," + Convert.ToInt16(drv["F_DeviceIndex"]).ToString() + "," + Convert.ToInt16(sOrders[i]).ToString() + "," + Convert.ToInt16(drv["F_DetailIndex"]).ToString() + ",0,0,'" + System.DateTime.Now.ToString() + "'," + vehicleCoords[0].ToString() + "," + vehicleCoords[1].ToString() + "," + vehicleCoords[2].ToString() + "," + vehicleCoords[3].ToString() + "," + vehicleCoords[4].ToString() + "," + vehicleCoords[5].ToString() + ")";
                             dbo.ExceSQL(sOperater);
                         }
                         else
@@ -324,14 +324,14 @@ namespace ControlSystem
                                     // T_Manage_Task表的完成状态置为'1'
                                     dbo.ExceSQL("update T_Manage_Task set FIntoStepOK='1' where FID=" + managerTaskIndex.ToString() + " and F_ManageTaskKindIndex=" + managerTaskKindIndex.ToString());
 
-                                    oPlan = Convert.ToInt32(dTemp[0]["FENDDEVICE"]);
+                                    endDevice = Convert.ToInt32(dTemp[0]["FENDDEVICE"]);
                                     // GetIOType returns a string. An empty string here makes
                                     // Convert.ToInt32 throw.
-                                    iPlan = Convert.ToInt32(GetIOType(dTemp[0]["FCONTROLTASKTYPE"].ToString()));
+                                    ioType = Convert.ToInt32(GetIOType(dTemp[0]["FCONTROLTASKTYPE"].ToString()));
 
                                     // IfStartNode=false makes the search continue after this
                                     // device rather than start from the route's first step.
-                                    StepsRouteSearch(false, managerTaskIndex, managerTaskKindIndex, iPlan, Convert.ToInt32(drv["F_DeviceIndex"]), oPlan);
+                                    StepsRouteSearch(false, managerTaskIndex, managerTaskKindIndex, ioType, Convert.ToInt32(drv["F_DeviceIndex"]), endDevice);
                                 }
                             }
                         }
@@ -652,7 +652,7 @@ namespace ControlSystem
             if (uView.Count > 0)
             {
                 int i = 0;
-                string[] cARRY;
+                string[] cellParts;
 
                 string KindIndex = GetIOType(uView[0]["FCONTROLTASKTYPE"].ToString());
                 if (KindIndex == "")
@@ -689,10 +689,10 @@ namespace ControlSystem
                                 if (dataSet1.Tables[0].DefaultView.Count > 0)
                                 {
                                     // F_ZXY is "z-x-y" and needs at least three numeric parts.
-                                    cARRY = dataSet1.Tables[0].DefaultView[0]["F_ZXY"].ToString().Split(csep);
-                                    wordResult[0] = Convert.ToInt32(cARRY[0]);
-                                    wordResult[1] = Convert.ToInt32(cARRY[1]);
-                                    wordResult[2] = Convert.ToInt32(cARRY[2]);
+                                    cellParts = dataSet1.Tables[0].DefaultView[0]["F_ZXY"].ToString().Split(csep);
+                                    wordResult[0] = Convert.ToInt32(cellParts[0]);
+                                    wordResult[1] = Convert.ToInt32(cellParts[1]);
+                                    wordResult[2] = Convert.ToInt32(cellParts[2]);
 
 
 
@@ -710,10 +710,10 @@ namespace ControlSystem
                         csep[0] = '-';
                         // The drop-off comes from FENDCELL in "z-x-y" form. It must have three
                         // parts, or an IndexOutOfRangeException is thrown.
-                        cARRY = uView[0]["FENDCELL"].ToString().Split(csep);
+                        cellParts = uView[0]["FENDCELL"].ToString().Split(csep);
                         for (int j = 0; j <= 2; j++)
                         {
-                            wordResult[j + 3] = Convert.ToInt32(cARRY[j]);
+                            wordResult[j + 3] = Convert.ToInt32(cellParts[j]);
                         }
 
 
@@ -731,10 +731,10 @@ namespace ControlSystem
                                 dataSet1 = dbo.ExceSQL("select * from T_Base_Lane_Gate where F_LaneGateDeviceIndex=" + Convert.ToInt32(dataSet2.Tables[0].DefaultView[0]["F_DeviceIndex"]).ToString());
                                 if (dataSet1.Tables[0].DefaultView.Count > 0)
                                 {
-                                    cARRY = dataSet1.Tables[0].DefaultView[0]["F_ZXY"].ToString().Split(csep);
-                                    wordResult[3] = Convert.ToInt32(cARRY[0]);
-                                    wordResult[4] = Convert.ToInt32(cARRY[1]);
-                                    wordResult[5] = Convert.ToInt32(cARRY[2]);
+                                    cellParts = dataSet1.Tables[0].DefaultView[0]["F_ZXY"].ToString().Split(csep);
+                                    wordResult[3] = Convert.ToInt32(cellParts[0]);
+                                    wordResult[4] = Convert.ToInt32(cellParts[1]);
+                                    wordResult[5] = Convert.ToInt32(cellParts[2]);
                                 }
                                 else
                                     return null;
@@ -752,10 +752,10 @@ namespace ControlSystem
 
                         //取货地址取F_StartCell
                         csep[0] = '-';
-                        cARRY = uView[0]["FSTARTCELL"].ToString().Split(csep);
+                        cellParts = uView[0]["FSTARTCELL"].ToString().Split(csep);
                         for (int j = 0; j <= 2; j++)
                         {
-                            wordResult[j] = Convert.ToInt32(cARRY[j]);
+                            wordResult[j] = Convert.ToInt32(cellParts[j]);
                         }
 
                         break;
@@ -763,18 +763,18 @@ namespace ControlSystem
                         csep[0] = '-';
                         // A side transfer takes both ends straight from the manage task's cells
                         // and never looks at the route.
-                        cARRY = uView[0]["FSTARTCELL"].ToString().Split(csep);
+                        cellParts = uView[0]["FSTARTCELL"].ToString().Split(csep);
                         for (int j = 0; j <= 2; j++)
                         {
-                            wordResult[j] = Convert.ToInt32(cARRY[j]);
+                            wordResult[j] = Convert.ToInt32(cellParts[j]);
                         }
 
 
                         csep[0] = '-';
-                        cARRY = uView[0]["FENDCELL"].ToString().Split(csep);
+                        cellParts = uView[0]["FENDCELL"].ToString().Split(csep);
                         for (int j = 0; j <= 2; j++)
                         {
-                            wordResult[j + 3] = Convert.ToInt32(cARRY[j]);
+                            wordResult[j + 3] = Convert.ToInt32(cellParts[j]);
                         }
 
 
@@ -1931,7 +1931,7 @@ namespace ControlSystem
             {
                 // GetDeviceInfo must return an object. This also leaves devinfo pointing at
                 // devIdx, which SendOrderSuccess relies on.
-                devinfo = (Model.MDevice)Model.CGetInfo.GetDeviceInfo(devIdx);
+                devinfo = Model.CGetInfo.GetDeviceInfo(devIdx);
                 return devinfo.DeviceKind;
             }
             catch (Exception er)
@@ -1993,8 +1993,8 @@ namespace ControlSystem
         /// <param name="detailidx"></param>
         public void SendOrderSuccess(int taskKindIndex, int Managefid, int MonirotIdx, int deviceidx, int detailidx)
         {
-            string mr = "";
-            string tds = "";
+            string associateDevice = "";
+            string lockedDevices = "";
             char[] sep = new char[1];
             sep[0] = ';';
             string[] sOrders;
@@ -2002,7 +2002,7 @@ namespace ControlSystem
 
             try
             {
-                int dTkin = GetDeviceKindIdx(deviceidx);
+                int deviceKind = GetDeviceKindIdx(deviceidx);
                 int order = GetDeviceOrderFromMonitor(MonirotIdx);
                 // The "u" pattern formats the local time as-is and appends 'Z'. Trimming the last
                 // character removes the 'Z'.
@@ -2017,7 +2017,7 @@ namespace ControlSystem
                 // also left unlocked.
                 if (taskKindIndex != 4) // 不是回区域任务时锁定
                 {
-                    switch (dTkin)
+                    switch (deviceKind)
                     {
                         case 5://带立即回复指令的设备
                         case 6://带立即回复指令的设备
@@ -2037,7 +2037,7 @@ namespace ControlSystem
                 #endregion
 
                 // 如果是堆垛机执行指令
-                if (dTkin == 1)
+                if (deviceKind == 1)
                 {
                     dView = dbo.ExceSQL("SELECT F_LaneDeviceIndex,F_StackIndex  FROM T_Base_LaneInfo where F_StackIndex=" + deviceidx.ToString()).Tables[0].DefaultView;//找相应堆垛机的巷道口
                     int lanewayindex = 0;
@@ -2054,7 +2054,7 @@ namespace ControlSystem
 
                 if (taskKindIndex != 4) // 不是回区域任务时锁定
                 {
-                    if (dTkin == 4 || dTkin == 1) // 判定是堆垛机或RGV
+                    if (deviceKind == 4 || deviceKind == 1) // 判定是堆垛机或RGV
                     {
                         // The reservation is the kind and the fid joined as text, e.g. kind 1 and
                         // fid 23 give 123.
@@ -2079,29 +2079,29 @@ namespace ControlSystem
                 }
 
                 //获得需要联动的设备
-                mr = GetAssociateDevice(MonirotIdx);
-                if (mr == "")
-                    mr = null;
-                if (mr != null)
+                associateDevice = GetAssociateDevice(MonirotIdx);
+                if (associateDevice == "")
+                    associateDevice = null;
+                if (associateDevice != null)
                 {
                     sep[0] = '-';
-                    sOrders = mr.Split(sep);
+                    sOrders = associateDevice.Split(sep);
                     // Only the device part of the associate's "device-command" is kept, so it can
                     // be excluded from locking.
-                    mr = sOrders[0];
+                    associateDevice = sOrders[0];
                 }
 
                 //被锁定设备的状态锁定为执行
                 sep[0] = ';';
-                tds = GetLockedDeviceIndex(MonirotIdx);
-                if (tds != "")
+                lockedDevices = GetLockedDeviceIndex(MonirotIdx);
+                if (lockedDevices != "")
                 {
-                    sOrders = tds.Split(sep);
+                    sOrders = lockedDevices.Split(sep);
                     for (int i = sOrders.GetLowerBound(0); i <= sOrders.GetUpperBound(0); i++)
                     {
-                        // With no associate, mr is null and Convert.ToInt32 gives 0. Every listed
-                        // device must convert, or the method throws.
-                        dbo.ExceSQL("update T_Base_device set F_LockedState=" + MonirotIdx.ToString() + " where F_DeviceIndex=" + Convert.ToInt32(sOrders[i]).ToString() + "and F_DeviceIndex<>" + Convert.ToInt32(mr).ToString());
+                        // With no associate, associateDevice is null and Convert.ToInt32 gives 0. Every
+                        // listed device must convert, or the method throws.
+                        dbo.ExceSQL("update T_Base_device set F_LockedState=" + MonirotIdx.ToString() + " where F_DeviceIndex=" + Convert.ToInt32(sOrders[i]).ToString() + "and F_DeviceIndex<>" + Convert.ToInt32(associateDevice).ToString());
                     }
                 }
 
@@ -2367,26 +2367,26 @@ namespace ControlSystem
             DataView dView = null;
             // The layout is [0] child index, [1..6] NumParam1..6, [7] command, [8] device kind,
             // [9] device.
-            int[] u = new int[10];
+            int[] childInfo = new int[10];
             DataView ChildV = null;
 
             try
             {
                 ChildV = dbo.ExceSQL("SELECT T_Base_Device.F_DeviceIndex,T_Base_Device.F_DeviceKindIndex,T_Monitor_Task.F_DeviceCommandIndex,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6 FROM T_Monitor_Task,T_Base_Device WHERE (T_Monitor_Task.F_MonitorIndex = " + monitorTaskIndex.ToString() + ") and  (T_Monitor_Task.F_DeviceIndex = T_Base_Device.F_DeviceIndex)").Tables[0].DefaultView;
 
-                int tmp;
+                int deviceKind;
                 if (ChildV.Count > 0)
                 {
-                    tmp = Convert.ToInt32(ChildV[0]["F_DeviceKindIndex"]);
-                    u[9] = Convert.ToInt32(ChildV[0]["F_DeviceIndex"]);
-                    u[8] = tmp;
-                    u[7] = Convert.ToInt32(ChildV[0]["F_DeviceCommandIndex"]);
-                    u[1] = Convert.ToInt32(ChildV[0]["F_NumParam1"]);
-                    u[2] = Convert.ToInt32(ChildV[0]["F_NumParam2"]);
-                    u[3] = Convert.ToInt32(ChildV[0]["F_NumParam3"]);
-                    u[4] = Convert.ToInt32(ChildV[0]["F_NumParam4"]);
-                    u[5] = Convert.ToInt32(ChildV[0]["F_NumParam5"]);
-                    u[6] = Convert.ToInt32(ChildV[0]["F_NumParam6"]);
+                    deviceKind = Convert.ToInt32(ChildV[0]["F_DeviceKindIndex"]);
+                    childInfo[9] = Convert.ToInt32(ChildV[0]["F_DeviceIndex"]);
+                    childInfo[8] = deviceKind;
+                    childInfo[7] = Convert.ToInt32(ChildV[0]["F_DeviceCommandIndex"]);
+                    childInfo[1] = Convert.ToInt32(ChildV[0]["F_NumParam1"]);
+                    childInfo[2] = Convert.ToInt32(ChildV[0]["F_NumParam2"]);
+                    childInfo[3] = Convert.ToInt32(ChildV[0]["F_NumParam3"]);
+                    childInfo[4] = Convert.ToInt32(ChildV[0]["F_NumParam4"]);
+                    childInfo[5] = Convert.ToInt32(ChildV[0]["F_NumParam5"]);
+                    childInfo[6] = Convert.ToInt32(ChildV[0]["F_NumParam6"]);
                 }
                 else
                 {
@@ -2402,19 +2402,19 @@ namespace ControlSystem
                     // kind 1 restarts at 101. An empty counter uses the same restart value.
                     if (ichild >= 64000)
                     {
-                        UpdateMonitorChildIndex(Convert.ToInt32(tmp.ToString() + "01"));
-                        u[0] = Convert.ToInt32(tmp.ToString() + "01");
+                        UpdateMonitorChildIndex(Convert.ToInt32(deviceKind.ToString() + "01"));
+                        childInfo[0] = Convert.ToInt32(deviceKind.ToString() + "01");
 
-                        return u;
+                        return childInfo;
                     }
                     UpdateMonitorChildIndex(ichild);
-                    u[0] = ichild;
-                    return u;
+                    childInfo[0] = ichild;
+                    return childInfo;
                 }
 
-                UpdateMonitorChildIndex(Convert.ToInt32(tmp.ToString() + "01"));
-                u[0] = Convert.ToInt32(tmp.ToString() + "01");
-                return u;
+                UpdateMonitorChildIndex(Convert.ToInt32(deviceKind.ToString() + "01"));
+                childInfo[0] = Convert.ToInt32(deviceKind.ToString() + "01");
+                return childInfo;
             }
             catch (Exception er)
             {
@@ -2425,9 +2425,9 @@ namespace ControlSystem
             {
                 ChildV = null;
                 dView = null;
-                // Setting u to null only clears the local variable. The array already returned is
-                // unaffected.
-                u = null;
+                // Setting childInfo to null only clears the local variable. The array already
+                // returned is unaffected.
+                childInfo = null;
 
             }
         }
@@ -2460,15 +2460,15 @@ namespace ControlSystem
             try
             {
                 int[] Coordinates = GetCoordinatesFromMonitorTask(MonitorTask);
-                string wtmp = "";
+                string zxy = "";
 
                 if (Coordinates != null)
                 {
                     // Each coordinate is padded to two digits to match the F_ZXY text, e.g. 1, 5,
                     // 12 -> "01-05-12". Values of three or more digits stay as they are.
-                    wtmp = (Coordinates[0].ToString().Length == 1 ? "0" + Coordinates[0].ToString() : Coordinates[0].ToString()) + "-" + (Coordinates[1].ToString().Length == 1 ? "0" + Coordinates[1].ToString() : Coordinates[1].ToString()) + "-" + (Coordinates[2].ToString().Length == 1 ? "0" + Coordinates[2].ToString() : Coordinates[2].ToString());
+                    zxy = (Coordinates[0].ToString().Length == 1 ? "0" + Coordinates[0].ToString() : Coordinates[0].ToString()) + "-" + (Coordinates[1].ToString().Length == 1 ? "0" + Coordinates[1].ToString() : Coordinates[1].ToString()) + "-" + (Coordinates[2].ToString().Length == 1 ? "0" + Coordinates[2].ToString() : Coordinates[2].ToString());
 
-                    dView = dbo.ExceSQL("SELECT F_LaneGateDeviceIndex,F_CorrelDeviceIndex FROM T_Base_Lane_Gate where (T_Base_Lane_Gate.F_ZXY = '" + wtmp + "')").Tables[0].DefaultView;
+                    dView = dbo.ExceSQL("SELECT F_LaneGateDeviceIndex,F_CorrelDeviceIndex FROM T_Base_Lane_Gate where (T_Base_Lane_Gate.F_ZXY = '" + zxy + "')").Tables[0].DefaultView;
                     if (dView.Count > 0)
                     {
                         // A gate that is its own correl device gives 0. No gate gives -1.
@@ -2512,13 +2512,13 @@ namespace ControlSystem
             try
             {
                 int[] Coordinates = GetCoordinatesFromMonitorTask(MonitorTask);
-                string wtmp = "";
+                string zxy = "";
 
                 if (Coordinates != null)
                 {
-                    wtmp = (Coordinates[0].ToString().Length == 1 ? "0" + Coordinates[0].ToString() : Coordinates[0].ToString()) + "-" + (Coordinates[1].ToString().Length == 1 ? "0" + Coordinates[1].ToString() : Coordinates[1].ToString()) + "-" + (Coordinates[2].ToString().Length == 1 ? "0" + Coordinates[2].ToString() : Coordinates[2].ToString());
+                    zxy = (Coordinates[0].ToString().Length == 1 ? "0" + Coordinates[0].ToString() : Coordinates[0].ToString()) + "-" + (Coordinates[1].ToString().Length == 1 ? "0" + Coordinates[1].ToString() : Coordinates[1].ToString()) + "-" + (Coordinates[2].ToString().Length == 1 ? "0" + Coordinates[2].ToString() : Coordinates[2].ToString());
 
-                    dView = dbo.ExceSQL("SELECT * FROM T_Base_Lane_Gate where (T_Base_Lane_Gate.F_ZXY = '" + wtmp + "')").Tables[0].DefaultView;
+                    dView = dbo.ExceSQL("SELECT * FROM T_Base_Lane_Gate where (T_Base_Lane_Gate.F_ZXY = '" + zxy + "')").Tables[0].DefaultView;
                     if (dView.Count > 0)
                     {
                         result[0] = dView[0]["F_LaneGateDeviceIndex"].ToString();
@@ -2871,27 +2871,27 @@ namespace ControlSystem
         {
 
             char[] sep = { '-' };
-            string[] s11 = FCELLCODE.Split(sep);
+            string[] cellParts = FCELLCODE.Split(sep);
 
             // At least three parts (z-x-y) are required, and all of them must be numeric.
-            if (s11.GetUpperBound(0) < 2)//说明传进来的货位cellcode不是一个标准完整的货位,
+            if (cellParts.GetUpperBound(0) < 2)//说明传进来的货位cellcode不是一个标准完整的货位,
                 return false;
 
-            int[] g11 = new int[s11.GetUpperBound(0) + 1];
+            int[] cellCoords = new int[cellParts.GetUpperBound(0) + 1];
             int ii;
             DataView dataView = null;
 
 
             try
             {
-                for (ii = s11.GetLowerBound(0); ii <= s11.GetUpperBound(0); ii++)
+                for (ii = cellParts.GetLowerBound(0); ii <= cellParts.GetUpperBound(0); ii++)
                 {
-                    g11[ii] = Convert.ToInt32(s11[ii]);
+                    cellCoords[ii] = Convert.ToInt32(cellParts[ii]);
                 }
                 // Only the first three parts are used, as z, x and y.
                 dataView = dbo.ExceSQL("SELECT FWAREHOUSE, FCELLCODE, FCELLSTATUS  FROM ST_CELL Where FWAREHOUSE='" + SqlText(FWAREHOUSE)
                     + "'  and FLaneWay=" + FLaneWay.ToString()
-                    + "  and F_Z=" + g11[0].ToString() + " and F_X=" + g11[1].ToString() + " and F_Y=" + g11[2].ToString() + "  ").Tables[0].DefaultView
+                    + "  and F_Z=" + cellCoords[0].ToString() + " and F_X=" + cellCoords[1].ToString() + " and F_Y=" + cellCoords[2].ToString() + "  ").Tables[0].DefaultView
                     ;
                 if (dataView.Count > 0)
                 {
@@ -2925,21 +2925,21 @@ namespace ControlSystem
         public bool QueryCellStatusIfAccord(string FWAREHOUSE, int FLaneWay, string FCELLCODE, string IOType)
         {
             char[] sep = { '-' };
-            string[] s11 = FCELLCODE.Split(sep);
+            string[] cellParts = FCELLCODE.Split(sep);
 
-            if (s11.GetUpperBound(0) < 2)//说明传进来的货位cellcode不是一个标准完整的货位,
+            if (cellParts.GetUpperBound(0) < 2)//说明传进来的货位cellcode不是一个标准完整的货位,
                 return false;
 
-            int[] g11 = new int[s11.GetUpperBound(0) + 1];
+            int[] cellCoords = new int[cellParts.GetUpperBound(0) + 1];
             int ii;
             DataView dataView = null;
 
 
             try
             {
-                for (ii = s11.GetLowerBound(0); ii <= s11.GetUpperBound(0); ii++)
+                for (ii = cellParts.GetLowerBound(0); ii <= cellParts.GetUpperBound(0); ii++)
                 {
-                    g11[ii] = Convert.ToInt32(s11[ii]);
+                    cellCoords[ii] = Convert.ToInt32(cellParts[ii]);
                 }
 
                 // IOType "1" needs an empty cell (status '0'). Any other value needs an occupied
@@ -2948,7 +2948,7 @@ namespace ControlSystem
                 {
                     dataView = dbo.ExceSQL("SELECT FWAREHOUSE, FCELLCODE, FCELLSTATUS  FROM ST_CELL Where FWAREHOUSE='" + SqlText(FWAREHOUSE)
                                         + "'  and FLaneWay=" + FLaneWay.ToString()
-                                        + "  and F_Z=" + g11[0].ToString() + " and F_X=" + g11[1].ToString() + " and F_Y=" + g11[2].ToString() + "  and FCELLSTATUS='0'").Tables[0].DefaultView;
+                                        + "  and F_Z=" + cellCoords[0].ToString() + " and F_X=" + cellCoords[1].ToString() + " and F_Y=" + cellCoords[2].ToString() + "  and FCELLSTATUS='0'").Tables[0].DefaultView;
 
                     if (dataView.Count > 0)
                     {
@@ -2960,7 +2960,7 @@ namespace ControlSystem
                 {
                     dataView = dbo.ExceSQL("SELECT FWAREHOUSE, FCELLCODE, FCELLSTATUS  FROM ST_CELL Where FWAREHOUSE='" + SqlText(FWAREHOUSE)
                         + "'  and FLaneWay=" + FLaneWay.ToString()
-                        + "  and F_Z='" + g11[0].ToString() + "' and F_X='" + g11[1].ToString() + "' and F_Y='" + g11[2].ToString() + "'  and FCELLSTATUS='1'").Tables[0].DefaultView;
+                        + "  and F_Z='" + cellCoords[0].ToString() + "' and F_X='" + cellCoords[1].ToString() + "' and F_Y='" + cellCoords[2].ToString() + "'  and FCELLSTATUS='1'").Tables[0].DefaultView;
                     if (dataView.Count > 0)
                     {
                         return true;
@@ -2991,21 +2991,21 @@ namespace ControlSystem
         public void SetCellStatus(string FWAREHOUSE, int FLaneWay, string FCELLCODE, string FCELLSTATUS)
         {
             char[] sep = { '-' };
-            string[] s11 = FCELLCODE.Split(sep);
+            string[] cellParts = FCELLCODE.Split(sep);
             // The code is not checked for three parts here, unlike the Query methods, so a short
             // code throws IndexOutOfRangeException.
-            int[] g11 = new int[s11.GetUpperBound(0) + 1];
+            int[] cellCoords = new int[cellParts.GetUpperBound(0) + 1];
             try
             {
                 int ii;
-                for (ii = s11.GetLowerBound(0); ii <= s11.GetUpperBound(0); ii++)
+                for (ii = cellParts.GetLowerBound(0); ii <= cellParts.GetUpperBound(0); ii++)
                 {
-                    g11[ii] = Convert.ToInt32(s11[ii]);
+                    cellCoords[ii] = Convert.ToInt32(cellParts[ii]);
                 }
 
                 dbo.ExceSQL("UPDATE ST_CELL SET  FCELLSTATUS ='" + SqlText(FCELLSTATUS) + "' where  FWAREHOUSE='" + SqlText(FWAREHOUSE)
                          + "'  and FLaneWay=" + FLaneWay.ToString()
-                         + "  and F_Z='" + g11[0].ToString() + "' and F_X='" + g11[1].ToString() + "' and F_Y='" + g11[2].ToString() + "' ");
+                         + "  and F_Z='" + cellCoords[0].ToString() + "' and F_X='" + cellCoords[1].ToString() + "' and F_Y='" + cellCoords[2].ToString() + "' ");
 
 
             }
@@ -3016,8 +3016,8 @@ namespace ControlSystem
             finally
             {
                 sep = null;
-                s11 = null;
-                g11 = null;
+                cellParts = null;
+                cellCoords = null;
             }
         }
 
@@ -3031,19 +3031,19 @@ namespace ControlSystem
         public bool QueryRunStatusIfAccord(string FWAREHOUSE, int FLaneWay, string FCELLCODE)
         {
             char[] sep = { '-' };
-            string[] s11 = FCELLCODE.Split(sep);
-            int[] g11 = new int[s11.GetUpperBound(0) + 1];
+            string[] cellParts = FCELLCODE.Split(sep);
+            int[] cellCoords = new int[cellParts.GetUpperBound(0) + 1];
             DataView dataView;
             try
             {
-                for (int z = s11.GetLowerBound(0); z <= s11.GetUpperBound(0); z++)
+                for (int z = cellParts.GetLowerBound(0); z <= cellParts.GetUpperBound(0); z++)
                 {
-                    g11[z] = Convert.ToInt32(s11[z]);
+                    cellCoords[z] = Convert.ToInt32(cellParts[z]);
                 }
 
                 dataView = dbo.ExceSQL("SELECT FWAREHOUSE, FCELLCODE, FCELLSTATUS  FROM ST_CELL Where FWAREHOUSE='" + SqlText(FWAREHOUSE) + "'"
                     + " and FLaneWay=" + FLaneWay.ToString()
-                    + "  and F_Z='" + g11[0].ToString() + "' and F_X='" + g11[1].ToString() + "' and F_Y='" + g11[2].ToString() + "' and FRUNSTATUS='0'").Tables[0].DefaultView
+                    + "  and F_Z='" + cellCoords[0].ToString() + "' and F_X='" + cellCoords[1].ToString() + "' and F_Y='" + cellCoords[2].ToString() + "' and FRUNSTATUS='0'").Tables[0].DefaultView
                     ;
                 if (dataView.Count > 0)
                 {
@@ -3058,8 +3058,8 @@ namespace ControlSystem
             finally
             {
                 sep = null;
-                s11 = null;
-                g11 = null;
+                cellParts = null;
+                cellCoords = null;
                 dataView = null;
             }
         }
@@ -3074,20 +3074,20 @@ namespace ControlSystem
         public void SetRunStatus(string FWAREHOUSE, int FLaneWay, string FCELLCODE, string FRUNSTATUS)
         {
             char[] sep = { '-' };
-            string[] s11 = FCELLCODE.Split(sep);
-            int[] g11 = new int[s11.GetUpperBound(0) + 1];
+            string[] cellParts = FCELLCODE.Split(sep);
+            int[] cellCoords = new int[cellParts.GetUpperBound(0) + 1];
 
             try
             {
-                for (int i = s11.GetLowerBound(0); i <= s11.GetUpperBound(0); i++)
+                for (int i = cellParts.GetLowerBound(0); i <= cellParts.GetUpperBound(0); i++)
                 {
-                    g11[i] = Convert.ToInt32(s11[i]);
+                    cellCoords[i] = Convert.ToInt32(cellParts[i]);
                 }
 
 
                 dbo.ExceSQL("UPDATE ST_CELL SET  FRUNSTATUS  ='" + SqlText(FRUNSTATUS) + "' where  FWAREHOUSE='" + SqlText(FWAREHOUSE)
                    + "' and FLaneWay=" + FLaneWay.ToString()
-                   + " and F_Z='" + g11[0].ToString() + "' and F_X='" + g11[1].ToString() + "' and F_Y='" + g11[2].ToString() + "'");
+                   + " and F_Z='" + cellCoords[0].ToString() + "' and F_X='" + cellCoords[1].ToString() + "' and F_Y='" + cellCoords[2].ToString() + "'");
 
             }
 
@@ -3098,8 +3098,8 @@ namespace ControlSystem
             finally
             {
                 sep = null;
-                s11 = null;
-                g11 = null;
+                cellParts = null;
+                cellCoords = null;
             }
         }
 
@@ -3254,7 +3254,6 @@ namespace ControlSystem
         /// </summary>
         public void ReportDeviceState()
         {
-            Model.MDevice mdInfo;
             int iLastRunState = 0;
             foreach (Model.MDevice mDevice in Model.CGetInfo.DeviceInfo.Values)
             {
@@ -3286,8 +3285,7 @@ namespace ControlSystem
                             string sTime = System.DateTime.Now.ToString("u");
                             sTime = sTime.Substring(0, sTime.Length - 1);
                             mDevice.LastRunState = iLastRunState;
-                            mdInfo = mDevice;
-                            Model.CGetInfo.SetDeviceLastRunState(mdInfo);
+                            Model.CGetInfo.SetDeviceLastRunState(mDevice);
                         }
                         catch (Exception er)
                         {
@@ -3357,8 +3355,8 @@ namespace ControlSystem
                 {
                     char[] sep = { ';' };
                     string[] sDev = Devices.Split(sep);
-                    int aa = sDev.Length;
-                    for (int z = 0; z < aa; z++)
+                    int deviceCount = sDev.Length;
+                    for (int z = 0; z < deviceCount; z++)
                     {
 
                         int devicdx = Convert.ToInt32(sDev[z]);
