@@ -205,7 +205,7 @@ namespace ControlSystem
                     return true;
                 }
                  // Snapshot of every field GetSendInfo fills. The recursive call for the
-                 // associated command at 443 overwrites them, and the copies are written back
+                 // associated command below overwrites them, and the copies are written back
                  // before returning false, so the caller sends with this command's own data.
                  int tempDevice = _DeviceIdx;
                  int temprouteID = _routeID;
@@ -482,7 +482,7 @@ namespace ControlSystem
                     }
                     #endregion
 
-                    // A failed ahead-detect holds the command, at 577.
+                    // A failed ahead-detect holds the command.
                     if (AheadDetectOK(minMidx, _AheadDetect))
                     {
                         devinfo = CGetInfo.GetDeviceInfo(_DeviceIdx);
@@ -1413,7 +1413,7 @@ namespace ControlSystem
                     sdo = CommModeCreate.CreateSendDeviceOrder(_DeviceIdx);
                     int[] tempParams = new int[6] { _NumParam2, _NumParam3, _NumParam1, _NumParam5, _NumParam6, _NumParam4 };
                     // Kinds 1 and 6 are never optimised on this path, unlike the non-kind-4 path
-                    // at 1301.
+                    // below.
                     if (_DeviceKind == 1 || _DeviceKind == 6)
                     {
                         boolret = sdo.SendDeviceOrder(num, MonitorIndex, _DeviceOrder, _DeviceIdx,
