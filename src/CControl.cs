@@ -401,15 +401,12 @@ namespace ControlSystem
                             string[] strDF4Medoildev = CGeneralFunction.GetDoubleForkMonitorInfo(minMidx, _DeviceIdx);
                             if (strDF4Medoildev != null)
                             {   //做作备用设备的任务处理
-                                // The values are concatenated in the order ntask then
-                                // ntaskkindidx. The string compared is whatever
-                                // GetManageTaskKindIndexFromMonitor returns followed by whatever
-                                // GetManageTaskIndexfromMonitor returns, regardless of the
-                                // variable names.
-                                int ntaskkindidx = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
-                                int ntask = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                                // The partner's key is its manage kind followed by its manage
+                                // index, as for the task itself.
+                                int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                                int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
                                 if (_ManTaskReserve.ToString() != _ManageKindIdx.ToString()+_ManageTaskIdx.ToString() //查看是否是任务自身
-                                   && (_ManTaskReserve.ToString() != ntask.ToString() + ntaskkindidx.ToString()) //查看是否是同动双伸叉
+                                   && (_ManTaskReserve.ToString() != ntaskkindidx.ToString() + ntask.ToString()) //查看是否是同动双伸叉
                                     )
                                 {
                                     return true;
