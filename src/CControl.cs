@@ -352,21 +352,21 @@ namespace ControlSystem
                         {
                             if (CGeneralFunction.DoubleForkIfSync(minMidx, _DeviceIdx, _DeviceKind))
                             {
-                                string[] strDF4Medoildev = CGeneralFunction.GetDoubleForkMonitorInfo(minMidx, _DeviceIdx);
-                                if (strDF4Medoildev != null)
+                                string[] strDoubleForkInfo = CGeneralFunction.GetDoubleForkMonitorInfo(minMidx, _DeviceIdx);
+                                if (strDoubleForkInfo != null)
                                 {
-                                    if (!AheadDetectOK(Convert.ToInt32(strDF4Medoildev[0]), strDF4Medoildev[1]))
+                                    if (!AheadDetectOK(Convert.ToInt32(strDoubleForkInfo[0]), strDoubleForkInfo[1]))
                                     {
                                         return true;
                                     }
-                                    int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
-                                    int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                                    int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDoubleForkInfo[0]));
+                                    int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDoubleForkInfo[0]));
                                     //在个状态的，对应的设备任务的状态置为不进行
                                     dvStatus = dbo.ExceSQL("SELECT MIN(F_MonitorIndex) AS mmi FROM dbo.T_Monitor_Task WHERE (F_ManageTaskIndex = " + ntask.ToString() + ") AND (F_ManageTASKKINDINDEX = " + ntaskkindidx + ")")
              .Tables[0].DefaultView;
                                     if (dvStatus.Count > 0)
                                     {
-                                        if (dvStatus[0]["mmi"] != System.DBNull.Value && dvStatus[0]["mmi"].ToString() != strDF4Medoildev[0])
+                                        if (dvStatus[0]["mmi"] != System.DBNull.Value && dvStatus[0]["mmi"].ToString() != strDoubleForkInfo[0])
                                         {
                                             return true;
                                         }
@@ -398,13 +398,13 @@ namespace ControlSystem
                         if (devinfo.IfCorrelDoubleFork == "1")
                         {   //如果是有同动的双伸叉。
                             //这个需要判断这个是不是同动双伸叉启动的任务，如果是要将系统导入控制对应任务启动
-                            string[] strDF4Medoildev = CGeneralFunction.GetDoubleForkMonitorInfo(minMidx, _DeviceIdx);
-                            if (strDF4Medoildev != null)
+                            string[] strDoubleForkInfo = CGeneralFunction.GetDoubleForkMonitorInfo(minMidx, _DeviceIdx);
+                            if (strDoubleForkInfo != null)
                             {   //做作备用设备的任务处理
                                 // The partner's key is its manage kind followed by its manage
                                 // index, as for the task itself.
-                                int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
-                                int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                                int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDoubleForkInfo[0]));
+                                int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDoubleForkInfo[0]));
                                 if (_ManTaskReserve.ToString() != _ManageKindIdx.ToString()+_ManageTaskIdx.ToString() //查看是否是任务自身
                                    && (_ManTaskReserve.ToString() != ntaskkindidx.ToString() + ntask.ToString()) //查看是否是同动双伸叉
                                     )
@@ -488,21 +488,21 @@ namespace ControlSystem
                             //这个需要判断这个是不是同动双伸叉启动的任务，如果是要将系统导入控制对应任务启动
                             if (CGeneralFunction.DoubleForkIfSync(minMidx, _DeviceIdx, _DeviceKind))
                             {
-                                string[] strDF4Medoildev = CGeneralFunction.GetDoubleForkMonitorInfo(minMidx, _DeviceIdx);
-                                if (strDF4Medoildev != null)
+                                string[] strDoubleForkInfo = CGeneralFunction.GetDoubleForkMonitorInfo(minMidx, _DeviceIdx);
+                                if (strDoubleForkInfo != null)
                                 {
-                                    if (!AheadDetectOK(Convert.ToInt32(strDF4Medoildev[0]), strDF4Medoildev[1]))
+                                    if (!AheadDetectOK(Convert.ToInt32(strDoubleForkInfo[0]), strDoubleForkInfo[1]))
                                     {
                                         return true;
                                     }
-                                    int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
-                                    int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                                    int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDoubleForkInfo[0]));
+                                    int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDoubleForkInfo[0]));
                                     //在个状态的，对应的设备任务的状态置为不进行
                                     dvStatus = dbo.ExceSQL("SELECT MIN(F_MonitorIndex) AS mmi FROM dbo.T_Monitor_Task WHERE (F_ManageTaskIndex = " + ntask.ToString() + ") AND (F_ManageTASKKINDINDEX = " + ntaskkindidx + ")")
              .Tables[0].DefaultView;
                                     if (dvStatus.Count > 0)
                                     {
-                                        if (dvStatus[0]["mmi"] != System.DBNull.Value && dvStatus[0]["mmi"].ToString() != strDF4Medoildev[0])
+                                        if (dvStatus[0]["mmi"] != System.DBNull.Value && dvStatus[0]["mmi"].ToString() != strDoubleForkInfo[0])
                                         {
                                             return true;
                                         }
@@ -802,17 +802,17 @@ namespace ControlSystem
                 int tasktype = ccf.GetFCONTROLTASKTYPEFromManageTask(tempManageKindidx, tempManagetaskIdx);
 
                 #region 交叉设备的下给料
-                string[] strDF4Medoildev;
+                string[] strDoubleForkInfo;
                 // A return of 0 here selects the crossing-device handling. The correlated info
                 // array is indexed by position: [1], [5] and [6] are photo-electric inputs and [4]
                 // is the partner conveyor.
                 if (ccf.GetCorrel_DeviceIndex(devinfo.DeviceIndex, true) == 0)
                 {
-                    strDF4Medoildev = ccf.GetCorrel_DeviceInfo(devinfo.DeviceIndex, true);
-                    if (strDF4Medoildev == null) return false;
+                    strDoubleForkInfo = ccf.GetCorrel_DeviceInfo(devinfo.DeviceIndex, true);
+                    if (strDoubleForkInfo == null) return false;
                     if (tasktype == 1) //入库
                     {
-                        if (CStaticClass.GetDevicePhotoelectric(strDF4Medoildev[5]) == 1) //是否有料
+                        if (CStaticClass.GetDevicePhotoelectric(strDoubleForkInfo[5]) == 1) //是否有料
                         {
                             dv = dbo.ExceSQL("SELECT F_TaskIndex,F_DeviceIndex,F_Remark FROM T_Base_PLC_Ask WHERE (F_TaskIndex =" + tempMonitor.ToString() + ") AND (F_Remark <> '') AND (F_DeviceIndex=" + devinfo.DeviceIndex.ToString() + ")").Tables[0].DefaultView;
                             if (dv.Count > 0) //有锁定
@@ -821,10 +821,10 @@ namespace ControlSystem
                                 // The lock holds while it is younger than DoubleForkWaitTime
                                 // seconds, or while the partner side has goods and its conveyor is
                                 // idle.
-                                if (Convert.ToDateTime(dv[0]["F_Remark"]).AddSeconds(Convert.ToInt32(CStaticClass.DoubleForkWaitTime)) > DateTime.Now || (CStaticClass.GetDevicePhotoelectric(strDF4Medoildev[6]) == 1 && CStaticClass.GetDeviceRunState(int.Parse(strDF4Medoildev[4])) == 0))
+                                if (Convert.ToDateTime(dv[0]["F_Remark"]).AddSeconds(Convert.ToInt32(CStaticClass.DoubleForkWaitTime)) > DateTime.Now || (CStaticClass.GetDevicePhotoelectric(strDoubleForkInfo[6]) == 1 && CStaticClass.GetDeviceRunState(int.Parse(strDoubleForkInfo[4])) == 0))
                                 //新增输送机运行状态判断，防止有锁定后，由于未知原因造成配合叉无法输送空料架。
                                 {
-                                    if (CStaticClass.GetDevicePhotoelectric(strDF4Medoildev[6]) == 1 && CStaticClass.GetDeviceRunState(int.Parse(strDF4Medoildev[4])) == 0 && CStaticClass.GetDevicePhotoelectric(strDF4Medoildev[1]) == 1)
+                                    if (CStaticClass.GetDevicePhotoelectric(strDoubleForkInfo[6]) == 1 && CStaticClass.GetDeviceRunState(int.Parse(strDoubleForkInfo[4])) == 0 && CStaticClass.GetDevicePhotoelectric(strDoubleForkInfo[1]) == 1)
                                     {
                                         // Both tasks are linked to each other. The partner is
                                         // switched to the near-fork route ('0'), and this command
@@ -854,7 +854,7 @@ namespace ControlSystem
                                     // While the partner conveyor is still running, the lock
                                     // timestamp is refreshed so the wait restarts, and this task
                                     // stays on the away fork ('1').
-                                    if (CStaticClass.GetDeviceRunState(int.Parse(strDF4Medoildev[4])) == 1) //如果另外一个输送机在执行任务待把栈板送过来，就要延长清除时间重新计时
+                                    if (CStaticClass.GetDeviceRunState(int.Parse(strDoubleForkInfo[4])) == 1) //如果另外一个输送机在执行任务待把栈板送过来，就要延长清除时间重新计时
                                     {
                                         string ntime = DateTime.Now.ToString("u");
                                         ntime = ntime.Substring(0, ntime.Length - 1);
@@ -897,7 +897,7 @@ namespace ControlSystem
                                     dv = dbo.ExceSQL("SELECT FID,F_RELATIVECONTORLID FROM T_Manage_Task where F_RELATIVECONTORLID=-1 and F_ManageTaskKindIndex=" + tempManageKindidx.ToString() + " and FID=" + tempManagetaskIdx.ToString()).Tables[0].DefaultView;
                                     if (dv.Count > 0)  //特殊处理无锁定的时候，也就是锁定场合的优先级表
                                     {
-                                        if (CStaticClass.GetDevicePhotoelectric(strDF4Medoildev[6]) == 1)
+                                        if (CStaticClass.GetDevicePhotoelectric(strDoubleForkInfo[6]) == 1)
                                         {
                                             return false;
                                         }
@@ -913,7 +913,7 @@ namespace ControlSystem
                     else if (tasktype == 2) //出库
                     {
                         // Outbound is blocked only when both input [5] and input [6] read 0.
-                        if (CStaticClass.GetDevicePhotoelectric(strDF4Medoildev[5]) == 0 && CStaticClass.GetDevicePhotoelectric(strDF4Medoildev[6]) == 0)//如果双工机没有料且人工置位光电没有被安装
+                        if (CStaticClass.GetDevicePhotoelectric(strDoubleForkInfo[5]) == 0 && CStaticClass.GetDevicePhotoelectric(strDoubleForkInfo[6]) == 0)//如果双工机没有料且人工置位光电没有被安装
                         {
                             return false;
                         }
@@ -1027,17 +1027,17 @@ namespace ControlSystem
                     && ccf.GetDeviceOrderFromMonitor(minMidx) == 4 && tasktype==1) //输送机，存在同动双工位机，动作为下库
                 {   
                     //先判断一个此任务是单发还是同动双伸叉
-                    string[] strDF4Medoildev2 = ccf.GetCorrel_DeviceInfo(minMidx);
-                    if (strDF4Medoildev2 == null) return false;
-                    strDF4Medoildev = CGeneralFunction.GetDoubleForkMonitorInfo(minMidx, devinfo.DeviceIndex); //是不是同动
-                    if (strDF4Medoildev == null)
+                    string[] strDoubleForkInfo2 = ccf.GetCorrel_DeviceInfo(minMidx);
+                    if (strDoubleForkInfo2 == null) return false;
+                    strDoubleForkInfo = CGeneralFunction.GetDoubleForkMonitorInfo(minMidx, devinfo.DeviceIndex); //是不是同动
+                    if (strDoubleForkInfo == null)
                     {   //说明不是同动双伸叉
                         int iChaDevIdx = ccf.GetCorrel_DeviceIndex(minMidx);  //看看有没有后面的交叉设备
                         if (iChaDevIdx == 0)
                         {
                             // Running alone requires input [6] to read 0. The task is then marked
                             // for the away fork.
-                            if (CStaticClass.GetDevicePhotoelectric(strDF4Medoildev2[6]) != 0) //双工机没有料料架的时候，backward光电开关动作
+                            if (CStaticClass.GetDevicePhotoelectric(strDoubleForkInfo2[6]) != 0) //双工机没有料料架的时候，backward光电开关动作
                             {
                                 return false;
                             }
@@ -1054,23 +1054,23 @@ namespace ControlSystem
                         }
                         else if (iChaDevIdx > 0) //看这个任务对应的另外一个交叉设备有没有
                         {
-                            if (CStaticClass.GetDevicePhotoelectric(Int32.Parse(strDF4Medoildev2[5])) == 1) //看是否是有料
+                            if (CStaticClass.GetDevicePhotoelectric(Int32.Parse(strDoubleForkInfo2[5])) == 1) //看是否是有料
                             {
                                 //先判断任务是否请求被锁定，等于说是挂接
-                                dv = dbo.ExceSQL("SELECT F_TaskIndex,F_DeviceIndex,F_Remark FROM T_Base_PLC_Ask WHERE (F_TaskIndex =" + tempMonitor.ToString() + ") AND (F_Remark <> '') AND (F_DeviceIndex=" + strDF4Medoildev2[0] + ")").Tables[0].DefaultView;
+                                dv = dbo.ExceSQL("SELECT F_TaskIndex,F_DeviceIndex,F_Remark FROM T_Base_PLC_Ask WHERE (F_TaskIndex =" + tempMonitor.ToString() + ") AND (F_Remark <> '') AND (F_DeviceIndex=" + strDoubleForkInfo2[0] + ")").Tables[0].DefaultView;
                                 // A lock row for this command means it is already waiting on the
                                 // crossing device. The status check or the partner's goods decide
                                 // whether to link the tasks or keep waiting.
                                 if (dv.Count > 0)
                                 {
-                                    strDF4Medoildev2 = ccf.GetCorrelOther_DeviceInfo(Convert.ToInt32(strDF4Medoildev2[8]));
-                                    if (GetIOControlStatus(tempMonitor) != CGeneralFunction.TASKSINGLEFORKRUN || (CStaticClass.GetDevicePhotoelectric(Int32.Parse(strDF4Medoildev2[5])) == 1 && CStaticClass.GetDeviceRunState(int.Parse(strDF4Medoildev2[4])) == 0))//如果后面的交叉设备有料的话就不启动,当然这个时候也不能做一个仲裁机制，还是需要才有一个挂接的机制。
+                                    strDoubleForkInfo2 = ccf.GetCorrelOther_DeviceInfo(Convert.ToInt32(strDoubleForkInfo2[8]));
+                                    if (GetIOControlStatus(tempMonitor) != CGeneralFunction.TASKSINGLEFORKRUN || (CStaticClass.GetDevicePhotoelectric(Int32.Parse(strDoubleForkInfo2[5])) == 1 && CStaticClass.GetDeviceRunState(int.Parse(strDoubleForkInfo2[4])) == 0))//如果后面的交叉设备有料的话就不启动,当然这个时候也不能做一个仲裁机制，还是需要才有一个挂接的机制。
                                     {
                                         //先判断是否有挂在这个任务下面的。
-                                        if (CStaticClass.GetDevicePhotoelectric(Int32.Parse(strDF4Medoildev2[5])) == 1 && CStaticClass.GetDeviceRunState(int.Parse(strDF4Medoildev2[4])) == 0)//如果动作输送机，而且对面交叉设备有料则启动，避免不动作，永远走挂接的循环定时器
+                                        if (CStaticClass.GetDevicePhotoelectric(Int32.Parse(strDoubleForkInfo2[5])) == 1 && CStaticClass.GetDeviceRunState(int.Parse(strDoubleForkInfo2[4])) == 0)//如果动作输送机，而且对面交叉设备有料则启动，避免不动作，永远走挂接的循环定时器
                                         {
                                             #region 将对面的设备关闭，执行本次任务  以及挂接
-                                            int nManageIdxCollid = GetEnableDoubleForkManageTask(tasktype, devinfo.DeviceIndex, Int32.Parse(strDF4Medoildev2[0]), tempManagetaskIdx); //找对方 设备索引， 本任务的ID
+                                            int nManageIdxCollid = GetEnableDoubleForkManageTask(tasktype, devinfo.DeviceIndex, Int32.Parse(strDoubleForkInfo2[0]), tempManagetaskIdx); //找对方 设备索引， 本任务的ID
                                             if (nManageIdxCollid > 0) //如果有对面的设备需要本次任务执行的话，将本次任务挂在对面设备上，配合的机制
                                             {
                                                 // IfInSameLimitX returns false, so this always takes
@@ -1104,17 +1104,17 @@ namespace ControlSystem
                                     else
                                     {
                                         //查看对面是否有挂载的任务，有的话挂起该任务启动配合，没有的话继续判断启动侧有无料，单发 
-                                        if (CStaticClass.GetDeviceRunState(int.Parse(strDF4Medoildev2[4])) == 1) //如果另外一个输送机在执行任务待把栈板送过来，就要延长清除时间重新计时
+                                        if (CStaticClass.GetDeviceRunState(int.Parse(strDoubleForkInfo2[4])) == 1) //如果另外一个输送机在执行任务待把栈板送过来，就要延长清除时间重新计时
                                         {
                                             string ntime = DateTime.Now.ToString("u");
                                             ntime = ntime.Substring(0, ntime.Length - 1);
-                                            dbo.ExecuteSql("update T_Base_PLC_Ask set F_Remark='" + ntime + "' where (F_DeviceIndex=" + Int32.Parse(strDF4Medoildev2[0]).ToString() + ")");
+                                            dbo.ExecuteSql("update T_Base_PLC_Ask set F_Remark='" + ntime + "' where (F_DeviceIndex=" + Int32.Parse(strDoubleForkInfo2[0]).ToString() + ")");
                                             return false;
                                         }
                                         else
                                         {
                                             //把任务清除掉，启动时间
-                                            dbo.ExecuteSql("update T_Base_PLC_Ask set F_TaskIndex=0,F_Remark='' where (F_DeviceIndex=" + Int32.Parse(strDF4Medoildev2[0]).ToString() + ")");
+                                            dbo.ExecuteSql("update T_Base_PLC_Ask set F_TaskIndex=0,F_Remark='' where (F_DeviceIndex=" + Int32.Parse(strDoubleForkInfo2[0]).ToString() + ")");
                                             return true;
                                         }
                                     }
@@ -1123,12 +1123,12 @@ namespace ControlSystem
                                 {   //先看是否有别人锁定了，没锁定就锁定
                                     // The lock is taken only when it is free. Taking it holds the
                                     // command until a later pass.
-                                    dv = dbo.ExceSQL("SELECT F_TaskIndex,F_DeviceIndex,F_Remark FROM T_Base_PLC_Ask WHERE (F_TaskIndex =0) AND (F_Remark = '') AND (F_DeviceIndex=" + Int32.Parse(strDF4Medoildev2[0]).ToString() + ")").Tables[0].DefaultView;
+                                    dv = dbo.ExceSQL("SELECT F_TaskIndex,F_DeviceIndex,F_Remark FROM T_Base_PLC_Ask WHERE (F_TaskIndex =0) AND (F_Remark = '') AND (F_DeviceIndex=" + Int32.Parse(strDoubleForkInfo2[0]).ToString() + ")").Tables[0].DefaultView;
                                     if (dv.Count > 0)
                                     {
                                         string ntime = DateTime.Now.ToString("u"); //转换格式保证返回的时候数据库可以接受
                                         ntime = ntime.Substring(0, ntime.Length - 1);
-                                        dbo.ExecuteSql("update T_Base_PLC_Ask set F_TaskIndex=" + tempMonitor.ToString() + ",F_Remark='" + ntime + "' where (F_DeviceIndex=" + Int32.Parse(strDF4Medoildev2[0]).ToString() + ")");
+                                        dbo.ExecuteSql("update T_Base_PLC_Ask set F_TaskIndex=" + tempMonitor.ToString() + ",F_Remark='" + ntime + "' where (F_DeviceIndex=" + Int32.Parse(strDoubleForkInfo2[0]).ToString() + ")");
                                         return false;
                                     }
                                 }
@@ -1137,14 +1137,14 @@ namespace ControlSystem
                     }
                     else
                     { //如果对面有料,一个同动双伸叉启动就必须将两边的工作情况关联
-                        if (CStaticClass.GetDevicePhotoelectric(strDF4Medoildev2[6]) == 0) //双工机没有料
+                        if (CStaticClass.GetDevicePhotoelectric(strDoubleForkInfo2[6]) == 0) //双工机没有料
                         {
                             return false;
                         }
                         else
                         {   //对面设备是否为交叉站台  
                             string strLC = IfLimitCellChangeFork(minMidx);
-                            string strLCother = IfLimitCellChangeFork(Int32.Parse(strDF4Medoildev[0]));
+                            string strLCother = IfLimitCellChangeFork(Int32.Parse(strDoubleForkInfo[0]));
                             if (strLC != "-" && strLCother != "-")
                             {   //同动双伸叉，两边都是一起动，不会动作单独的
                             }
@@ -1154,7 +1154,7 @@ namespace ControlSystem
                             }
                             else if (strLCother != "-" && strLC == "-")
                             {
-                                ChangeEndCellCode(Int32.Parse(strDF4Medoildev[0]), strLCother, devinfo.DeviceIndex);
+                                ChangeEndCellCode(Int32.Parse(strDoubleForkInfo[0]), strLCother, devinfo.DeviceIndex);
                             }
                         }
                     }
@@ -1457,13 +1457,13 @@ namespace ControlSystem
                         //这个需要判断这个是不是同动双伸叉启动的任务，如果是要将系统导入控制对应任务启动
                         if (CGeneralFunction.DoubleForkIfSync(MonitorIndex, _DeviceIdx, _DeviceKind))
                         {
-                            string[] strDF4Medoildev = CGeneralFunction.GetDoubleForkMonitorInfo(MonitorIndex, _DeviceIdx);
-                            if (strDF4Medoildev != null)
+                            string[] strDoubleForkInfo = CGeneralFunction.GetDoubleForkMonitorInfo(MonitorIndex, _DeviceIdx);
+                            if (strDoubleForkInfo != null)
                             {
-                                ccf.SendOrderSuccess(ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0])),
-                                    ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0])),
-                                    Convert.ToInt32(strDF4Medoildev[0]), Convert.ToInt32(strDF4Medoildev[2]),
-                                    Convert.ToInt32(strDF4Medoildev[3]));
+                                ccf.SendOrderSuccess(ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDoubleForkInfo[0])),
+                                    ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDoubleForkInfo[0])),
+                                    Convert.ToInt32(strDoubleForkInfo[0]), Convert.ToInt32(strDoubleForkInfo[2]),
+                                    Convert.ToInt32(strDoubleForkInfo[3]));
                             }
                         }
                     }
@@ -1538,13 +1538,13 @@ namespace ControlSystem
                             //这个需要判断这个是不是同动双伸叉启动的任务，如果是要将系统导入控制对应任务启动
                             if (CGeneralFunction.DoubleForkIfSync(MonitorIndex, _DeviceIdx, _DeviceKind))
                             {
-                                string[] strDF4Medoildev = CGeneralFunction.GetDoubleForkMonitorInfo(MonitorIndex, _DeviceIdx);
-                                if (strDF4Medoildev != null)
+                                string[] strDoubleForkInfo = CGeneralFunction.GetDoubleForkMonitorInfo(MonitorIndex, _DeviceIdx);
+                                if (strDoubleForkInfo != null)
                                 {
-                                    ccf.SendOrderSuccess(ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0])),
-                                        ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0])),
-                                        Convert.ToInt32(strDF4Medoildev[0]), Convert.ToInt32(strDF4Medoildev[2]),
-                                        Convert.ToInt32(strDF4Medoildev[3]));
+                                    ccf.SendOrderSuccess(ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDoubleForkInfo[0])),
+                                        ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDoubleForkInfo[0])),
+                                        Convert.ToInt32(strDoubleForkInfo[0]), Convert.ToInt32(strDoubleForkInfo[2]),
+                                        Convert.ToInt32(strDoubleForkInfo[3]));
                                 }
                             }
                         }
@@ -1958,21 +1958,21 @@ namespace ControlSystem
             int nOthery = CGeneralFunction.GetDoubleForkY(manKind, manIdx, devIndx, orderidx);
             if (devinfo.IfCorrelDoubleFork == "1") //如果是有同动的双伸叉
             {
-                string[] strDF4Medoildev = CGeneralFunction.GetDoubleForkMonitorInfo(taskno, devIndx);
-                if (strDF4Medoildev == null) return taskno;
+                string[] strDoubleForkInfo = CGeneralFunction.GetDoubleForkMonitorInfo(taskno, devIndx);
+                if (strDoubleForkInfo == null) return taskno;
                 if (!CGeneralFunction.DoubleForkIfSync(taskno, devIndx, devKinx))
                 {
                     //这个需要判断这个是不是同动双伸叉启动的任务，如果是要将系统导入控制对应任务启动
                     //在个状态的，对应的设备任务的状态置为不进行
-                    int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
-                    int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDF4Medoildev[0]));
+                    int ntaskkindidx = ccf.GetManageTaskKindIndexFromMonitor(Convert.ToInt32(strDoubleForkInfo[0]));
+                    int ntask = ccf.GetManageTaskIndexfromMonitor(Convert.ToInt32(strDoubleForkInfo[0]));
                     dv = dbo.ExceSQL("SELECT MIN(F_MonitorIndex) AS mmi FROM dbo.T_Monitor_Task WHERE (F_ManageTaskIndex = " + ntask.ToString() + ") AND (F_ManageTASKKINDINDEX = " + ntaskkindidx + ")")
                              .Tables[0].DefaultView;
                     if (dv.Count > 0)
                     {
                         // If the partner is not yet the next pending command of its own task, the
                         // requested one goes first.
-                        if (dv[0]["mmi"] != System.DBNull.Value && dv[0]["mmi"].ToString() != strDF4Medoildev[0])
+                        if (dv[0]["mmi"] != System.DBNull.Value && dv[0]["mmi"].ToString() != strDoubleForkInfo[0])
                         {
                             return taskno;
                         }
@@ -1986,9 +1986,9 @@ namespace ControlSystem
                         {
                             if (!IfExcuteFirst(taskno))//本次命令先判断
                             {
-                                return Convert.ToInt32(strDF4Medoildev[0]);
+                                return Convert.ToInt32(strDoubleForkInfo[0]);
                             }
-                            if (!IfExcuteFirst(Convert.ToInt32(strDF4Medoildev[0])))//另外命令后判断
+                            if (!IfExcuteFirst(Convert.ToInt32(strDoubleForkInfo[0])))//另外命令后判断
                             {
                                 return taskno;
                             }
@@ -2004,7 +2004,7 @@ namespace ControlSystem
                         }
                         else
                         {
-                            return Convert.ToInt32(strDF4Medoildev[0]);
+                            return Convert.ToInt32(strDoubleForkInfo[0]);
                         }
                     }
                     else if (devKinx == 6)//AGV 以编码按自然数分布
@@ -2020,7 +2020,7 @@ namespace ControlSystem
                         }
                         else
                         {
-                            return Convert.ToInt32(strDF4Medoildev[0]);
+                            return Convert.ToInt32(strDoubleForkInfo[0]);
                         }
                     }
                     else
