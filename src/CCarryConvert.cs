@@ -214,11 +214,11 @@ namespace ControlSystem
                     AppSettingsReader ar = new AppSettingsReader();
                     // DarkCasketSize must exist in app settings; if it is missing, GetValue throws
                     // and the catch makes the method return false.
-                    long DiamKasketSize = (long)ar.GetValue("DarkCasketSize", typeof(System.Int64));
+                    long darkCasketSize = (long)ar.GetValue("DarkCasketSize", typeof(System.Int64));
 
                     // A file is skipped only once it is already over the limit, so a file can grow
                     // past DarkCasketSize by the last line appended.
-                    if (fi.Length > DiamKasketSize) {
+                    if (fi.Length > darkCasketSize) {
                         continue;
                     }
                     else {
@@ -325,9 +325,9 @@ namespace ControlSystem
                     }
                     FileInfo fi = new FileInfo(FileNumber);
                     AppSettingsReader ar = new AppSettingsReader();
-                    long DiamKasketSize = (long)ar.GetValue("DarkCasketSize", typeof(System.Int64));
+                    long darkCasketSize = (long)ar.GetValue("DarkCasketSize", typeof(System.Int64));
 
-                    if (fi.Length > DiamKasketSize)
+                    if (fi.Length > darkCasketSize)
                     {
                         continue;
                     }
