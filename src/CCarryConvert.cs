@@ -518,7 +518,7 @@ namespace ControlSystem
                 string dtmp, deletedate, filetmp;
 
                 //影子数目
-                int numberfiles = (int)files.GetLength(0);
+                int numberfiles = files.GetLength(0);
                 String Amountfiles = String.Empty;
 
                 // Each file is written on the day its name carries, so the oldest write date
