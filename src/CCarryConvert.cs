@@ -182,7 +182,7 @@ namespace ControlSystem
                 }
                 //创建文件
                 String Amountfiles = String.Empty;
-                String FileNumber = String.Empty;
+                String logFile = String.Empty;
                 // A day's log is split across at most 99 files named date+01 to date+99. The first
                 // file that is missing is created; otherwise the first file still within the size
                 // limit is appended to.
@@ -196,11 +196,11 @@ namespace ControlSystem
                     }
 
                     //文件起始屏蔽码
-                    FileNumber = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
                     //如果文件不存在
-                    if (!File.Exists(FileNumber)) {
+                    if (!File.Exists(logFile)) {
                         //创建一个文件
-                        using (StreamWriter TempAntmp = File.CreateText(FileNumber)) {
+                        using (StreamWriter TempAntmp = File.CreateText(logFile)) {
                             // The header line is written only when a file is created, so each
                             // numbered file starts with one header.
                             TempAntmp.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
@@ -210,7 +210,7 @@ namespace ControlSystem
                         }
                         return true;
                     }
-                    FileInfo fi = new FileInfo(FileNumber);
+                    FileInfo fi = new FileInfo(logFile);
                     AppSettingsReader ar = new AppSettingsReader();
                     // DarkCasketSize must exist in app settings; if it is missing, GetValue throws
                     // and the catch makes the method return false.
@@ -222,7 +222,7 @@ namespace ControlSystem
                         continue;
                     }
                     else {
-                        using (StreamWriter AntmpW = File.AppendText(FileNumber)) {
+                        using (StreamWriter AntmpW = File.AppendText(logFile)) {
                             AntmpW.WriteLine(textline);
                             AntmpW.Close();
                             AntmpW.Dispose();
@@ -241,17 +241,17 @@ namespace ControlSystem
                         Amountfiles = i.ToString();
                     }
                     //文件起始屏蔽码
-                    FileNumber = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
                     //如果文件存在
-                    if (File.Exists(FileNumber)) {
-                        File.Delete(FileNumber);
+                    if (File.Exists(logFile)) {
+                        File.Delete(logFile);
                     }
                 }
 
                 //如果darkcaket文件夹下没有该日期的任何文件
                 //创建文件,并写入
-                FileNumber = Path.Combine(darkcasketdir, mydate + "01.log");
-                using (StreamWriter tmp = File.CreateText(FileNumber)) {
+                logFile = Path.Combine(darkcasketdir, mydate + "01.log");
+                using (StreamWriter tmp = File.CreateText(logFile)) {
                     tmp.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
                     tmp.WriteLine(textline);
                     tmp.Close();
@@ -295,7 +295,7 @@ namespace ControlSystem
                 }
                 //创建文件
                 String Amountfiles = String.Empty;
-                String FileNumber = String.Empty;
+                String logFile = String.Empty;
                 for (int i = 1; i <= 99; i++)
                 {
                     //如果文件编号在1-9间，则前面加0
@@ -309,12 +309,12 @@ namespace ControlSystem
                     }
 
                     //文件起始屏蔽码
-                    FileNumber = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
                     //如果文件不存在
-                    if (!File.Exists(FileNumber))
+                    if (!File.Exists(logFile))
                     {
                         //创建一个文件
-                        using (StreamWriter TempAntmp = File.CreateText(FileNumber))
+                        using (StreamWriter TempAntmp = File.CreateText(logFile))
                         {
                             TempAntmp.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
                             TempAntmp.WriteLine(textline);
@@ -323,7 +323,7 @@ namespace ControlSystem
                         }
                         return true;
                     }
-                    FileInfo fi = new FileInfo(FileNumber);
+                    FileInfo fi = new FileInfo(logFile);
                     AppSettingsReader ar = new AppSettingsReader();
                     long darkCasketSize = (long)ar.GetValue("DarkCasketSize", typeof(System.Int64));
 
@@ -333,7 +333,7 @@ namespace ControlSystem
                     }
                     else
                     {
-                        using (StreamWriter AntmpW = File.AppendText(FileNumber))
+                        using (StreamWriter AntmpW = File.AppendText(logFile))
                         {
                             AntmpW.WriteLine(textline);
                             AntmpW.Close();
@@ -356,18 +356,18 @@ namespace ControlSystem
                         Amountfiles = i.ToString();
                     }
                     //文件起始屏蔽码
-                    FileNumber = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
                     //如果文件存在
-                    if (File.Exists(FileNumber))
+                    if (File.Exists(logFile))
                     {
-                        File.Delete(FileNumber);
+                        File.Delete(logFile);
                     }
                 }
 
                 //如果darkcaket文件夹下没有该日期的任何文件
                 //创建文件,并写入
-                FileNumber = Path.Combine(darkcasketdir, mydate + "01.log");
-                using (StreamWriter tmp = File.CreateText(FileNumber))
+                logFile = Path.Combine(darkcasketdir, mydate + "01.log");
+                using (StreamWriter tmp = File.CreateText(logFile))
                 {
                     tmp.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
                     tmp.WriteLine(textline);
