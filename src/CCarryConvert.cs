@@ -181,7 +181,7 @@ namespace ControlSystem
                     Directory.CreateDirectory(darkcasketdir);
                 }
                 //创建文件
-                String Amountfiles = String.Empty;
+                String fileNo = String.Empty;
                 String logFile = String.Empty;
                 // A day's log is split across at most 99 files named date+01 to date+99. The first
                 // file that is missing is created; otherwise the first file still within the size
@@ -189,14 +189,14 @@ namespace ControlSystem
                 for (int i = 1; i <= 99; i++) {
                     //如果文件编号在1-9间，则前面加0
                     if (i.ToString().Length < 2) {
-                        Amountfiles = "0" + i.ToString();
+                        fileNo = "0" + i.ToString();
                     }
                     else {
-                        Amountfiles = i.ToString();
+                        fileNo = i.ToString();
                     }
 
                     //文件起始屏蔽码
-                    logFile = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + fileNo + ".log");
                     //如果文件不存在
                     if (!File.Exists(logFile)) {
                         //创建一个文件
@@ -235,13 +235,13 @@ namespace ControlSystem
 
                 for (int i = 1; i <= 99; i++) {
                     if (i.ToString().Length < 2) {
-                        Amountfiles = "0" + i.ToString();
+                        fileNo = "0" + i.ToString();
                     }
                     else {
-                        Amountfiles = i.ToString();
+                        fileNo = i.ToString();
                     }
                     //文件起始屏蔽码
-                    logFile = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + fileNo + ".log");
                     //如果文件存在
                     if (File.Exists(logFile)) {
                         File.Delete(logFile);
@@ -294,22 +294,22 @@ namespace ControlSystem
                     Directory.CreateDirectory(darkcasketdir);
                 }
                 //创建文件
-                String Amountfiles = String.Empty;
+                String fileNo = String.Empty;
                 String logFile = String.Empty;
                 for (int i = 1; i <= 99; i++)
                 {
                     //如果文件编号在1-9间，则前面加0
                     if (i.ToString().Length < 2)
                     {
-                        Amountfiles = "0" + i.ToString();
+                        fileNo = "0" + i.ToString();
                     }
                     else
                     {
-                        Amountfiles = i.ToString();
+                        fileNo = i.ToString();
                     }
 
                     //文件起始屏蔽码
-                    logFile = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + fileNo + ".log");
                     //如果文件不存在
                     if (!File.Exists(logFile))
                     {
@@ -349,14 +349,14 @@ namespace ControlSystem
                 {
                     if (i.ToString().Length < 2)
                     {
-                        Amountfiles = "0" + i.ToString();
+                        fileNo = "0" + i.ToString();
                     }
                     else
                     {
-                        Amountfiles = i.ToString();
+                        fileNo = i.ToString();
                     }
                     //文件起始屏蔽码
-                    logFile = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + fileNo + ".log");
                     //如果文件存在
                     if (File.Exists(logFile))
                     {
@@ -519,7 +519,7 @@ namespace ControlSystem
 
                 //影子数目
                 int numberfiles = files.GetLength(0);
-                String Amountfiles = String.Empty;
+                String fileNo = String.Empty;
 
                 // Each file is written on the day its name carries, so the oldest write date
                 // tells how many days back the dated names are looked for.
@@ -544,14 +544,14 @@ namespace ControlSystem
                         {
                             if (j.ToString().Length < 2)
                             {
-                                Amountfiles = "0" + j.ToString();
+                                fileNo = "0" + j.ToString();
                             }
                             else
                             {
-                                Amountfiles = j.ToString();
+                                fileNo = j.ToString();
                             }
                             //文件完整路径
-                            filetmp = Path.Combine(dtmp, deletedate + Amountfiles + ".log");
+                            filetmp = Path.Combine(dtmp, deletedate + fileNo + ".log");
                             //如果文件存在,则删除它
                             if (File.Exists(filetmp))
                             {
