@@ -393,21 +393,21 @@ namespace ControlSystem
         /// <param name="message">报文</param>
         public static void WriteDarkCasket(string interfacename, string ordername, string addr_port, byte[] message)
         {
-            string exestring = "";
+            string messageText = "";
             string commLogString;
             //判断是否为空
             if (message == null)
-                exestring = "";
+                messageText = "";
             else
             {
                 // Bytes are written as decimal values with a leading dash; for example {1, 255}
                 // gives "-1-255". A null message gives an empty field.
                 for (int i = 0; i < message.GetLength(0); i++)
                 {
-                    exestring += "-" + message[i].ToString(); ;
+                    messageText += "-" + message[i].ToString(); ;
                 }
             }
-            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + exestring;
+            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + messageText;
             // The file date uses the current culture's short date format ('/' becomes '-' in
             // WriteCommLog), and the return value is ignored.
             WriteCommLog(DateTime.Today.ToShortDateString(), commLogString);
@@ -422,19 +422,19 @@ namespace ControlSystem
         /// <param name="message">报文</param>
         public static void WriteDarkCasket(string DarkCasketFolder, string interfacename, string ordername, string addr_port, byte[] message)
         {
-            string exestring = "";
+            string messageText = "";
             string commLogString;
             //判断是否为空
             if (message == null)
-                exestring = "";
+                messageText = "";
             else
             {
                 for (int i = 0; i < message.GetLength(0); i++)
                 {
-                    exestring += "-" + message[i].ToString(); ;
+                    messageText += "-" + message[i].ToString(); ;
                 }
             }
-            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + exestring;
+            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + messageText;
             WriteCommLog(DarkCasketFolder, DateTime.Today.ToShortDateString(), commLogString);
         }
         /// <summary>
@@ -447,19 +447,19 @@ namespace ControlSystem
         /// <param name="message">报文</param>
         public static void WriteDarkCasket(string DarkCasketFolder, string interfacename, string ordername, string addr_port, ushort[] message)
         {
-            string exestring = "";
+            string messageText = "";
             string commLogString;
             //判断是否为空
             if (message == null)
-                exestring = "";
+                messageText = "";
             else
             {
                 for (int i = 0; i < message.GetLength(0); i++)
                 {
-                    exestring += "-" + message[i].ToString(); ;
+                    messageText += "-" + message[i].ToString(); ;
                 }
             }
-            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + exestring;
+            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + messageText;
             WriteCommLog(DarkCasketFolder, DateTime.Today.ToShortDateString(), commLogString);
         }
         /// <summary>
