@@ -200,13 +200,13 @@ namespace ControlSystem
                     //如果文件不存在
                     if (!File.Exists(logFile)) {
                         //创建一个文件
-                        using (StreamWriter TempAntmp = File.CreateText(logFile)) {
+                        using (StreamWriter createWriter = File.CreateText(logFile)) {
                             // The header line is written only when a file is created, so each
                             // numbered file starts with one header.
-                            TempAntmp.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
-                            TempAntmp.WriteLine(textline);
-                            TempAntmp.Close();
-                            TempAntmp.Dispose();
+                            createWriter.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
+                            createWriter.WriteLine(textline);
+                            createWriter.Close();
+                            createWriter.Dispose();
                         }
                         return true;
                     }
@@ -314,12 +314,12 @@ namespace ControlSystem
                     if (!File.Exists(logFile))
                     {
                         //创建一个文件
-                        using (StreamWriter TempAntmp = File.CreateText(logFile))
+                        using (StreamWriter createWriter = File.CreateText(logFile))
                         {
-                            TempAntmp.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
-                            TempAntmp.WriteLine(textline);
-                            TempAntmp.Close();
-                            TempAntmp.Dispose();
+                            createWriter.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
+                            createWriter.WriteLine(textline);
+                            createWriter.Close();
+                            createWriter.Dispose();
                         }
                         return true;
                     }
