@@ -222,10 +222,10 @@ namespace ControlSystem
                         continue;
                     }
                     else {
-                        using (StreamWriter AntmpW = File.AppendText(logFile)) {
-                            AntmpW.WriteLine(textline);
-                            AntmpW.Close();
-                            AntmpW.Dispose();
+                        using (StreamWriter appendWriter = File.AppendText(logFile)) {
+                            appendWriter.WriteLine(textline);
+                            appendWriter.Close();
+                            appendWriter.Dispose();
                         }
                         return true;
                     }
@@ -333,11 +333,11 @@ namespace ControlSystem
                     }
                     else
                     {
-                        using (StreamWriter AntmpW = File.AppendText(logFile))
+                        using (StreamWriter appendWriter = File.AppendText(logFile))
                         {
-                            AntmpW.WriteLine(textline);
-                            AntmpW.Close();
-                            AntmpW.Dispose();
+                            appendWriter.WriteLine(textline);
+                            appendWriter.Close();
+                            appendWriter.Dispose();
                         }
                         return true;
                     }
