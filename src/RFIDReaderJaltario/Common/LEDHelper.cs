@@ -17,8 +17,7 @@ namespace RFIDReaderJaltario.Common
 
 			if (ret != 0)
 			{
-				string error = LedDll.LS_GetError(ret);
-				return error;
+				return LedDll.LS_GetError(ret);
 			}
 			else
 			{
