@@ -41,10 +41,10 @@ namespace RFIDReaderJaltario.Common
 			// The %disp0 and %disp1 prefixes place the task type and the slot number on separate
 			// lines of the sign; taskName and code are concatenated in unchanged.
 			string task= string.Format("%disp0:0任务类型:" + taskName);
-			string indent = string.Format("%disp1:0储位号:" + (code));
+			string slot = string.Format("%disp1:0储位号:" + (code));
 
 			sb.Append(task);
-			sb.Append(indent);
+			sb.Append(slot);
 
 			return sb.ToString();
 		}
