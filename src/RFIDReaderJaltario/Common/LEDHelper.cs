@@ -9,9 +9,9 @@ namespace RFIDReaderJaltario.Common
 		/// Sends the task type and storage slot text to the sign and returns either the library's
 		/// error text for a nonzero result or a fixed success message.
 		/// </summary>
-		public static string RefreshCount(string Commport, string taskName,string code)
+		public static string RefreshCount(string LedIp, string taskName,string code)
 		{
-			LedDll.COMMUNICATIONINFO com = GetCommunicationInfo(Commport);
+			LedDll.COMMUNICATIONINFO com = GetCommunicationInfo(LedIp);
 
 			int ret = LedDll.LV_RefreshNeiMaArea(ref com, GetTagsCountRefreshString(taskName,code));
 
