@@ -181,51 +181,51 @@ namespace ControlSystem
                     Directory.CreateDirectory(darkcasketdir);
                 }
                 //创建文件
-                String Amountfiles = String.Empty;
-                String FileNumber = String.Empty;
+                String fileNo = String.Empty;
+                String logFile = String.Empty;
                 // A day's log is split across at most 99 files named date+01 to date+99. The first
                 // file that is missing is created; otherwise the first file still within the size
                 // limit is appended to.
                 for (int i = 1; i <= 99; i++) {
                     //如果文件编号在1-9间，则前面加0
                     if (i.ToString().Length < 2) {
-                        Amountfiles = "0" + i.ToString();
+                        fileNo = "0" + i.ToString();
                     }
                     else {
-                        Amountfiles = i.ToString();
+                        fileNo = i.ToString();
                     }
 
                     //文件起始屏蔽码
-                    FileNumber = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + fileNo + ".log");
                     //如果文件不存在
-                    if (!File.Exists(FileNumber)) {
+                    if (!File.Exists(logFile)) {
                         //创建一个文件
-                        using (StreamWriter TempAntmp = File.CreateText(FileNumber)) {
+                        using (StreamWriter createWriter = File.CreateText(logFile)) {
                             // The header line is written only when a file is created, so each
                             // numbered file starts with one header.
-                            TempAntmp.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
-                            TempAntmp.WriteLine(textline);
-                            TempAntmp.Close();
-                            TempAntmp.Dispose();
+                            createWriter.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
+                            createWriter.WriteLine(textline);
+                            createWriter.Close();
+                            createWriter.Dispose();
                         }
                         return true;
                     }
-                    FileInfo fi = new FileInfo(FileNumber);
+                    FileInfo fi = new FileInfo(logFile);
                     AppSettingsReader ar = new AppSettingsReader();
                     // DarkCasketSize must exist in app settings; if it is missing, GetValue throws
                     // and the catch makes the method return false.
-                    long DiamKasketSize = (long)ar.GetValue("DarkCasketSize", typeof(System.Int64));
+                    long darkCasketSize = (long)ar.GetValue("DarkCasketSize", typeof(System.Int64));
 
                     // A file is skipped only once it is already over the limit, so a file can grow
                     // past DarkCasketSize by the last line appended.
-                    if (fi.Length > DiamKasketSize) {
+                    if (fi.Length > darkCasketSize) {
                         continue;
                     }
                     else {
-                        using (StreamWriter AntmpW = File.AppendText(FileNumber)) {
-                            AntmpW.WriteLine(textline);
-                            AntmpW.Close();
-                            AntmpW.Dispose();
+                        using (StreamWriter appendWriter = File.AppendText(logFile)) {
+                            appendWriter.WriteLine(textline);
+                            appendWriter.Close();
+                            appendWriter.Dispose();
                         }
                         return true;
                     }
@@ -235,23 +235,23 @@ namespace ControlSystem
 
                 for (int i = 1; i <= 99; i++) {
                     if (i.ToString().Length < 2) {
-                        Amountfiles = "0" + i.ToString();
+                        fileNo = "0" + i.ToString();
                     }
                     else {
-                        Amountfiles = i.ToString();
+                        fileNo = i.ToString();
                     }
                     //文件起始屏蔽码
-                    FileNumber = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + fileNo + ".log");
                     //如果文件存在
-                    if (File.Exists(FileNumber)) {
-                        File.Delete(FileNumber);
+                    if (File.Exists(logFile)) {
+                        File.Delete(logFile);
                     }
                 }
 
                 //如果darkcaket文件夹下没有该日期的任何文件
                 //创建文件,并写入
-                FileNumber = Path.Combine(darkcasketdir, mydate + "01.log");
-                using (StreamWriter tmp = File.CreateText(FileNumber)) {
+                logFile = Path.Combine(darkcasketdir, mydate + "01.log");
+                using (StreamWriter tmp = File.CreateText(logFile)) {
                     tmp.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
                     tmp.WriteLine(textline);
                     tmp.Close();
@@ -294,50 +294,50 @@ namespace ControlSystem
                     Directory.CreateDirectory(darkcasketdir);
                 }
                 //创建文件
-                String Amountfiles = String.Empty;
-                String FileNumber = String.Empty;
+                String fileNo = String.Empty;
+                String logFile = String.Empty;
                 for (int i = 1; i <= 99; i++)
                 {
                     //如果文件编号在1-9间，则前面加0
                     if (i.ToString().Length < 2)
                     {
-                        Amountfiles = "0" + i.ToString();
+                        fileNo = "0" + i.ToString();
                     }
                     else
                     {
-                        Amountfiles = i.ToString();
+                        fileNo = i.ToString();
                     }
 
                     //文件起始屏蔽码
-                    FileNumber = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + fileNo + ".log");
                     //如果文件不存在
-                    if (!File.Exists(FileNumber))
+                    if (!File.Exists(logFile))
                     {
                         //创建一个文件
-                        using (StreamWriter TempAntmp = File.CreateText(FileNumber))
+                        using (StreamWriter createWriter = File.CreateText(logFile))
                         {
-                            TempAntmp.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
-                            TempAntmp.WriteLine(textline);
-                            TempAntmp.Close();
-                            TempAntmp.Dispose();
+                            createWriter.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
+                            createWriter.WriteLine(textline);
+                            createWriter.Close();
+                            createWriter.Dispose();
                         }
                         return true;
                     }
-                    FileInfo fi = new FileInfo(FileNumber);
+                    FileInfo fi = new FileInfo(logFile);
                     AppSettingsReader ar = new AppSettingsReader();
-                    long DiamKasketSize = (long)ar.GetValue("DarkCasketSize", typeof(System.Int64));
+                    long darkCasketSize = (long)ar.GetValue("DarkCasketSize", typeof(System.Int64));
 
-                    if (fi.Length > DiamKasketSize)
+                    if (fi.Length > darkCasketSize)
                     {
                         continue;
                     }
                     else
                     {
-                        using (StreamWriter AntmpW = File.AppendText(FileNumber))
+                        using (StreamWriter appendWriter = File.AppendText(logFile))
                         {
-                            AntmpW.WriteLine(textline);
-                            AntmpW.Close();
-                            AntmpW.Dispose();
+                            appendWriter.WriteLine(textline);
+                            appendWriter.Close();
+                            appendWriter.Dispose();
                         }
                         return true;
                     }
@@ -349,25 +349,25 @@ namespace ControlSystem
                 {
                     if (i.ToString().Length < 2)
                     {
-                        Amountfiles = "0" + i.ToString();
+                        fileNo = "0" + i.ToString();
                     }
                     else
                     {
-                        Amountfiles = i.ToString();
+                        fileNo = i.ToString();
                     }
                     //文件起始屏蔽码
-                    FileNumber = Path.Combine(darkcasketdir, mydate + Amountfiles + ".log");
+                    logFile = Path.Combine(darkcasketdir, mydate + fileNo + ".log");
                     //如果文件存在
-                    if (File.Exists(FileNumber))
+                    if (File.Exists(logFile))
                     {
-                        File.Delete(FileNumber);
+                        File.Delete(logFile);
                     }
                 }
 
                 //如果darkcaket文件夹下没有该日期的任何文件
                 //创建文件,并写入
-                FileNumber = Path.Combine(darkcasketdir, mydate + "01.log");
-                using (StreamWriter tmp = File.CreateText(FileNumber))
+                logFile = Path.Combine(darkcasketdir, mydate + "01.log");
+                using (StreamWriter tmp = File.CreateText(logFile))
                 {
                     tmp.WriteLine("通讯时间**********接口类型**********命令**********地址/端口**********报文内容");
                     tmp.WriteLine(textline);
@@ -393,21 +393,21 @@ namespace ControlSystem
         /// <param name="message">报文</param>
         public static void WriteDarkCasket(string interfacename, string ordername, string addr_port, byte[] message)
         {
-            string exestring = "";
+            string messageText = "";
             string commLogString;
             //判断是否为空
             if (message == null)
-                exestring = "";
+                messageText = "";
             else
             {
                 // Bytes are written as decimal values with a leading dash; for example {1, 255}
                 // gives "-1-255". A null message gives an empty field.
                 for (int i = 0; i < message.GetLength(0); i++)
                 {
-                    exestring += "-" + message[i].ToString(); ;
+                    messageText += "-" + message[i].ToString(); ;
                 }
             }
-            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + exestring;
+            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + messageText;
             // The file date uses the current culture's short date format ('/' becomes '-' in
             // WriteCommLog), and the return value is ignored.
             WriteCommLog(DateTime.Today.ToShortDateString(), commLogString);
@@ -422,19 +422,19 @@ namespace ControlSystem
         /// <param name="message">报文</param>
         public static void WriteDarkCasket(string DarkCasketFolder, string interfacename, string ordername, string addr_port, byte[] message)
         {
-            string exestring = "";
+            string messageText = "";
             string commLogString;
             //判断是否为空
             if (message == null)
-                exestring = "";
+                messageText = "";
             else
             {
                 for (int i = 0; i < message.GetLength(0); i++)
                 {
-                    exestring += "-" + message[i].ToString(); ;
+                    messageText += "-" + message[i].ToString(); ;
                 }
             }
-            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + exestring;
+            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + messageText;
             WriteCommLog(DarkCasketFolder, DateTime.Today.ToShortDateString(), commLogString);
         }
         /// <summary>
@@ -447,19 +447,19 @@ namespace ControlSystem
         /// <param name="message">报文</param>
         public static void WriteDarkCasket(string DarkCasketFolder, string interfacename, string ordername, string addr_port, ushort[] message)
         {
-            string exestring = "";
+            string messageText = "";
             string commLogString;
             //判断是否为空
             if (message == null)
-                exestring = "";
+                messageText = "";
             else
             {
                 for (int i = 0; i < message.GetLength(0); i++)
                 {
-                    exestring += "-" + message[i].ToString(); ;
+                    messageText += "-" + message[i].ToString(); ;
                 }
             }
-            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + exestring;
+            commLogString = DateTime.Now.ToLongTimeString() + "**" + interfacename + "**" + ordername + "**" + addr_port + "**" + messageText;
             WriteCommLog(DarkCasketFolder, DateTime.Today.ToShortDateString(), commLogString);
         }
         /// <summary>
@@ -518,8 +518,8 @@ namespace ControlSystem
                 string dtmp, deletedate, filetmp;
 
                 //影子数目
-                int numberfiles = (int)files.GetLength(0);
-                String Amountfiles = String.Empty;
+                int numberfiles = files.GetLength(0);
+                String fileNo = String.Empty;
 
                 // Each file is written on the day its name carries, so the oldest write date
                 // tells how many days back the dated names are looked for.
@@ -544,14 +544,14 @@ namespace ControlSystem
                         {
                             if (j.ToString().Length < 2)
                             {
-                                Amountfiles = "0" + j.ToString();
+                                fileNo = "0" + j.ToString();
                             }
                             else
                             {
-                                Amountfiles = j.ToString();
+                                fileNo = j.ToString();
                             }
                             //文件完整路径
-                            filetmp = Path.Combine(dtmp, deletedate + Amountfiles + ".log");
+                            filetmp = Path.Combine(dtmp, deletedate + fileNo + ".log");
                             //如果文件存在,则删除它
                             if (File.Exists(filetmp))
                             {

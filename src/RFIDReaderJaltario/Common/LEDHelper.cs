@@ -9,16 +9,15 @@ namespace RFIDReaderJaltario.Common
 		/// Sends the task type and storage slot text to the sign and returns either the library's
 		/// error text for a nonzero result or a fixed success message.
 		/// </summary>
-		public static string RefreshCount(string Commport, string taskName,string code)
+		public static string RefreshCount(string LedIp, string taskName,string code)
 		{
-			LedDll.COMMUNICATIONINFO com = GetCommunicationInfo(Commport);
+			LedDll.COMMUNICATIONINFO com = GetCommunicationInfo(LedIp);
 
 			int ret = LedDll.LV_RefreshNeiMaArea(ref com, GetTagsCountRefreshString(taskName,code));
 
 			if (ret != 0)
 			{
-				string error = LedDll.LS_GetError(ret);
-				return error;
+				return LedDll.LS_GetError(ret);
 			}
 			else
 			{
@@ -42,10 +41,10 @@ namespace RFIDReaderJaltario.Common
 			// The %disp0 and %disp1 prefixes place the task type and the slot number on separate
 			// lines of the sign; taskName and code are concatenated in unchanged.
 			string task= string.Format("%disp0:0任务类型:" + taskName);
-			string indent = string.Format("%disp1:0储位号:" + (code));
+			string slot = string.Format("%disp1:0储位号:" + (code));
 
 			sb.Append(task);
-			sb.Append(indent);
+			sb.Append(slot);
 
 			return sb.ToString();
 		}
