@@ -86,7 +86,7 @@ namespace ControlSystem
                         {
                             // The device pads the barcode with NUL characters; the dedup key and
                             // the SQL below use this stripped copy.
-                            var nullBarcode = barcode.Replace("\0", "");
+                            var strippedBarcode = barcode.Replace("\0", "");
                             #region 空条码处理
                             //空条码
                             DateTime nowTime = DateTime.Now;
@@ -104,9 +104,9 @@ namespace ControlSystem
                             // Each barcode is acted on at most once every 12 seconds; a rescan
                             // within that window is ignored, so a pallet lingering at the scanner
                             // does not re-release its task or queue repeated moves.
-                            if (!_lastExecTimeDict.ContainsKey(nullBarcode) || (nowTime - _lastExecTimeDict[nullBarcode]).TotalSeconds >= 12)
+                            if (!_lastExecTimeDict.ContainsKey(strippedBarcode) || (nowTime - _lastExecTimeDict[strippedBarcode]).TotalSeconds >= 12)
                             {
-                                _lastExecTimeDict[nullBarcode] = nowTime;
+                                _lastExecTimeDict[strippedBarcode] = nowTime;
                                 shouldExec = true;
                             }
                             if (shouldExec)
@@ -114,7 +114,7 @@ namespace ControlSystem
                                 // A waiting task (FSTATUS=-1) for this pallet is released to 0;
                                 // single quotes are doubled so the barcode cannot break out of the
                                 // SQL string literal.
-                                DataView aa = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=-1 and FPALLETBARCODE ='" + nullBarcode.Replace("'", "''") + "'").Tables[0].DefaultView;
+                                DataView aa = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=-1 and FPALLETBARCODE ='" + strippedBarcode.Replace("'", "''") + "'").Tables[0].DefaultView;
                                 if (aa.Count > 0)
                                 {
                                     dbo.ExceSQL("update T_Manage_Task set FSTATUS=0 where FID=" + Convert.ToInt32(aa[0]["FID"]).ToString());
