@@ -114,10 +114,10 @@ namespace ControlSystem
                                 // A waiting task (FSTATUS=-1) for this pallet is released to 0;
                                 // single quotes are doubled so the barcode cannot break out of the
                                 // SQL string literal.
-                                DataView aa = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=-1 and FPALLETBARCODE ='" + strippedBarcode.Replace("'", "''") + "'").Tables[0].DefaultView;
-                                if (aa.Count > 0)
+                                DataView waitingTask = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=-1 and FPALLETBARCODE ='" + strippedBarcode.Replace("'", "''") + "'").Tables[0].DefaultView;
+                                if (waitingTask.Count > 0)
                                 {
-                                    dbo.ExceSQL("update T_Manage_Task set FSTATUS=0 where FID=" + Convert.ToInt32(aa[0]["FID"]).ToString());
+                                    dbo.ExceSQL("update T_Manage_Task set FSTATUS=0 where FID=" + Convert.ToInt32(waitingTask[0]["FID"]).ToString());
                                 }
                                 else
                                 {
