@@ -124,8 +124,8 @@ namespace ControlSystem
                                     // With no waiting task for the barcode, a move is created only
                                     // if no task of kind 2 is already at status 0, so repeated
                                     // unknown scans do not pile up moves.
-                                    DataView vvv = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=0 and F_ManageTaskKindIndex = 2").Tables[0].DefaultView;
-                                    if (vvv.Count == 0)
+                                    DataView waitingTempTasks = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=0 and F_ManageTaskKindIndex = 2").Tables[0].DefaultView;
+                                    if (waitingTempTasks.Count == 0)
                                         CreateMonitor.CreateMove(12002, 12001, 6);
                                 }
                             }
