@@ -65,7 +65,7 @@ namespace ControlSystem
                 DataView dvl = new DataView();
                 DataView dvl1 = new DataView();
                 DataView dvl2 = new DataView();
-                int bout;
+                int deviceKind;
                 int deviceidx;
                 int TaskIdx = 0;
                 StringBuilder[] addr = { new StringBuilder("") };
@@ -76,7 +76,7 @@ namespace ControlSystem
                 {
                     DateTime dt = System.DateTime.Now;
                     deviceidx = Convert.ToInt32(dv[kk]["F_DeviceIndex"]);
-                    bout = Convert.ToInt32(dv[kk]["F_DeviceKindIndex"]);
+                    deviceKind = Convert.ToInt32(dv[kk]["F_DeviceKindIndex"]);
                     devinfo = CGetInfo.GetDeviceInfo(deviceidx);
                     #region 光电开关
                     if (dv[kk]["F_DeviceKindIndex"].ToString() == "7")
