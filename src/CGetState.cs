@@ -1995,7 +1995,7 @@ namespace ControlSystem
             int[] states;
             CCommonFunction ccf = new CCommonFunction();
             DataView dvdw = new DataView();
-            int bout = 0;
+            int byteIndex = 0;
             char[] bss = { ';' };
             ResourceManager rm1 = new ResourceManager("ControlSystem.Properties.Resources", GetType().Assembly);
             char[] bss1 = { '.' };
@@ -2020,21 +2020,21 @@ namespace ControlSystem
                     int gg = 0;
                     for (int jj = 0; jj < dv1.Count; jj++)
                     {
-                        bout = Convert.ToInt32(dv1[jj]["F_DBW2Address"]) - Convert.ToInt32(dvdw[0]["F_DBW2Address"]);
+                        byteIndex = Convert.ToInt32(dv1[jj]["F_DBW2Address"]) - Convert.ToInt32(dvdw[0]["F_DBW2Address"]);
                         // F_DBWGetLength times 16 minus 1 gives a bit number; values above 7 fall
                         // in the next byte, e.g. 0.75 gives bit 11, so offset +1 and bit 3.
                         if (Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1) > 7)
                         {
                             gg = Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1) - 8;
-                            bout++;
+                            byteIndex++;
                         }
                         else
                         {
                             gg = Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1);
                         }
-                        if (bout >= 0)
+                        if (byteIndex >= 0)
                         {
-                            uu = CCarryConvert.GetBitFromInteger(states[bout], gg);
+                            uu = CCarryConvert.GetBitFromInteger(states[byteIndex], gg);
                         }
                         else
                         {
