@@ -2017,7 +2017,7 @@ namespace ControlSystem
                 {
                     DataSet ds1 = dbo.ExceSQL("SELECT F_DeviceIndex, F_DeviceKindIndex,F_DBWGetLength, F_DBW2Address, F_DeviceVisual FROM T_Base_Device WHERE (F_DeviceVisual = 1) AND (F_DeviceKindIndex = 18) and (F_DBWGetLength is not NULL) and (F_DBW2Address is not NULL)");
                     DataView dv1 = ds1.Tables[0].DefaultView;
-                    int gg = 0;
+                    int bitIndex = 0;
                     for (int jj = 0; jj < dv1.Count; jj++)
                     {
                         byteIndex = Convert.ToInt32(dv1[jj]["F_DBW2Address"]) - Convert.ToInt32(dvdw[0]["F_DBW2Address"]);
@@ -2025,16 +2025,16 @@ namespace ControlSystem
                         // in the next byte, e.g. 0.75 gives bit 11, so offset +1 and bit 3.
                         if (Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1) > 7)
                         {
-                            gg = Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1) - 8;
+                            bitIndex = Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1) - 8;
                             byteIndex++;
                         }
                         else
                         {
-                            gg = Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1);
+                            bitIndex = Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1);
                         }
                         if (byteIndex >= 0)
                         {
-                            uu = CCarryConvert.GetBitFromInteger(states[byteIndex], gg);
+                            uu = CCarryConvert.GetBitFromInteger(states[byteIndex], bitIndex);
                         }
                         else
                         {
