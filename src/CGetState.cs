@@ -2002,7 +2002,7 @@ namespace ControlSystem
             string[] resouceStr1;
             string orderinfo;
             string[] img;
-            int uu = 0;
+            int sensorBit = 0;
             try
             {
                 dvdw = dbo.ExceSQL("SELECT F_DeviceIndex,F_DBW2Address FROM T_Base_Device WHERE (F_DeviceKindIndex = 28)").Tables[0].DefaultView;
@@ -2034,7 +2034,7 @@ namespace ControlSystem
                         }
                         if (byteIndex >= 0)
                         {
-                            uu = CCarryConvert.GetBitFromInteger(states[byteIndex], bitIndex);
+                            sensorBit = CCarryConvert.GetBitFromInteger(states[byteIndex], bitIndex);
                         }
                         else
                         {
@@ -2048,7 +2048,7 @@ namespace ControlSystem
                             img = orderinfo.Split(bss);
                             resouceStr1 = img[1].Split(bss1);
 
-                            if (uu == 1)
+                            if (sensorBit == 1)
                             {
                                 FrmControlMonitor.FormInstance.FlashPanit(img[0], true);
                                 FrmControlMonitor.FormInstance.FlashPanit(img[0], (Image)rm1.GetObject(resouceStr1[0]));
