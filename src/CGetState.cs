@@ -1232,7 +1232,7 @@ namespace ControlSystem
                 char[] bss = { ';' };
                 string[] img;
                 string state;
-                int uu;
+                int laneIndex;
                 int vv;
 
                 string orderinfo = GetControl_Picture(devindex);
@@ -1265,21 +1265,21 @@ namespace ControlSystem
                 }
                 if (_States[3] >= 16)//取得排列地址,表明是左边挡
                 {
-                    uu = 2;
+                    laneIndex = 2;
                     // Position is measured from the lane start, e.g. 18 gives lane 2 column 2 and
                     // 13 gives lane 1 column 2, the right side counting down from 15.
                     vv = _States[3] - 16;
                 }
                 else//表明是右边挡
                 {
-                    uu = 1;
+                    laneIndex = 1;
                     vv = 15 - _States[3];
                 }
                 ResourceManager rm1 = new ResourceManager("ControlSystem.Properties.Resources", GetType().Assembly);
                 char[] bss1 = { '.' };
                 string[] resouceStr1 = img[1].Split(bss1);
                 FrmControlMonitor.FormInstance.FlashPanit(img[0], (Image)rm1.GetObject(state + resouceStr1[0]));
-                DataSet dset = dbo.ExceSQL("select * from t_base_LaneInfo where F_LaneDeviceIndex=" + uu);
+                DataSet dset = dbo.ExceSQL("select * from t_base_LaneInfo where F_LaneDeviceIndex=" + laneIndex);
                 DataView dview = dset.Tables[0].DefaultView;
                 if (dview.Count > 0)//取得了巷道的注释，纵列从，行列值
                 {
