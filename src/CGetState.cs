@@ -1233,7 +1233,7 @@ namespace ControlSystem
                 string[] img;
                 string state;
                 int laneIndex;
-                int vv;
+                int column;
 
                 string orderinfo = GetControl_Picture(devindex);
                 if (orderinfo != "")
@@ -1268,12 +1268,12 @@ namespace ControlSystem
                     laneIndex = 2;
                     // Position is measured from the lane start, e.g. 18 gives lane 2 column 2 and
                     // 13 gives lane 1 column 2, the right side counting down from 15.
-                    vv = _States[3] - 16;
+                    column = _States[3] - 16;
                 }
                 else//表明是右边挡
                 {
                     laneIndex = 1;
-                    vv = 15 - _States[3];
+                    column = 15 - _States[3];
                 }
                 ResourceManager rm1 = new ResourceManager("ControlSystem.Properties.Resources", GetType().Assembly);
                 char[] bss1 = { '.' };
@@ -1285,7 +1285,7 @@ namespace ControlSystem
                 {
                     // The image is placed at the lane's left corner plus one shelf width per
                     // column.
-                    FrmControlMonitor.FormInstance.FlashPanit(img[0], Convert.ToInt32(dview[0]["F_LeftY"]), Convert.ToInt32(dview[0]["F_LeftX"]) + vv * Convert.ToInt32(dview[0]["F_ShelfWidth"]));
+                    FrmControlMonitor.FormInstance.FlashPanit(img[0], Convert.ToInt32(dview[0]["F_LeftY"]), Convert.ToInt32(dview[0]["F_LeftX"]) + column * Convert.ToInt32(dview[0]["F_ShelfWidth"]));
                 }
 
             }
