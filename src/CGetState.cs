@@ -221,11 +221,11 @@ namespace ControlSystem
                 DataView errdv = null;
                 string time;
                 #region 满入行优先
-                int ts = ccf.SelectTaskPriPrecept();//取得输送机的调度原则
+                int priorityScheme = ccf.SelectTaskPriPrecept();//取得输送机的调度原则
                 // When the stacker crane finishes an outbound job under rule 21 or 12, one pending
                 // inbound task on this crane is raised to level 10 unless one already is, so a
                 // full inbound is served next.
-                if ((ts == 21 || ts == 12) && DeviceKind == 1 && ccf.GetFCONTROLTASKTYPEFromManageTask(_mti, _fid) == 2)//如果堆垛机完成，任务级别10，回库任务存在
+                if ((priorityScheme == 21 || priorityScheme == 12) && DeviceKind == 1 && ccf.GetFCONTROLTASKTYPEFromManageTask(_mti, _fid) == 2)//如果堆垛机完成，任务级别10，回库任务存在
                 {
                     string strsql = "select * from T_Manage_Task where FTASKLEVEL=10 and FSTACK = " + DeviceIdx.ToString() + " AND (FCONTROLTASKTYPE = 1) AND (FIntoStepOK = '1') ";
                     dv = dbo.ExceSQL(strsql).Tables[0].DefaultView;//查询还有几个在此堆垛机的10级任务
