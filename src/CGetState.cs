@@ -210,11 +210,11 @@ namespace ControlSystem
                 if (!GetManage_Kind(TaskIdx)) return;//根据调度任务情况转任务号
                 int NoerrInd = ccf.GetExceptionNOFromManageTask(_fid, _mti);//取得任务级别，任务号
                 int taskOrderType = ccf.GetFCONTROLTASKTYPEFromManageTask(_mti, _fid);
-                int devicekind = 0;
+                int targetDeviceKind = 0;
                 // For an AGV doing order 2 the kind of the device at end X is looked up; only the
                 // kind 2 case is used further down to mark goods there.
                 if (DeviceKind == 6 && DevOrder == 2)
-                    devicekind = ccf.GetDeviceKindIdx(errortask[4]);
+                    targetDeviceKind = ccf.GetDeviceKindIdx(errortask[4]);
                 DataView dv;
                 DataView dv1;
                 DataView dv2;
@@ -602,7 +602,7 @@ namespace ControlSystem
                         }
                         else
                             //临时入库至输送线
-                            if (DeviceKind == 6 && DevOrder == 2 && devicekind == 2)//将物品取去
+                            if (DeviceKind == 6 && DevOrder == 2 && targetDeviceKind == 2)//将物品取去
                             {
                                 dbo.ExceSQL("update T_Base_Device set F_HaveGoods=1 where F_DeviceIndex=" + errortask[4]);
 
