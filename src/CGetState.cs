@@ -632,8 +632,8 @@ namespace ControlSystem
                     }
 
 
-                    int c_l = ccf.GetCorrel_DeviceIndex(DeviceIdx);
-                    if (c_l == 0 && taskOrderType == 1)//当设备绑定的无关设备已完成
+                    int correlDevice = ccf.GetCorrel_DeviceIndex(DeviceIdx);
+                    if (correlDevice == 0 && taskOrderType == 1)//当设备绑定的无关设备已完成
                     {
                     }
                     if (errortask != null)
