@@ -785,13 +785,13 @@ namespace ControlSystem
                     #region 堆垛机
                     if (DeviceKind == 1 && mti == 1)
                     {
-                        int Align_Monid = -1;
+                        int relativeFid = -1;
                         // The related (double-fork partner) manage task, if any, is saved so a
                         // double-fork fault can be applied to both tasks.
                         object relativeId = dbo.GetSingle("SELECT F_RELATIVECONTORLID FROM T_Manage_Task WHERE (FID = " + fid + ") AND (F_ManageTaskKindIndex = " + mti + ") and (F_RELATIVECONTORLID<>-1)");
                         if (relativeId != null)
                         {
-                            Align_Monid = Convert.ToInt32(relativeId);
+                            relativeFid = Convert.ToInt32(relativeId);
                         }
                         // awayfork selects which fork's sub task is looked at: 0 main, 1 far, "-"
                         // for both forks.
@@ -868,10 +868,10 @@ namespace ControlSystem
                                 }
                                 else
                                 {
-                                    if (Align_Monid != -1)
+                                    if (relativeFid != -1)
                                     {
-                                        fid = Align_Monid;
-                                        Align_Monid = -1;
+                                        fid = relativeFid;
+                                        relativeFid = -1;
                                     }
                                     else
                                     {
@@ -943,10 +943,10 @@ namespace ControlSystem
                                 }
                                 else
                                 {
-                                    if (Align_Monid != -1)
+                                    if (relativeFid != -1)
                                     {
-                                        fid = Align_Monid;
-                                        Align_Monid = -1;
+                                        fid = relativeFid;
+                                        relativeFid = -1;
                                     }
                                     else
                                     {
