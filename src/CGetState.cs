@@ -1040,8 +1040,8 @@ namespace ControlSystem
                         string[] sts = errdv[0]["F_AheadTrigger"].ToString().Split(cs);//当前设备与触发设备以“-”分割
                         if (sts.GetLength(0) > 0)
                         {
-                            int i1 = Convert.ToInt32(sts[1]);
-                            if (ccl.SendMonitorTask(i1))//向触发设备发送调度
+                            int triggeredTask = Convert.ToInt32(sts[1]);
+                            if (ccl.SendMonitorTask(triggeredTask))//向触发设备发送调度
                             {
                                 dbo.ExceSQL("update T_Monitor_Task set F_AheadTrigger ='' where F_MonitorIndex=" + TaskIdx);
                             }
