@@ -2164,9 +2164,9 @@ namespace ControlSystem
         /// </summary>
         private void AppendMoveCellOperate(int mti, int fid, int device,int monitorindex)
         {
-            string ss = dbo.GetSingle("SELECT FENDCELL FROM T_Manage_Task WHERE (FID = " + fid + ") AND (F_ManageTaskKindIndex = " + mti + ")").ToString();
+            string endCell = dbo.GetSingle("SELECT FENDCELL FROM T_Manage_Task WHERE (FID = " + fid + ") AND (F_ManageTaskKindIndex = " + mti + ")").ToString();
             char[] bss = { '-' };
-            string[] sts = ss.Split(bss);
+            string[] sts = endCell.Split(bss);
             string forkord;
             DataView dv =  dbo.ExceSQL("select F_NumParam4, F_NumParam5,F_NumParam6, F_RouteID,F_MonitorTaskLevel, F_UseAwayFork, F_TxtParam from T_Monitor_Task where F_MonitorIndex=" + monitorindex).Tables[0].DefaultView;
             if (dv[0]["F_UseAwayFork"].ToString() == "1") { forkord = "0"; } else { forkord = "1"; }
