@@ -81,10 +81,10 @@ namespace ControlSystem
                     }
                     byte[] data = new byte[reNum];
                     Array.Copy(_GetData, 0, data, 0, reNum);
-                    ushort[] tt = ConvertByteToUInt16(data);
+                    ushort[] words = ConvertByteToUInt16(data);
                     CCarryConvert.WriteDarkCasket("ReceiveAGV", "SocketsTCPIP.CConnectTCPIP", "Receive", "1000", data);
 
-                    DisposeReceivedMessage(tt);
+                    DisposeReceivedMessage(words);
                     data = null;
                 }
                 catch (SocketException a)
