@@ -624,11 +624,11 @@ namespace ControlSystem
                 }
                 // The "u" format gives "yyyy-MM-dd HH:mm:ssZ". Removing the last character drops
                 // the Z, for example "2020-01-02 03:04:05".
-                string fff = System.DateTime.Now.ToString("u");
-                fff = fff.Substring(0, fff.Length - 1);
+                string endTime = System.DateTime.Now.ToString("u");
+                endTime = endTime.Substring(0, endTime.Length - 1);
                 // The status and end time are written just before the row is deleted, within the
                 // same call.
-                dbo.ExceSQL("update T_Manage_Task set FSTATUS=999,FENDTIME='" + fff + "'  where  FID=" + fid.ToString() + " and F_ManageTaskKindIndex= " + mti.ToString());
+                dbo.ExceSQL("update T_Manage_Task set FSTATUS=999,FENDTIME='" + endTime + "'  where  FID=" + fid.ToString() + " and F_ManageTaskKindIndex= " + mti.ToString());
                 dbo.ExceSQL("delete from T_Manage_Task   where  FID=" + fid.ToString() + " and F_ManageTaskKindIndex= " + mti.ToString());
             }
             catch (Exception ec)
