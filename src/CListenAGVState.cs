@@ -213,7 +213,7 @@ namespace ControlSystem
                                         // The "F_AgvNo is null" test means only the first vehicle
                                         // assigned to the manage task's 1001 rows is recorded.
                                         // Later completions do not overwrite it.
-                                        int iix = dbo.ExecuteSql("UPDATE T_Monitor_Task SET F_AgvNo=" + message[i + 2].ToString() + "  WHERE F_ManageTaskIndex=" + tIndex.ToString() + " and F_ManageTaskKindIndex=" + tKind.ToString() + " and F_DeviceIndex=1001 and (F_AgvNo is null) ");
+                                        int agvNoRows = dbo.ExecuteSql("UPDATE T_Monitor_Task SET F_AgvNo=" + message[i + 2].ToString() + "  WHERE F_ManageTaskIndex=" + tIndex.ToString() + " and F_ManageTaskKindIndex=" + tKind.ToString() + " and F_DeviceIndex=1001 and (F_AgvNo is null) ");
                                         // Called with 0, so the manage task is closed as finished
                                         // rather than deleted, provided this is its last monitor
                                         // row.
@@ -222,7 +222,7 @@ namespace ControlSystem
                                         {
                                             tIndex = GetManageTaskIndexfromMonitor(Convert.ToInt32(MonInfo[0]));
                                             tKind = GetManageTaskKindIndexFromMonitor(Convert.ToInt32(MonInfo[0]));
-                                            int iiy = dbo.ExecuteSql("UPDATE T_Monitor_Task SET F_AgvNo=" + message[i + 2].ToString() + "  WHERE F_ManageTaskIndex=" + tIndex.ToString() + " and F_ManageTaskKindIndex=" + tKind.ToString() + " and F_DeviceIndex=1001");
+                                            int partnerAgvNoRows = dbo.ExecuteSql("UPDATE T_Monitor_Task SET F_AgvNo=" + message[i + 2].ToString() + "  WHERE F_ManageTaskIndex=" + tIndex.ToString() + " and F_ManageTaskKindIndex=" + tKind.ToString() + " and F_DeviceIndex=1001");
 
                                             // A synchronised partner fork finished together with
                                             // this task and is completed at once with ClearZero 1.
