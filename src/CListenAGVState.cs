@@ -194,17 +194,17 @@ namespace ControlSystem
                                     // Acknowledgement frame: code 75, a zero byte, the monitor
                                     // index low byte then high byte, and two 0xFF bytes. Example:
                                     // monitor 4660 (0x1234) is sent as 4B 00 34 12 FF FF.
-                                    byte[] a = new byte[6];
-                                    a[0] = 75;
-                                    a[1] = 0;
-                                    a[2] = Convert.ToByte(message[i + 1] & 0x00FF);
-                                    a[3] = Convert.ToByte(message[i + 1] >> 8);
-                                    a[4] = Convert.ToByte(0xFF);
-                                    a[5] = Convert.ToByte(0xFF);
+                                    byte[] ack = new byte[6];
+                                    ack[0] = 75;
+                                    ack[1] = 0;
+                                    ack[2] = Convert.ToByte(message[i + 1] & 0x00FF);
+                                    ack[3] = Convert.ToByte(message[i + 1] >> 8);
+                                    ack[4] = Convert.ToByte(0xFF);
+                                    ack[5] = Convert.ToByte(0xFF);
                                     // All database changes for this completion happen only after
                                     // the acknowledgement has been sent. If the send fails, the
                                     // task stays open and only the error text is set.
-                                    if (SocketsTCPIP.CClientTCPIP.Send(dv[0]["F_RemoteIP"].ToString(), Convert.ToInt32(dv[0]["F_RemotePort"]), a))
+                                    if (SocketsTCPIP.CClientTCPIP.Send(dv[0]["F_RemoteIP"].ToString(), Convert.ToInt32(dv[0]["F_RemotePort"]), ack))
                                     {
                                         // The vehicle device is locked with the task index.
                                         // ActionComplete later clears every lock whose value
