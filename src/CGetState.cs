@@ -65,7 +65,7 @@ namespace ControlSystem
                 DataView dvl = new DataView();
                 DataView dvl1 = new DataView();
                 DataView dvl2 = new DataView();
-                int bout;
+                int deviceKind;
                 int deviceidx;
                 int TaskIdx = 0;
                 StringBuilder[] addr = { new StringBuilder("") };
@@ -76,7 +76,7 @@ namespace ControlSystem
                 {
                     DateTime dt = System.DateTime.Now;
                     deviceidx = Convert.ToInt32(dv[kk]["F_DeviceIndex"]);
-                    bout = Convert.ToInt32(dv[kk]["F_DeviceKindIndex"]);
+                    deviceKind = Convert.ToInt32(dv[kk]["F_DeviceKindIndex"]);
                     devinfo = CGetInfo.GetDeviceInfo(deviceidx);
                     #region 光电开关
                     if (dv[kk]["F_DeviceKindIndex"].ToString() == "7")
@@ -86,7 +86,7 @@ namespace ControlSystem
                         {
                             // The device pads the barcode with NUL characters; the dedup key and
                             // the SQL below use this stripped copy.
-                            var nullBarcode = barcode.Replace("\0", "");
+                            var strippedBarcode = barcode.Replace("\0", "");
                             #region 空条码处理
                             //空条码
                             DateTime nowTime = DateTime.Now;
@@ -104,9 +104,9 @@ namespace ControlSystem
                             // Each barcode is acted on at most once every 12 seconds; a rescan
                             // within that window is ignored, so a pallet lingering at the scanner
                             // does not re-release its task or queue repeated moves.
-                            if (!_lastExecTimeDict.ContainsKey(nullBarcode) || (nowTime - _lastExecTimeDict[nullBarcode]).TotalSeconds >= 12)
+                            if (!_lastExecTimeDict.ContainsKey(strippedBarcode) || (nowTime - _lastExecTimeDict[strippedBarcode]).TotalSeconds >= 12)
                             {
-                                _lastExecTimeDict[nullBarcode] = nowTime;
+                                _lastExecTimeDict[strippedBarcode] = nowTime;
                                 shouldExec = true;
                             }
                             if (shouldExec)
@@ -114,18 +114,18 @@ namespace ControlSystem
                                 // A waiting task (FSTATUS=-1) for this pallet is released to 0;
                                 // single quotes are doubled so the barcode cannot break out of the
                                 // SQL string literal.
-                                DataView aa = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=-1 and FPALLETBARCODE ='" + nullBarcode.Replace("'", "''") + "'").Tables[0].DefaultView;
-                                if (aa.Count > 0)
+                                DataView waitingTask = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=-1 and FPALLETBARCODE ='" + strippedBarcode.Replace("'", "''") + "'").Tables[0].DefaultView;
+                                if (waitingTask.Count > 0)
                                 {
-                                    dbo.ExceSQL("update T_Manage_Task set FSTATUS=0 where FID=" + Convert.ToInt32(aa[0]["FID"]).ToString());
+                                    dbo.ExceSQL("update T_Manage_Task set FSTATUS=0 where FID=" + Convert.ToInt32(waitingTask[0]["FID"]).ToString());
                                 }
                                 else
                                 {
                                     // With no waiting task for the barcode, a move is created only
                                     // if no task of kind 2 is already at status 0, so repeated
                                     // unknown scans do not pile up moves.
-                                    DataView vvv = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=0 and F_ManageTaskKindIndex = 2").Tables[0].DefaultView;
-                                    if (vvv.Count == 0)
+                                    DataView waitingTempTasks = dbo.ExceSQL("select * from T_Manage_Task where FSTATUS=0 and F_ManageTaskKindIndex = 2").Tables[0].DefaultView;
+                                    if (waitingTempTasks.Count == 0)
                                         CreateMonitor.CreateMove(12002, 12001, 6);
                                 }
                             }
@@ -210,22 +210,22 @@ namespace ControlSystem
                 if (!GetManage_Kind(TaskIdx)) return;//根据调度任务情况转任务号
                 int NoerrInd = ccf.GetExceptionNOFromManageTask(_fid, _mti);//取得任务级别，任务号
                 int taskOrderType = ccf.GetFCONTROLTASKTYPEFromManageTask(_mti, _fid);
-                int devicekind = 0;
+                int targetDeviceKind = 0;
                 // For an AGV doing order 2 the kind of the device at end X is looked up; only the
                 // kind 2 case is used further down to mark goods there.
                 if (DeviceKind == 6 && DevOrder == 2)
-                    devicekind = ccf.GetDeviceKindIdx(errortask[4]);
+                    targetDeviceKind = ccf.GetDeviceKindIdx(errortask[4]);
                 DataView dv;
                 DataView dv1;
                 DataView dv2;
                 DataView errdv = null;
                 string time;
                 #region 满入行优先
-                int ts = ccf.SelectTaskPriPrecept();//取得输送机的调度原则
+                int priorityScheme = ccf.SelectTaskPriPrecept();//取得输送机的调度原则
                 // When the stacker crane finishes an outbound job under rule 21 or 12, one pending
                 // inbound task on this crane is raised to level 10 unless one already is, so a
                 // full inbound is served next.
-                if ((ts == 21 || ts == 12) && DeviceKind == 1 && ccf.GetFCONTROLTASKTYPEFromManageTask(_mti, _fid) == 2)//如果堆垛机完成，任务级别10，回库任务存在
+                if ((priorityScheme == 21 || priorityScheme == 12) && DeviceKind == 1 && ccf.GetFCONTROLTASKTYPEFromManageTask(_mti, _fid) == 2)//如果堆垛机完成，任务级别10，回库任务存在
                 {
                     string strsql = "select * from T_Manage_Task where FTASKLEVEL=10 and FSTACK = " + DeviceIdx.ToString() + " AND (FCONTROLTASKTYPE = 1) AND (FIntoStepOK = '1') ";
                     dv = dbo.ExceSQL(strsql).Tables[0].DefaultView;//查询还有几个在此堆垛机的10级任务
@@ -602,7 +602,7 @@ namespace ControlSystem
                         }
                         else
                             //临时入库至输送线
-                            if (DeviceKind == 6 && DevOrder == 2 && devicekind == 2)//将物品取去
+                            if (DeviceKind == 6 && DevOrder == 2 && targetDeviceKind == 2)//将物品取去
                             {
                                 dbo.ExceSQL("update T_Base_Device set F_HaveGoods=1 where F_DeviceIndex=" + errortask[4]);
 
@@ -632,8 +632,8 @@ namespace ControlSystem
                     }
 
 
-                    int c_l = ccf.GetCorrel_DeviceIndex(DeviceIdx);
-                    if (c_l == 0 && taskOrderType == 1)//当设备绑定的无关设备已完成
+                    int correlDevice = ccf.GetCorrel_DeviceIndex(DeviceIdx);
+                    if (correlDevice == 0 && taskOrderType == 1)//当设备绑定的无关设备已完成
                     {
                     }
                     if (errortask != null)
@@ -785,13 +785,13 @@ namespace ControlSystem
                     #region 堆垛机
                     if (DeviceKind == 1 && mti == 1)
                     {
-                        int Align_Monid = -1;
+                        int relativeFid = -1;
                         // The related (double-fork partner) manage task, if any, is saved so a
                         // double-fork fault can be applied to both tasks.
                         object relativeId = dbo.GetSingle("SELECT F_RELATIVECONTORLID FROM T_Manage_Task WHERE (FID = " + fid + ") AND (F_ManageTaskKindIndex = " + mti + ") and (F_RELATIVECONTORLID<>-1)");
                         if (relativeId != null)
                         {
-                            Align_Monid = Convert.ToInt32(relativeId);
+                            relativeFid = Convert.ToInt32(relativeId);
                         }
                         // awayfork selects which fork's sub task is looked at: 0 main, 1 far, "-"
                         // for both forks.
@@ -868,10 +868,10 @@ namespace ControlSystem
                                 }
                                 else
                                 {
-                                    if (Align_Monid != -1)
+                                    if (relativeFid != -1)
                                     {
-                                        fid = Align_Monid;
-                                        Align_Monid = -1;
+                                        fid = relativeFid;
+                                        relativeFid = -1;
                                     }
                                     else
                                     {
@@ -943,10 +943,10 @@ namespace ControlSystem
                                 }
                                 else
                                 {
-                                    if (Align_Monid != -1)
+                                    if (relativeFid != -1)
                                     {
-                                        fid = Align_Monid;
-                                        Align_Monid = -1;
+                                        fid = relativeFid;
+                                        relativeFid = -1;
                                     }
                                     else
                                     {
@@ -1040,8 +1040,8 @@ namespace ControlSystem
                         string[] sts = errdv[0]["F_AheadTrigger"].ToString().Split(cs);//当前设备与触发设备以“-”分割
                         if (sts.GetLength(0) > 0)
                         {
-                            int i1 = Convert.ToInt32(sts[1]);
-                            if (ccl.SendMonitorTask(i1))//向触发设备发送调度
+                            int triggeredTask = Convert.ToInt32(sts[1]);
+                            if (ccl.SendMonitorTask(triggeredTask))//向触发设备发送调度
                             {
                                 dbo.ExceSQL("update T_Monitor_Task set F_AheadTrigger ='' where F_MonitorIndex=" + TaskIdx);
                             }
@@ -1232,8 +1232,8 @@ namespace ControlSystem
                 char[] bss = { ';' };
                 string[] img;
                 string state;
-                int uu;
-                int vv;
+                int laneIndex;
+                int column;
 
                 string orderinfo = GetControl_Picture(devindex);
                 if (orderinfo != "")
@@ -1265,27 +1265,27 @@ namespace ControlSystem
                 }
                 if (_States[3] >= 16)//取得排列地址,表明是左边挡
                 {
-                    uu = 2;
+                    laneIndex = 2;
                     // Position is measured from the lane start, e.g. 18 gives lane 2 column 2 and
                     // 13 gives lane 1 column 2, the right side counting down from 15.
-                    vv = _States[3] - 16;
+                    column = _States[3] - 16;
                 }
                 else//表明是右边挡
                 {
-                    uu = 1;
-                    vv = 15 - _States[3];
+                    laneIndex = 1;
+                    column = 15 - _States[3];
                 }
                 ResourceManager rm1 = new ResourceManager("ControlSystem.Properties.Resources", GetType().Assembly);
                 char[] bss1 = { '.' };
                 string[] resouceStr1 = img[1].Split(bss1);
                 FrmControlMonitor.FormInstance.FlashPanit(img[0], (Image)rm1.GetObject(state + resouceStr1[0]));
-                DataSet dset = dbo.ExceSQL("select * from t_base_LaneInfo where F_LaneDeviceIndex=" + uu);
+                DataSet dset = dbo.ExceSQL("select * from t_base_LaneInfo where F_LaneDeviceIndex=" + laneIndex);
                 DataView dview = dset.Tables[0].DefaultView;
                 if (dview.Count > 0)//取得了巷道的注释，纵列从，行列值
                 {
                     // The image is placed at the lane's left corner plus one shelf width per
                     // column.
-                    FrmControlMonitor.FormInstance.FlashPanit(img[0], Convert.ToInt32(dview[0]["F_LeftY"]), Convert.ToInt32(dview[0]["F_LeftX"]) + vv * Convert.ToInt32(dview[0]["F_ShelfWidth"]));
+                    FrmControlMonitor.FormInstance.FlashPanit(img[0], Convert.ToInt32(dview[0]["F_LeftY"]), Convert.ToInt32(dview[0]["F_LeftX"]) + column * Convert.ToInt32(dview[0]["F_ShelfWidth"]));
                 }
 
             }
@@ -1995,14 +1995,14 @@ namespace ControlSystem
             int[] states;
             CCommonFunction ccf = new CCommonFunction();
             DataView dvdw = new DataView();
-            int bout = 0;
+            int byteIndex = 0;
             char[] bss = { ';' };
             ResourceManager rm1 = new ResourceManager("ControlSystem.Properties.Resources", GetType().Assembly);
             char[] bss1 = { '.' };
             string[] resouceStr1;
             string orderinfo;
             string[] img;
-            int uu = 0;
+            int sensorBit = 0;
             try
             {
                 dvdw = dbo.ExceSQL("SELECT F_DeviceIndex,F_DBW2Address FROM T_Base_Device WHERE (F_DeviceKindIndex = 28)").Tables[0].DefaultView;
@@ -2017,24 +2017,24 @@ namespace ControlSystem
                 {
                     DataSet ds1 = dbo.ExceSQL("SELECT F_DeviceIndex, F_DeviceKindIndex,F_DBWGetLength, F_DBW2Address, F_DeviceVisual FROM T_Base_Device WHERE (F_DeviceVisual = 1) AND (F_DeviceKindIndex = 18) and (F_DBWGetLength is not NULL) and (F_DBW2Address is not NULL)");
                     DataView dv1 = ds1.Tables[0].DefaultView;
-                    int gg = 0;
+                    int bitIndex = 0;
                     for (int jj = 0; jj < dv1.Count; jj++)
                     {
-                        bout = Convert.ToInt32(dv1[jj]["F_DBW2Address"]) - Convert.ToInt32(dvdw[0]["F_DBW2Address"]);
+                        byteIndex = Convert.ToInt32(dv1[jj]["F_DBW2Address"]) - Convert.ToInt32(dvdw[0]["F_DBW2Address"]);
                         // F_DBWGetLength times 16 minus 1 gives a bit number; values above 7 fall
                         // in the next byte, e.g. 0.75 gives bit 11, so offset +1 and bit 3.
                         if (Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1) > 7)
                         {
-                            gg = Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1) - 8;
-                            bout++;
+                            bitIndex = Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1) - 8;
+                            byteIndex++;
                         }
                         else
                         {
-                            gg = Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1);
+                            bitIndex = Convert.ToInt32(Convert.ToDecimal(dv1[jj]["F_DBWGetLength"]) * 16 - 1);
                         }
-                        if (bout >= 0)
+                        if (byteIndex >= 0)
                         {
-                            uu = CCarryConvert.GetBitFromInteger(states[bout], gg);
+                            sensorBit = CCarryConvert.GetBitFromInteger(states[byteIndex], bitIndex);
                         }
                         else
                         {
@@ -2048,7 +2048,7 @@ namespace ControlSystem
                             img = orderinfo.Split(bss);
                             resouceStr1 = img[1].Split(bss1);
 
-                            if (uu == 1)
+                            if (sensorBit == 1)
                             {
                                 FrmControlMonitor.FormInstance.FlashPanit(img[0], true);
                                 FrmControlMonitor.FormInstance.FlashPanit(img[0], (Image)rm1.GetObject(resouceStr1[0]));
@@ -2164,9 +2164,9 @@ namespace ControlSystem
         /// </summary>
         private void AppendMoveCellOperate(int mti, int fid, int device,int monitorindex)
         {
-            string ss = dbo.GetSingle("SELECT FENDCELL FROM T_Manage_Task WHERE (FID = " + fid + ") AND (F_ManageTaskKindIndex = " + mti + ")").ToString();
+            string endCell = dbo.GetSingle("SELECT FENDCELL FROM T_Manage_Task WHERE (FID = " + fid + ") AND (F_ManageTaskKindIndex = " + mti + ")").ToString();
             char[] bss = { '-' };
-            string[] sts = ss.Split(bss);
+            string[] sts = endCell.Split(bss);
             string forkord;
             DataView dv =  dbo.ExceSQL("select F_NumParam4, F_NumParam5,F_NumParam6, F_RouteID,F_MonitorTaskLevel, F_UseAwayFork, F_TxtParam from T_Monitor_Task where F_MonitorIndex=" + monitorindex).Tables[0].DefaultView;
             if (dv[0]["F_UseAwayFork"].ToString() == "1") { forkord = "0"; } else { forkord = "1"; }

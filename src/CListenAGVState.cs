@@ -81,10 +81,10 @@ namespace ControlSystem
                     }
                     byte[] data = new byte[reNum];
                     Array.Copy(_GetData, 0, data, 0, reNum);
-                    ushort[] tt = ConvertByteToUInt16(data);
+                    ushort[] words = ConvertByteToUInt16(data);
                     CCarryConvert.WriteDarkCasket("ReceiveAGV", "SocketsTCPIP.CConnectTCPIP", "Receive", "1000", data);
 
-                    DisposeReceivedMessage(tt);
+                    DisposeReceivedMessage(words);
                     data = null;
                 }
                 catch (SocketException a)
@@ -194,17 +194,17 @@ namespace ControlSystem
                                     // Acknowledgement frame: code 75, a zero byte, the monitor
                                     // index low byte then high byte, and two 0xFF bytes. Example:
                                     // monitor 4660 (0x1234) is sent as 4B 00 34 12 FF FF.
-                                    byte[] a = new byte[6];
-                                    a[0] = 75;
-                                    a[1] = 0;
-                                    a[2] = Convert.ToByte(message[i + 1] & 0x00FF);
-                                    a[3] = Convert.ToByte(message[i + 1] >> 8);
-                                    a[4] = Convert.ToByte(0xFF);
-                                    a[5] = Convert.ToByte(0xFF);
+                                    byte[] ack = new byte[6];
+                                    ack[0] = 75;
+                                    ack[1] = 0;
+                                    ack[2] = Convert.ToByte(message[i + 1] & 0x00FF);
+                                    ack[3] = Convert.ToByte(message[i + 1] >> 8);
+                                    ack[4] = Convert.ToByte(0xFF);
+                                    ack[5] = Convert.ToByte(0xFF);
                                     // All database changes for this completion happen only after
                                     // the acknowledgement has been sent. If the send fails, the
                                     // task stays open and only the error text is set.
-                                    if (SocketsTCPIP.CClientTCPIP.Send(dv[0]["F_RemoteIP"].ToString(), Convert.ToInt32(dv[0]["F_RemotePort"]), a))
+                                    if (SocketsTCPIP.CClientTCPIP.Send(dv[0]["F_RemoteIP"].ToString(), Convert.ToInt32(dv[0]["F_RemotePort"]), ack))
                                     {
                                         // The vehicle device is locked with the task index.
                                         // ActionComplete later clears every lock whose value
@@ -213,7 +213,7 @@ namespace ControlSystem
                                         // The "F_AgvNo is null" test means only the first vehicle
                                         // assigned to the manage task's 1001 rows is recorded.
                                         // Later completions do not overwrite it.
-                                        int iix = dbo.ExecuteSql("UPDATE T_Monitor_Task SET F_AgvNo=" + message[i + 2].ToString() + "  WHERE F_ManageTaskIndex=" + tIndex.ToString() + " and F_ManageTaskKindIndex=" + tKind.ToString() + " and F_DeviceIndex=1001 and (F_AgvNo is null) ");
+                                        int agvNoRows = dbo.ExecuteSql("UPDATE T_Monitor_Task SET F_AgvNo=" + message[i + 2].ToString() + "  WHERE F_ManageTaskIndex=" + tIndex.ToString() + " and F_ManageTaskKindIndex=" + tKind.ToString() + " and F_DeviceIndex=1001 and (F_AgvNo is null) ");
                                         // Called with 0, so the manage task is closed as finished
                                         // rather than deleted, provided this is its last monitor
                                         // row.
@@ -222,7 +222,7 @@ namespace ControlSystem
                                         {
                                             tIndex = GetManageTaskIndexfromMonitor(Convert.ToInt32(MonInfo[0]));
                                             tKind = GetManageTaskKindIndexFromMonitor(Convert.ToInt32(MonInfo[0]));
-                                            int iiy = dbo.ExecuteSql("UPDATE T_Monitor_Task SET F_AgvNo=" + message[i + 2].ToString() + "  WHERE F_ManageTaskIndex=" + tIndex.ToString() + " and F_ManageTaskKindIndex=" + tKind.ToString() + " and F_DeviceIndex=1001");
+                                            int partnerAgvNoRows = dbo.ExecuteSql("UPDATE T_Monitor_Task SET F_AgvNo=" + message[i + 2].ToString() + "  WHERE F_ManageTaskIndex=" + tIndex.ToString() + " and F_ManageTaskKindIndex=" + tKind.ToString() + " and F_DeviceIndex=1001");
 
                                             // A synchronised partner fork finished together with
                                             // this task and is completed at once with ClearZero 1.
@@ -624,11 +624,11 @@ namespace ControlSystem
                 }
                 // The "u" format gives "yyyy-MM-dd HH:mm:ssZ". Removing the last character drops
                 // the Z, for example "2020-01-02 03:04:05".
-                string fff = System.DateTime.Now.ToString("u");
-                fff = fff.Substring(0, fff.Length - 1);
+                string endTime = System.DateTime.Now.ToString("u");
+                endTime = endTime.Substring(0, endTime.Length - 1);
                 // The status and end time are written just before the row is deleted, within the
                 // same call.
-                dbo.ExceSQL("update T_Manage_Task set FSTATUS=999,FENDTIME='" + fff + "'  where  FID=" + fid.ToString() + " and F_ManageTaskKindIndex= " + mti.ToString());
+                dbo.ExceSQL("update T_Manage_Task set FSTATUS=999,FENDTIME='" + endTime + "'  where  FID=" + fid.ToString() + " and F_ManageTaskKindIndex= " + mti.ToString());
                 dbo.ExceSQL("delete from T_Manage_Task   where  FID=" + fid.ToString() + " and F_ManageTaskKindIndex= " + mti.ToString());
             }
             catch (Exception ec)
