@@ -197,18 +197,18 @@ namespace ControlSystem
             // endIndex is expected as three dash-separated integers; fewer parts or non-numeric
             // text throws here. Type 4 fills the start cell, type 5 the end cell, and other types
             // leave both at zero.
-            string[] aaaarrary = endIndex.Split('-');
+            string[] cellParts = endIndex.Split('-');
             if (type == 4)
             {
-                c1 = Convert.ToInt32(aaaarrary[0]);
-                c2 = Convert.ToInt32(aaaarrary[1]);
-                c3 = Convert.ToInt32(aaaarrary[2]);
+                c1 = Convert.ToInt32(cellParts[0]);
+                c2 = Convert.ToInt32(cellParts[1]);
+                c3 = Convert.ToInt32(cellParts[2]);
             }
             else if (type == 5)
             {
-                c4 = Convert.ToInt32(aaaarrary[0]);
-                c5 = Convert.ToInt32(aaaarrary[1]);
-                c6 = Convert.ToInt32(aaaarrary[2]);
+                c4 = Convert.ToInt32(cellParts[0]);
+                c5 = Convert.ToInt32(cellParts[1]);
+                c6 = Convert.ToInt32(cellParts[2]);
             }
             // Type 5 maps to task type 1, type 4 to 2, anything else to 0.
             int taskType = (type == 5) ? 1 : ((type == 4) ? 2 : 0);
