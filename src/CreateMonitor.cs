@@ -57,7 +57,7 @@ namespace ControlSystem
             // and c4 carry the start and end devices and the rest stay zero.
             string strSql = "insert into T_Monitor_Task(F_RouteID,F_ManageTaskIndex,F_ManageTaskKindIndex,F_MonitorIndex,F_DeviceIndex,F_DeviceCommandIndex,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6,F_UseAwayFork) " +
               "values(" + routeId + "," + mIdx + ",4," + monitorIdx + "," + startIndex + "," + type + "," + c1 + "," + c2 + "," + c3 + "," + c4 + "," + c5 + "," + c6 + ",'" + useAwayFork + "')";
-            DataSet sss = dbo.ExceSQL(strSql);
+            dbo.ExceSQL(strSql);
 
           
             // The manage task row reuses mIdx as FID, so both inserts must use the same number for
@@ -232,7 +232,7 @@ namespace ControlSystem
             // kind 1, but the number still comes from the kind-4 range.
             string strSql = "insert into T_Monitor_Task(F_RouteID,F_ManageTaskIndex,F_ManageTaskKindIndex,F_MonitorIndex,F_DeviceIndex,F_DeviceCommandIndex,F_NumParam1,F_NumParam2,F_NumParam3,F_NumParam4,F_NumParam5,F_NumParam6,F_UseAwayFork) " +
               "values(" + routeId + "," + mIdx + ",1," + monitorIdx + "," + startIndex + "," + type + "," + c1 + "," + c2 + "," + c3 + "," + c4 + "," + c5 + "," + c6 + ",'" + useAwayFork + "')";
-            DataSet sss = dbo.ExceSQL(strSql);
+            dbo.ExceSQL(strSql);
 
             dbo.ExceSQL(
                    "insert into T_Manage_Task(FID,F_ManageTaskKindIndex,FMANAGEID,F_RELATIVECONTORLID,FCONTROLTASKTYPE,FIntoStepOK,FSTARTDEVICE,FREMARK,FSTARTCELL,FENDDEVICE,FENDCELL,FBEGTIME) values("
