@@ -1666,26 +1666,26 @@ namespace ControlSystem
                     // decide which state is wanted.
                     sqlString = string.Format("select FID from T_Manage_Task where  FENDDEVICE ={0} and  FCONTROLTASKTYPE=2 and FSTATUS>0 ", IntOutLightOnOffDeviceIndex);
                     dataViewerTask = dbo.ExceSQL(sqlString).Tables[0].DefaultView;
-                    int close, open;
+                    int wantedSignal, lightOrder;
                     // With pending tasks the wanted signal is 0 and the command is 8; without
                     // tasks it is 1 and 7.
                     if (dataViewerTask.Count > 0)
                     {
-                        close = 0;
-                        open = 8;//关
+                        wantedSignal = 0;
+                        lightOrder = 8;//关
                     }
                     else
                     {
-                        close = 1;
-                        open = 7;//开
+                        wantedSignal = 1;
+                        lightOrder = 7;//开
                     }
                     // The command is sent only when the signal was read (-1 and -2 are failures)
                     // and differs from the wanted state, so a light already in that state is not
                     // commanded again.
-                    if (openlightsignal >= 0 && close != openlightsignal)
+                    if (openlightsignal >= 0 && wantedSignal != openlightsignal)
                     {
                         sdo = CommModeCreate.CreateSendDeviceOrder(IntInLightOnOffDeviceIndex);
-                        sdo.SendDeviceOrder(1, 30001, open, IntInLightOnOffDeviceIndex, 0);
+                        sdo.SendDeviceOrder(1, 30001, lightOrder, IntInLightOnOffDeviceIndex, 0);
                     }
                 }
                 return true;
