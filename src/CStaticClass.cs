@@ -803,14 +803,14 @@ namespace ControlSystem
                                     CCarryConvert.WriteDarkCasket("OPCClient", "发送现场控制触摸屏申请的反馈信息", deviceIdx.ToString(), "37申请的设备号不存在");
                                     return null;
                                 }
-                                var tempi = 0;
+                                var barcodeSum = 0;
                                 var barcode = new StringBuilder();
                                 // Bytes 6 to 15 are copied both as upper-case characters and into
-                                // slots 5 to 14. tempi sums them, so 0 means all ten barcode bytes
+                                // slots 5 to 14. barcodeSum sums them, so 0 means all ten barcode bytes
                                 // are zero.
                                 for (var i = 6; i < 16; i++)
                                 {
-                                    tempi = tempi + AllReturns[dbw2Address + i];
+                                    barcodeSum = barcodeSum + AllReturns[dbw2Address + i];
                                     barcode.Append(Convert.ToChar(AllReturns[dbw2Address + i]).ToString().ToUpper());
                                     currentstatus[i - 1] = AllReturns[dbw2Address + i];
                                 }
@@ -835,7 +835,7 @@ namespace ControlSystem
                                     {
                                         // With no task number and an all-zero barcode there is
                                         // nothing to look up, so code 32 is returned.
-                                        if (tempi == 0)
+                                        if (barcodeSum == 0)
                                         {
                                             wv[0].Remove(0, wv[0].Length);
                                             wv[0].Append("32");
@@ -963,7 +963,7 @@ namespace ControlSystem
                                     {
                                         if (currentstatus[4] == 0)//用条形码申请存储容器查询
                                         {
-                                            if (tempi == 0)
+                                            if (barcodeSum == 0)
                                             {
                                                 wv[0].Remove(0, wv[0].Length);
                                                 wv[0].Append("32");
@@ -1023,7 +1023,7 @@ namespace ControlSystem
                                     {
                                         if (currentstatus[4] == 0)//用条形码
                                         {
-                                            if (tempi == 0)
+                                            if (barcodeSum == 0)
                                             {
                                                 wv[0].Remove(0, wv[0].Length);
                                                 wv[0].Append("32");
