@@ -1176,12 +1176,12 @@ namespace ControlSystem
                                 currentstatus[3] = 0;
                                 currentstatus[4] = 0;
                                 currentstatus[5] = deviceIdx;
-                                var sssq = "";
+                                var statusText = "";
                                 for (var i = 0; i <= 5; i++)
                                 {
-                                    sssq = sssq + "***" + currentstatus[i].ToString();
+                                    statusText = statusText + "***" + currentstatus[i].ToString();
                                 }
-                                CCarryConvert.WriteDarkCasket("OPCClient", "CGetDeviceState", deviceIdx.ToString(), sssq);
+                                CCarryConvert.WriteDarkCasket("OPCClient", "CGetDeviceState", deviceIdx.ToString(), statusText);
                                 // Writes back wv as left at the top of the method, which is "2",
                                 // to the device's DB2 byte on every non-null read.
                                 sdo.WriteDBData(witemnames, wv, devinfo.DeviceIndex);
