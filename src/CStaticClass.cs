@@ -416,7 +416,7 @@ namespace ControlSystem
 
         #region //方法区域
 
-        private static StringBuilder sss = new StringBuilder();
+        private static StringBuilder textBuilder = new StringBuilder();
         /// <summary>
         /// Single-item value and item-name arrays in the shape WriteDBData takes. GetDeviceState
         /// resets wv to "2" before each use, and kind 8 sends that default back unchanged.
@@ -821,10 +821,10 @@ namespace ControlSystem
                                 {
                                     devinfo.ReturnMessage = currentstatus;
                                     CGetInfo.SetDeviceMessage(devinfo);
-                                    sss.Remove(0, sss.Length);
-                                    sss.Append("**触摸屏设备索引" + currentstatus[1].ToString()).Append("**命令字" + currentstatus[2].ToString()).Append("**申请的设备索引" + currentstatus[3].ToString()).Append("**申请的任务号" + currentstatus[4].ToString()).Append("**申请的条码" + (barcode == null ? null : barcode.ToString()));
+                                    textBuilder.Remove(0, textBuilder.Length);
+                                    textBuilder.Append("**触摸屏设备索引" + currentstatus[1].ToString()).Append("**命令字" + currentstatus[2].ToString()).Append("**申请的设备索引" + currentstatus[3].ToString()).Append("**申请的任务号" + currentstatus[4].ToString()).Append("**申请的条码" + (barcode == null ? null : barcode.ToString()));
 
-                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到现场控制触摸屏申请信息", deviceIdx.ToString(), sss.ToString());
+                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到现场控制触摸屏申请信息", deviceIdx.ToString(), textBuilder.ToString());
                                 }
                                 // Command 1 means a take-out request. A task number of 0 selects
                                 // lookup by barcode; any other value selects lookup by task
@@ -1117,9 +1117,9 @@ namespace ControlSystem
                                 {
                                     devinfo.ReturnMessage = currentstatus;
                                     CGetInfo.SetDeviceMessage(devinfo);
-                                    sss.Remove(0, sss.Length);
-                                    sss.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString()).Append("**列坐标" + currentstatus[3].ToString()).Append("**层坐标" + currentstatus[4].ToString());
-                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到堆垛机状态", deviceIdx.ToString(), sss.ToString());
+                                    textBuilder.Remove(0, textBuilder.Length);
+                                    textBuilder.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString()).Append("**列坐标" + currentstatus[3].ToString()).Append("**层坐标" + currentstatus[4].ToString());
+                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到堆垛机状态", deviceIdx.ToString(), textBuilder.ToString());
 
                                 }
                                 break;
@@ -1137,9 +1137,9 @@ namespace ControlSystem
                                 {
                                     devinfo.ReturnMessage = currentstatus;
                                     CGetInfo.SetDeviceMessage(devinfo);
-                                    sss.Remove(0, sss.Length);
-                                    sss.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString());
-                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到输送机状态", deviceIdx.ToString(), sss.ToString());
+                                    textBuilder.Remove(0, textBuilder.Length);
+                                    textBuilder.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString());
+                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到输送机状态", deviceIdx.ToString(), textBuilder.ToString());
                                 }
                                 break;
 
@@ -1157,9 +1157,9 @@ namespace ControlSystem
                                 {
                                     devinfo.ReturnMessage = currentstatus;
                                     CGetInfo.SetDeviceMessage(devinfo);
-                                    sss.Remove(0, sss.Length);
-                                    sss.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString()).Append("**X坐标" + currentstatus[3].ToString());
-                                    CCarryConvert.WriteDarkCasket("OPCClient", "CGetDeviceState", deviceIdx.ToString(), sss.ToString());
+                                    textBuilder.Remove(0, textBuilder.Length);
+                                    textBuilder.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString()).Append("**X坐标" + currentstatus[3].ToString());
+                                    CCarryConvert.WriteDarkCasket("OPCClient", "CGetDeviceState", deviceIdx.ToString(), textBuilder.ToString());
                                 }
                                 break;
 
@@ -1253,26 +1253,26 @@ namespace ControlSystem
                         switch (devinfo.DeviceKind.ToString())
                         {
                             case "7":
-                                sss.Remove(0, sss.Length);
+                                textBuilder.Remove(0, textBuilder.Length);
                                 // Six characters are read, and trailing '/' padding is stripped;
                                 // for example, "AB12//" becomes "AB12".
                                 for (var i = 0; i < 6; i++)
                                 {
-                                    sss.Append(Convert.ToChar(AllReturns[dbw2Address + i]));
+                                    textBuilder.Append(Convert.ToChar(AllReturns[dbw2Address + i]));
                                 }
-                                returnstatus = sss.ToString().TrimEnd(new char[] { '/' });
+                                returnstatus = textBuilder.ToString().TrimEnd(new char[] { '/' });
                                 CCarryConvert.WriteDarkCasket("OPCClient", "读PLC条码", deviceIdx.ToString(), "读标志1**条码：" + returnstatus);
                                 break;
 
                             case "21":
-                                sss.Remove(0, sss.Length);
+                                textBuilder.Remove(0, textBuilder.Length);
                                 // Kind 21 reads 116 characters starting at offset +1 and returns
                                 // them in upper case.
                                 for (var i = 1; i <= 116; i++)
                                 {
-                                    sss.Append(Convert.ToChar(AllReturns[dbw2Address + i]));
+                                    textBuilder.Append(Convert.ToChar(AllReturns[dbw2Address + i]));
                                 }
-                                returnstatus = sss.ToString().ToUpper();
+                                returnstatus = textBuilder.ToString().ToUpper();
                                 CCarryConvert.WriteDarkCasket("OPCClient", "读PLC群读条码", deviceIdx.ToString(), "读标志1**条码：" + returnstatus);
                                 break;
 
@@ -1541,18 +1541,18 @@ namespace ControlSystem
                         {
                             barcodenum = 25;
                         }
-                        sss.Remove(0, sss.ToString().Length);
+                        textBuilder.Remove(0, textBuilder.ToString().Length);
                         var stringbuilder = new StringBuilder();
                         // Characters from offset 3 are grouped into 22-character barcodes, and a
                         // trailing partial group is dropped. For example, with 25, offsets 3-24
                         // give exactly one barcode.
                         for (var i = 3; i < barcodenum; i++)
                         {
-                            sss.Append(Convert.ToChar(AllReturns[dbw2listaddress + i]));
-                            if (sss.Length == 22)
+                            textBuilder.Append(Convert.ToChar(AllReturns[dbw2listaddress + i]));
+                            if (textBuilder.Length == 22)
                             {
-                                stringbuilder.Append(sss.ToString()).Append("|");
-                                sss.Remove(0, sss.Length);
+                                stringbuilder.Append(textBuilder.ToString()).Append("|");
+                                textBuilder.Remove(0, textBuilder.Length);
                             }
                         }
                         // Removes only the separator after the last barcode.
