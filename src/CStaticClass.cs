@@ -1542,7 +1542,7 @@ namespace ControlSystem
                             barcodenum = 25;
                         }
                         textBuilder.Remove(0, textBuilder.ToString().Length);
-                        var stringbuilder = new StringBuilder();
+                        var barcodeList = new StringBuilder();
                         // Characters from offset 3 are grouped into 22-character barcodes, and a
                         // trailing partial group is dropped. For example, with 25, offsets 3-24
                         // give exactly one barcode.
@@ -1551,12 +1551,12 @@ namespace ControlSystem
                             textBuilder.Append(Convert.ToChar(AllReturns[dbw2listaddress + i]));
                             if (textBuilder.Length == 22)
                             {
-                                stringbuilder.Append(textBuilder.ToString()).Append("|");
+                                barcodeList.Append(textBuilder.ToString()).Append("|");
                                 textBuilder.Remove(0, textBuilder.Length);
                             }
                         }
                         // Removes only the separator after the last barcode.
-                        packbarcodes = stringbuilder.ToString().TrimEnd(new char[] { '|' });
+                        packbarcodes = barcodeList.ToString().TrimEnd(new char[] { '|' });
                         CCarryConvert.WriteDarkCasket("OPCClient", "码箱完成", deviceIdx.ToString(), "读标志1**箱数" + readgetlength.ToString() + "**条码长度" + length.ToString() + "**条码值" + packbarcodes);
                         return readstate;
 
