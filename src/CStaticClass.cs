@@ -1376,14 +1376,14 @@ namespace ControlSystem
         /// <returns></returns>
         public static int GetDeviceRunState(int deviceIdx)
         {
-            var deviceinfo = GetDeviceState(deviceIdx);
-            if (deviceinfo == null)
+            var deviceState = GetDeviceState(deviceIdx);
+            if (deviceState == null)
             {
                 return -1;
             }
             else
             {
-                return deviceinfo[1];
+                return deviceState[1];
             }
         }
 
