@@ -1413,7 +1413,7 @@ namespace ControlSystem
 
                         var readstate = AllReturns[dbw2listaddress];
                         // The byte after the flag holds the count and is only used in the log.
-                        var bitnum = AllReturns[dbw2listaddress + 1];
+                        var palletCount = AllReturns[dbw2listaddress + 1];
 
                         if (readstate != 1)
                         {
@@ -1421,7 +1421,7 @@ namespace ControlSystem
                         }
                         else
                         {
-                            CCarryConvert.WriteDarkCasket("OPCClient", "读叠盘完成", deviceIdx.ToString(), "读标志1**叠盘数量：" + bitnum);
+                            CCarryConvert.WriteDarkCasket("OPCClient", "读叠盘完成", deviceIdx.ToString(), "读标志1**叠盘数量：" + palletCount);
                             return readstate;
                         }
                     }
