@@ -22,7 +22,7 @@ namespace ControlSystem
         /// methods at any one time.
         /// </summary>
         static private StringBuilder sql = new StringBuilder();
-        static private char[] dd = new char[] { '.' };
+        static private char[] bitSeparator = new char[] { '.' };
 
         static private string _CParsePLCError = "";
         static private DBOperator dbo = new DBOperator();
@@ -222,7 +222,7 @@ namespace ControlSystem
         /// </summary>
         static public int GetDevicePhotoelectric(string devicebit)
         {
-            sp = devicebit.Split(dd);
+            sp = devicebit.Split(bitSeparator);
             if (sp.GetLength(0) <= 1)
                 return -1;
             else

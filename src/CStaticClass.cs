@@ -429,7 +429,7 @@ namespace ControlSystem
         /// Separator for "deviceIndex.bit" strings; for example, "12605.2" splits into device 12605
         /// and bit 2.
         /// </summary>
-        private static char[] dd = new char[] { '.' };
+        private static char[] bitSeparator = new char[] { '.' };
 
         /// <summary>
         /// Last base-device data looked up by the read helpers. The completion readers test its
@@ -659,7 +659,7 @@ namespace ControlSystem
         /// </summary>
         public static int GetDevicePhotoelectric(string devicebit)
         {
-            sp = devicebit.Split(dd);
+            sp = devicebit.Split(bitSeparator);
             if (sp.GetLength(0) > 1)
             {
                 int deviceIdx;
