@@ -83,15 +83,15 @@ namespace ControlSystem
               
                 int ExitTaskCount = 0;  //已经下发的任务条数
                 string cmdText;
-                DataSet Dados;
+                DataSet ds;
                 DataView dv;
 
                 //调度的第一步：
                 //从监控系统的任务表中获得新的任务
                 cmdText = "select * from IO_CONTROL where ((CONTROL_STATUS=" + ((int)CGeneralFunction.TASKWAIT).ToString() + ") or (CONTROL_STATUS=" + ((int)CGeneralFunction.TASKALTERROUTEREPLY).ToString() + "))  order by CONTROL_TASK_LEVEL desc,CONTROL_ID asc";
 
-                Dados = dboM.ExceSQL(cmdText);
-                dv = Dados.Tables[0].DefaultView;
+                ds = dboM.ExceSQL(cmdText);
+                dv = ds.Tables[0].DefaultView;
                 //正常的调度任务队列
                 if (dv.Count > 0)
                 {  
