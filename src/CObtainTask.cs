@@ -95,7 +95,7 @@ namespace ControlSystem
                 //正常的调度任务队列
                 if (dv.Count > 0)
                 {  
-                    string bb = "";
+                    string endCell = "";
                     int k;
                     for (int i = 0; i < dv.Count; i++)
                     {
@@ -187,7 +187,7 @@ namespace ControlSystem
                                             continue;
                                         }
                                         //如果下发过则不变终点
-                                        bb = dv[i]["END_DEVICE_CODE"].ToString();
+                                        endCell = dv[i]["END_DEVICE_CODE"].ToString();
                                        
                                         
                                      
@@ -222,24 +222,24 @@ namespace ControlSystem
                                             }
                                         }
                                         //修改为强制修改终点，只不过不变位置和交货方式
-                                        bb = "-";
+                                        endCell = "-";
                                         o = dbo.GetSingle("SELECT F_ChannelsIndex FROM T_Base_AGV_Gate WHERE (F_AGVGateDeviceIndex = " + Convert.ToInt32(dv[i]["END_DEVICE_CODE"]).ToString() + ") ");
                                         if (o != null)
                                         {
                                             k = Convert.ToInt32(o);
-                                            bb = dv[i]["END_DEVICE_CODE"].ToString();
+                                            endCell = dv[i]["END_DEVICE_CODE"].ToString();
                                           
                                         }
                                         else
                                         {
                                             k = Convert.ToInt32(dv[i]["END_DEVICE_CODE"]);
-                                            bb = "-";
+                                            endCell = "-";
                                            
                                         }
                                    
                                     }
                                     //将错误信息清空，修改目的地中的FENDDEVICE,FENDCELL
-                                    dbo.ExceSQL("update T_Manage_Task set FExceptionNO=NULL,FENDDEVICE='" + k.ToString() + "',FENDCELL='" + SqlText(bb) + "' where (FID = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1)");
+                                    dbo.ExceSQL("update T_Manage_Task set FExceptionNO=NULL,FENDDEVICE='" + k.ToString() + "',FENDCELL='" + SqlText(endCell) + "' where (FID = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1)");
 
                                     DataView temp = dbo.ExceSQL("SELECT * FROM T_Monitor_Task WHERE (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1) AND (F_Status =3) order by F_MonitorIndex asc").Tables[0].DefaultView;
 
@@ -463,7 +463,7 @@ namespace ControlSystem
                                     }
                                     else
                                     {
-                                        dbo.ExceSQL("update T_Manage_Task set FENDDEVICE='" + k.ToString() + "',FENDCELL='" + SqlText(bb) + "', FIntoStepOK=0 where (FID = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1) and (FIntoStepOK='-')");
+                                        dbo.ExceSQL("update T_Manage_Task set FENDDEVICE='" + k.ToString() + "',FENDCELL='" + SqlText(endCell) + "', FIntoStepOK=0 where (FID = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1) and (FIntoStepOK='-')");
                                     }
 
                                     //修改源头信息
