@@ -430,15 +430,15 @@ namespace ControlSystem
                                                         if (temp.Count > 0)
                                                         {
                                                           dbo.ExceSQL("delete from T_Monitor_Task where F_MonitorIndex<" + temp[0]["F_MonitorIndex"]?.ToString() + " and (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_Status = 3)");
-                                                            int noffset = 0;
+                                                            int currentLocation = 0;
                                                             DataView queryTempView = dbo.ExceSQL("SELECT FCurrentLocation FROM T_Manage_Task where FID=" + dv[i]["CONTROL_ID"]?.ToString() + " and F_ManageTaskKindIndex=1").Tables[0].DefaultView;
                                                             if (queryTempView.Count > 0)
                                                             {
-                                                                noffset = Convert.ToInt32(queryTempView[0]["FCurrentLocation"]);
+                                                                currentLocation = Convert.ToInt32(queryTempView[0]["FCurrentLocation"]);
                                                             }
-                                                            if (noffset == 0) continue;
-                                                           dbo.ExceSQL("update T_Monitor_Task set F_DeviceIndex=" + noffset.ToString() + " where F_MonitorIndex=" + temp[0]["F_MonitorIndex"]?.ToString());
-                                                           dbo.ExceSQL("delete from T_Monitor_Task where  F_DeviceIndex=" + noffset.ToString() + " and F_NumParam4=" + noffset.ToString() + " and (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1)");
+                                                            if (currentLocation == 0) continue;
+                                                           dbo.ExceSQL("update T_Monitor_Task set F_DeviceIndex=" + currentLocation.ToString() + " where F_MonitorIndex=" + temp[0]["F_MonitorIndex"]?.ToString());
+                                                           dbo.ExceSQL("delete from T_Monitor_Task where  F_DeviceIndex=" + currentLocation.ToString() + " and F_NumParam4=" + currentLocation.ToString() + " and (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1)");
                                                            dbo.ExceSQL("update T_Base_Device set F_LockedState=0 where F_LockedState=" + Rf_MonitorIndex.ToString());
                                                             //把从货叉到交货点的任务状态改为0
                                                            dbo.ExceSQL("update  T_Monitor_Task set F_Status =0 where  (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_Status = 3)");
