@@ -863,11 +863,11 @@ namespace ControlSystem
 
             object o;
             string awayforck = "";
-            string bb = "";
+            string destination = "";
             DataTable dv = dbo.ExceSQL("SELECT F_TASKKIND, F_DESTINATION FROM T_Base_Destination WHERE (F_TASKKIND = " + Convert.ToInt32(dr["FCONTROLTASKTYPE"]).ToString() + ") and (F_AbendStation=1) and (F_DESTINATION=" + Convert.ToInt32(dr["FENDDEVICE"]).ToString() + ")").Tables[0];
             if (dv.Rows.Count > 0)
             {
-                bb = dv.Rows[0]["F_DESTINATION"].ToString();
+                destination = dv.Rows[0]["F_DESTINATION"].ToString();
             }
             else  //不可执行的位置
             {
@@ -901,13 +901,13 @@ namespace ControlSystem
                         if (checkDest[m] < minnumber)
                         {
                             minnumber = checkDest[m];
-                            bb = m.ToString();
+                            destination = m.ToString();
                         }
 
 
                     }
 
-                    if (bb == "")
+                    if (destination == "")
                     {
                         return;
                     }
@@ -929,7 +929,7 @@ namespace ControlSystem
 
 
                     awayforck = "INSERT INTO IO_CONTROL_APPLY ( CONTROL_ID,CONTROL_APPLY_TYPE,WAREHOUSE_CODE, STOCK_BARCODE, DEVICE_CODE, APPLY_TASK_STATUS, CREATE_TIME,  CONTROL_APPLY_REMARK)" +
-                                    "VALUES (" + dr["FID"]?.ToString() + ",2,'" + SqlText(dr["FENDWAREHOUSE"]) + "','" + SqlText(dr["FPALLETBARCODE"]) + "','" + SqlText(bb) + "',0,'" + sendtime + "',null)";
+                                    "VALUES (" + dr["FID"]?.ToString() + ",2,'" + SqlText(dr["FENDWAREHOUSE"]) + "','" + SqlText(dr["FPALLETBARCODE"]) + "','" + SqlText(destination) + "',0,'" + sendtime + "',null)";
 
                     dboM.ExceSQL(awayforck);
                     dboM.TransCommit();
