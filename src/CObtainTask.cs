@@ -862,7 +862,7 @@ namespace ControlSystem
             if (dr["F_ManageTaskKindIndex"].ToString() != "1") return;
 
             object o;
-            string awayforck = "";
+            string cmdtext = "";
             string destination = "";
             DataTable dv = dbo.ExceSQL("SELECT F_TASKKIND, F_DESTINATION FROM T_Base_Destination WHERE (F_TASKKIND = " + Convert.ToInt32(dr["FCONTROLTASKTYPE"]).ToString() + ") and (F_AbendStation=1) and (F_DESTINATION=" + Convert.ToInt32(dr["FENDDEVICE"]).ToString() + ")").Tables[0];
             if (dv.Rows.Count > 0)
@@ -928,10 +928,10 @@ namespace ControlSystem
 
 
 
-                    awayforck = "INSERT INTO IO_CONTROL_APPLY ( CONTROL_ID,CONTROL_APPLY_TYPE,WAREHOUSE_CODE, STOCK_BARCODE, DEVICE_CODE, APPLY_TASK_STATUS, CREATE_TIME,  CONTROL_APPLY_REMARK)" +
+                    cmdtext = "INSERT INTO IO_CONTROL_APPLY ( CONTROL_ID,CONTROL_APPLY_TYPE,WAREHOUSE_CODE, STOCK_BARCODE, DEVICE_CODE, APPLY_TASK_STATUS, CREATE_TIME,  CONTROL_APPLY_REMARK)" +
                                     "VALUES (" + dr["FID"]?.ToString() + ",2,'" + SqlText(dr["FENDWAREHOUSE"]) + "','" + SqlText(dr["FPALLETBARCODE"]) + "','" + SqlText(destination) + "',0,'" + sendtime + "',null)";
 
-                    dboM.ExceSQL(awayforck);
+                    dboM.ExceSQL(cmdtext);
                     dboM.TransCommit();
                     dbo.ExceSQL("update T_Manage_Task set  FIntoStepOK='-' where (FID = " + Convert.ToInt32(dr["FID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1)");
                   }
