@@ -998,7 +998,7 @@ namespace ControlSystem
             DataView dv;
             object o = null;
             string awayforck = "";
-            string bb = "";
+            string startCell = "";
 
             int j = 0;
             int k = 0;
@@ -1065,12 +1065,12 @@ namespace ControlSystem
                 if (o != null)
                 {
                     j = Convert.ToInt32(o);//起始的位置
-                    bb = result[i]["START_DEVICE_CODE"].ToString();
+                    startCell = result[i]["START_DEVICE_CODE"].ToString();
                 }
                 else
                 {
                     j = Convert.ToInt32(result[i]["START_DEVICE_CODE"]);
-                    bb = "-";
+                    startCell = "-";
                 }
             }
             else
@@ -1085,7 +1085,7 @@ namespace ControlSystem
                     _CObtainTaskError = "获取任务时" + "：没找到调度任务索引：" + result[i]["CONTROL_ID"].ToString() + ",的起点位置！";
                     return "-";
                 }
-                bb = result[i]["START_DEVICE_CODE"].ToString();
+                startCell = result[i]["START_DEVICE_CODE"].ToString();
             }
 
             if (Information.IsNumeric(result[i]["END_DEVICE_CODE"]))    //终点位置为加工单位
@@ -1135,9 +1135,9 @@ namespace ControlSystem
                 devinfo = CGetInfo.GetDeviceInfo(j);
                 if (devinfo != null)
                 {
-                    if (Information.IsNumeric(bb))
+                    if (Information.IsNumeric(startCell))
                     {
-                        o = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE  (F_ChannelsIndex=" + j.ToString() + ") and ( F_AGVGateDeviceIndex= " + bb + ")");
+                        o = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE  (F_ChannelsIndex=" + j.ToString() + ") and ( F_AGVGateDeviceIndex= " + startCell + ")");
                         if (o != null)
                         {
                             UseAwayFork = o.ToString();
@@ -1202,7 +1202,7 @@ namespace ControlSystem
                     "FIntoStepOK,FREMARK,FLANEWAY,FSTACK,FUseAwayFork,FStartCol,FStartLayer,FEndCol,FEndLayer "+
                     ",BOX_QUANTITY,UNPACK_QUANTITY)" +
                     "VALUES (" + result[i]["CONTROL_ID"]?.ToString() + ",1," + result[i]["MANAGE_ID"]?.ToString() + "," + result[i]["RELATIVE_CONTROL_ID"]?.ToString() + ",'" + SqlText(result[i]["STOCK_BARCODE"]) + "','" + SqlText(result[i]["MANAGE_TASK_TYPE"]) + "','" + SqlText(result[i]["CONTROL_TASK_TYPE"]) + "'," + torpriority.ToString() + ",'" + (0).ToString() + "'," +
-                    "'" + SqlText(result[i]["START_WAREHOUSE_CODE"]) + "','" + SqlText(bb) + "','" + j.ToString() + "'," +
+                    "'" + SqlText(result[i]["START_WAREHOUSE_CODE"]) + "','" + SqlText(startCell) + "','" + j.ToString() + "'," +
                     "'" + SqlText(result[i]["END_WAREHOUSE_CODE"]) + "','" + SqlText(awayforck) + "','" + k.ToString() + "','" + shuangS + "','" + Convert.ToDateTime(result[i]["CONTROL_BEGIN_TIME"]).ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlText(result[i]["CONTROL_END_TIME"]) + "'," +
                     "'" + (0).ToString() + "','',"+line+","+stack.ToString()+",'" + SqlText(UseAwayFork) + "'," + _1XAreaindex.ToString() + "," + _1YAreaindex.ToString() + "," + _2XAreaindex.ToString() + "," + _2YAreaindex.ToString() +"," + Convert.ToInt32 (result[i]["BOX_QUANTITY"]) .ToString()  + ","+Convert.ToInt32 (result[i]["UNPACK_QUANTITY"]).ToString()+")";
             int dd = dbo.ExecuteSql(cmdtext);
