@@ -997,7 +997,7 @@ namespace ControlSystem
             int i = 0;
             DataView dv;
             object o = null;
-            string awayforck = "";
+            string endCell = "";
             string startCell = "";
 
             int j = 0;
@@ -1094,12 +1094,12 @@ namespace ControlSystem
                 if (o != null)
                 {
                     k = Convert.ToInt32(o); //任务目的设备标识
-                    awayforck = result[i]["END_DEVICE_CODE"].ToString();
+                    endCell = result[i]["END_DEVICE_CODE"].ToString();
                 }
                 else
                 {
                     k = Convert.ToInt32(result[i]["END_DEVICE_CODE"]);
-                    awayforck = "-";
+                    endCell = "-";
                 }
             }
             else
@@ -1114,7 +1114,7 @@ namespace ControlSystem
                     _CObtainTaskError = "获取任务时" + "：没找到调度任务索引：" + result[i]["CONTROL_ID"].ToString() + ",的终点位置！";
                     return "-";
                 }
-                awayforck = result[i]["END_DEVICE_CODE"].ToString();
+                endCell = result[i]["END_DEVICE_CODE"].ToString();
             }
 
             int torpriority = 0;
@@ -1162,9 +1162,9 @@ namespace ControlSystem
                     devinfo = CGetInfo.GetDeviceInfo(k);
                     if (devinfo != null)
                     {
-                        if (Information.IsNumeric(awayforck))
+                        if (Information.IsNumeric(endCell))
                         {
-                            o = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE (F_ChannelsIndex=" + k.ToString() + ") and ( F_AGVGateDeviceIndex= " + awayforck + ")");
+                            o = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE (F_ChannelsIndex=" + k.ToString() + ") and ( F_AGVGateDeviceIndex= " + endCell + ")");
                             if (o != null)
                             {
                                 UseAwayFork = o.ToString();
@@ -1203,7 +1203,7 @@ namespace ControlSystem
                     ",BOX_QUANTITY,UNPACK_QUANTITY)" +
                     "VALUES (" + result[i]["CONTROL_ID"]?.ToString() + ",1," + result[i]["MANAGE_ID"]?.ToString() + "," + result[i]["RELATIVE_CONTROL_ID"]?.ToString() + ",'" + SqlText(result[i]["STOCK_BARCODE"]) + "','" + SqlText(result[i]["MANAGE_TASK_TYPE"]) + "','" + SqlText(result[i]["CONTROL_TASK_TYPE"]) + "'," + torpriority.ToString() + ",'" + (0).ToString() + "'," +
                     "'" + SqlText(result[i]["START_WAREHOUSE_CODE"]) + "','" + SqlText(startCell) + "','" + j.ToString() + "'," +
-                    "'" + SqlText(result[i]["END_WAREHOUSE_CODE"]) + "','" + SqlText(awayforck) + "','" + k.ToString() + "','" + shuangS + "','" + Convert.ToDateTime(result[i]["CONTROL_BEGIN_TIME"]).ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlText(result[i]["CONTROL_END_TIME"]) + "'," +
+                    "'" + SqlText(result[i]["END_WAREHOUSE_CODE"]) + "','" + SqlText(endCell) + "','" + k.ToString() + "','" + shuangS + "','" + Convert.ToDateTime(result[i]["CONTROL_BEGIN_TIME"]).ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlText(result[i]["CONTROL_END_TIME"]) + "'," +
                     "'" + (0).ToString() + "','',"+line+","+stack.ToString()+",'" + SqlText(UseAwayFork) + "'," + _1XAreaindex.ToString() + "," + _1YAreaindex.ToString() + "," + _2XAreaindex.ToString() + "," + _2YAreaindex.ToString() +"," + Convert.ToInt32 (result[i]["BOX_QUANTITY"]) .ToString()  + ","+Convert.ToInt32 (result[i]["UNPACK_QUANTITY"]).ToString()+")";
             int dd = dbo.ExecuteSql(cmdtext);
             if (dd == 0)//写入错误
