@@ -1205,8 +1205,8 @@ namespace ControlSystem
                     "'" + SqlText(result[i]["START_WAREHOUSE_CODE"]) + "','" + SqlText(startCell) + "','" + j.ToString() + "'," +
                     "'" + SqlText(result[i]["END_WAREHOUSE_CODE"]) + "','" + SqlText(endCell) + "','" + k.ToString() + "','" + shuangS + "','" + Convert.ToDateTime(result[i]["CONTROL_BEGIN_TIME"]).ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlText(result[i]["CONTROL_END_TIME"]) + "'," +
                     "'" + (0).ToString() + "','',"+line+","+stack.ToString()+",'" + SqlText(UseAwayFork) + "'," + _1XAreaindex.ToString() + "," + _1YAreaindex.ToString() + "," + _2XAreaindex.ToString() + "," + _2YAreaindex.ToString() +"," + Convert.ToInt32 (result[i]["BOX_QUANTITY"]) .ToString()  + ","+Convert.ToInt32 (result[i]["UNPACK_QUANTITY"]).ToString()+")";
-            int dd = dbo.ExecuteSql(cmdtext);
-            if (dd == 0)//写入错误
+            int insertedRows = dbo.ExecuteSql(cmdtext);
+            if (insertedRows == 0)//写入错误
             {
                 return "-";
             }
