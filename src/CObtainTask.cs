@@ -1238,7 +1238,7 @@ namespace ControlSystem
             if (dv.Count > 0)
             {
 
-                int sublement = -1;   //最小任调度务索引，后来的更小时，替换这个最小值
+                int nearestId = -1;   //最小任调度务索引，后来的更小时，替换这个最小值
                 double submmin = double.MaxValue;   //最小的X,Y的差值平方跟，后来的更小时，替换这个最小值
 
                 char[] AI2S = { '-' };    //获得双伸货叉双伸之间的坐标
@@ -1279,11 +1279,11 @@ namespace ControlSystem
                     {
                         submmin = Math.Pow(Convert.ToDouble(Math.Abs(decimal.Parse(zxyZhe1[1]) - decimal.Parse(zxyZhe[1]))), 2) + Math.Pow(Convert.ToDouble(Math.Abs(decimal.Parse(zxyZhe1[2]) - decimal.Parse(zxyZhe[2]))), 2);//不使用平方根是为了节约系统的开销
 
-                        sublement = int.Parse(candidates[i]["CONTROL_ID"].ToString());
+                        nearestId = int.Parse(candidates[i]["CONTROL_ID"].ToString());
                     }
                 }
 
-                return sublement;
+                return nearestId;
             }
             else
             {
