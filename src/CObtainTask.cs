@@ -1239,7 +1239,7 @@ namespace ControlSystem
             {
 
                 int nearestId = -1;   //最小任调度务索引，后来的更小时，替换这个最小值
-                double submmin = double.MaxValue;   //最小的X,Y的差值平方跟，后来的更小时，替换这个最小值
+                double minSquaredDistance = double.MaxValue;   //最小的X,Y的差值平方跟，后来的更小时，替换这个最小值
 
                 char[] AI2S = { '-' };    //获得双伸货叉双伸之间的坐标
                 DataView candidates = dboM.ExceSQL("select * from IO_CONTROL where CONTROL_STATUS=0 and CONTORL_BATCH='" + SqlText(dv[0]["CONTORL_BATCH"]) + "' and LOGIC_AREA='" + SqlText(dv[0]["LOGIC_AREA"]) + "' and END_DEVICE_CODE='" + SqlText(dv[0]["END_DEVICE_CODE"]) + "' and START_WAREHOUSE_CODE='" + SqlText(dv[0]["START_WAREHOUSE_CODE"]) + "'").Tables[0].DefaultView;   //与传入参数指定的任务热度板块、逻辑布局块中的调度任务，在调度任务表中数据匹配。
@@ -1275,9 +1275,9 @@ namespace ControlSystem
                         return int.Parse(candidates[i]["CONTROL_ID"].ToString());
                     }
 
-                    if (submmin > (Math.Pow(Math.Abs(int.Parse(zxyZhe1[1]) - int.Parse(zxyZhe[1])), 2) + Math.Pow(Math.Abs(int.Parse(zxyZhe1[2]) - int.Parse(zxyZhe[2])), 2)))
+                    if (minSquaredDistance > (Math.Pow(Math.Abs(int.Parse(zxyZhe1[1]) - int.Parse(zxyZhe[1])), 2) + Math.Pow(Math.Abs(int.Parse(zxyZhe1[2]) - int.Parse(zxyZhe[2])), 2)))
                     {
-                        submmin = Math.Pow(Convert.ToDouble(Math.Abs(decimal.Parse(zxyZhe1[1]) - decimal.Parse(zxyZhe[1]))), 2) + Math.Pow(Convert.ToDouble(Math.Abs(decimal.Parse(zxyZhe1[2]) - decimal.Parse(zxyZhe[2]))), 2);//不使用平方根是为了节约系统的开销
+                        minSquaredDistance = Math.Pow(Convert.ToDouble(Math.Abs(decimal.Parse(zxyZhe1[1]) - decimal.Parse(zxyZhe[1]))), 2) + Math.Pow(Convert.ToDouble(Math.Abs(decimal.Parse(zxyZhe1[2]) - decimal.Parse(zxyZhe[2]))), 2);//不使用平方根是为了节约系统的开销
 
                         nearestId = int.Parse(candidates[i]["CONTROL_ID"].ToString());
                     }
