@@ -1241,14 +1241,14 @@ namespace ControlSystem
                 int nearestId = -1;   //最小任调度务索引，后来的更小时，替换这个最小值
                 double minSquaredDistance = double.MaxValue;   //最小的X,Y的差值平方跟，后来的更小时，替换这个最小值
 
-                char[] AI2S = { '-' };    //获得双伸货叉双伸之间的坐标
+                char[] cellSeparator = { '-' };    //获得双伸货叉双伸之间的坐标
                 DataView candidates = dboM.ExceSQL("select * from IO_CONTROL where CONTROL_STATUS=0 and CONTORL_BATCH='" + SqlText(dv[0]["CONTORL_BATCH"]) + "' and LOGIC_AREA='" + SqlText(dv[0]["LOGIC_AREA"]) + "' and END_DEVICE_CODE='" + SqlText(dv[0]["END_DEVICE_CODE"]) + "' and START_WAREHOUSE_CODE='" + SqlText(dv[0]["START_WAREHOUSE_CODE"]) + "'").Tables[0].DefaultView;   //与传入参数指定的任务热度板块、逻辑布局块中的调度任务，在调度任务表中数据匹配。
 
 
                 //是单元格去双伸，不是站点之间的到顶伸
                 if (dv[0]["START_DEVICE_CODE"].ToString().IndexOf("-") < 0) return -1;
 
-                string[] zxyZhe = dv[0]["START_DEVICE_CODE"].ToString().Split(AI2S);
+                string[] zxyZhe = dv[0]["START_DEVICE_CODE"].ToString().Split(cellSeparator);
                 string[] zxyZhe1;
 
 
@@ -1268,7 +1268,7 @@ namespace ControlSystem
                     if (!InSameLaneWay(dv[0]["START_DEVICE_CODE"].ToString(), candidates[i]["START_DEVICE_CODE"].ToString(), dv[0]["START_WAREHOUSE_CODE"].ToString())) continue;
 
                     //当机两个港位可以在一个巷道中那么需要判断，选择哪个真的去执行多伸，依据是那个相差最小就是那个
-                    zxyZhe1 = candidates[i]["START_DEVICE_CODE"].ToString().Split(AI2S);
+                    zxyZhe1 = candidates[i]["START_DEVICE_CODE"].ToString().Split(cellSeparator);
 
                     if (zxyZhe[2] == zxyZhe1[2] && Math.Abs(int.Parse(zxyZhe1[1]) - int.Parse(zxyZhe[1])) == 1)
                     {
