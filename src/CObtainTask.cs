@@ -555,7 +555,7 @@ namespace ControlSystem
                 string tp = dv[0]["TaskType"].ToString();//获取任务类型
                 string sl = dv[0]["SourceLocation"].ToString();
                 string tl = dv[0]["Aisle"].ToString();
-                string sl2 = "-";
+                string endCell = "-";
                 string sf2 = "-";
                 DataSet ds;
                 int iFLaneWay = 0;
@@ -575,10 +575,10 @@ namespace ControlSystem
 
                 if (tp == "1")
                 {
-                    sl2 = dv[0]["TargetLocation"].ToString();
+                    endCell = dv[0]["TargetLocation"].ToString();
 
                     iFLaneWay = Convert.ToInt32(tl);
-                    if (!dbo.Exists("SELECT FID FROM ST_CELL where FCELLSTATUS<> '-1' and FLaneWay=" + iFLaneWay.ToString() + " and FCELLCODE='" + SqlText(sl2) + "'"))
+                    if (!dbo.Exists("SELECT FID FROM ST_CELL where FCELLSTATUS<> '-1' and FLaneWay=" + iFLaneWay.ToString() + " and FCELLCODE='" + SqlText(endCell) + "'"))
                     {
                         MessageBox.Show("终点位置和终点货位编码在数据库中没有记录！", "误操作提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         return;
@@ -625,7 +625,7 @@ namespace ControlSystem
 
             
 
-                    cmdText  = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values("+tempManageIdx.ToString()+",'"+SqlText(dv[0]["RFID"])+"','"+SqlText(tp)+"',2,'"+ccf.GetWarehouseIndex()+"','"+SqlText(sl)+"','"+SqlText(sf2)+"','"+ccf.GetWarehouseIndex()+"','"+SqlText(tl)+"','"+SqlText(sl2)+"',"+iFLaneWay.ToString()+","+iStack.ToString()+",'"+cs+"','"+sendtime+"',"+1.ToString()+","+int.Parse(dv[0]["TaskQty"].ToString()).ToString()+","+q.ToString()+","+h.ToString()+")";
+                    cmdText  = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values("+tempManageIdx.ToString()+",'"+SqlText(dv[0]["RFID"])+"','"+SqlText(tp)+"',2,'"+ccf.GetWarehouseIndex()+"','"+SqlText(sl)+"','"+SqlText(sf2)+"','"+ccf.GetWarehouseIndex()+"','"+SqlText(tl)+"','"+SqlText(endCell)+"',"+iFLaneWay.ToString()+","+iStack.ToString()+",'"+cs+"','"+sendtime+"',"+1.ToString()+","+int.Parse(dv[0]["TaskQty"].ToString()).ToString()+","+q.ToString()+","+h.ToString()+")";
                     ds = dbo.ExceSQL(cmdText);
 
                 }
