@@ -556,16 +556,16 @@ namespace ControlSystem
                 string sl = dv[0]["SourceLocation"].ToString();
                 string tl = dv[0]["Aisle"].ToString();
                 string endCell = "-";
-                string sf2 = "-";
+                string startCell = "-";
                 DataSet ds;
                 int iFLaneWay = 0;
                 int iStack = 0;
                 int kind = ccf.GetDeviceKindIdx(Convert.ToInt32(sl));
                 if (tp == "2")
                 {
-                    sf2 = dv[0]["SourceLocation"].ToString();
+                    startCell = dv[0]["SourceLocation"].ToString();
                     iFLaneWay = Convert.ToInt32(sl);
-                    if (!dbo.Exists("SELECT FID FROM ST_CELL where FCELLSTATUS<> '-1' and FLaneWay=" + iFLaneWay.ToString() + " and FCELLCODE='" + SqlText(sf2) + "'"))
+                    if (!dbo.Exists("SELECT FID FROM ST_CELL where FCELLSTATUS<> '-1' and FLaneWay=" + iFLaneWay.ToString() + " and FCELLCODE='" + SqlText(startCell) + "'"))
                     {
                         MessageBox.Show("起始位置和起始货位编码在数据库中没有记录！", "误操作提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         return;
@@ -619,13 +619,13 @@ namespace ControlSystem
                     int h=0;
                     if (kind == 10)
                     {
-                         q = Convert.ToInt32(sf2.Substring(3, 2));
-                         h = Convert.ToInt32(sf2.Substring(6, 2));
+                         q = Convert.ToInt32(startCell.Substring(3, 2));
+                         h = Convert.ToInt32(startCell.Substring(6, 2));
                     }
 
             
 
-                    cmdText  = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values("+tempManageIdx.ToString()+",'"+SqlText(dv[0]["RFID"])+"','"+SqlText(tp)+"',2,'"+ccf.GetWarehouseIndex()+"','"+SqlText(sl)+"','"+SqlText(sf2)+"','"+ccf.GetWarehouseIndex()+"','"+SqlText(tl)+"','"+SqlText(endCell)+"',"+iFLaneWay.ToString()+","+iStack.ToString()+",'"+cs+"','"+sendtime+"',"+1.ToString()+","+int.Parse(dv[0]["TaskQty"].ToString()).ToString()+","+q.ToString()+","+h.ToString()+")";
+                    cmdText  = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values("+tempManageIdx.ToString()+",'"+SqlText(dv[0]["RFID"])+"','"+SqlText(tp)+"',2,'"+ccf.GetWarehouseIndex()+"','"+SqlText(sl)+"','"+SqlText(startCell)+"','"+ccf.GetWarehouseIndex()+"','"+SqlText(tl)+"','"+SqlText(endCell)+"',"+iFLaneWay.ToString()+","+iStack.ToString()+",'"+cs+"','"+sendtime+"',"+1.ToString()+","+int.Parse(dv[0]["TaskQty"].ToString()).ToString()+","+q.ToString()+","+h.ToString()+")";
                     ds = dbo.ExceSQL(cmdText);
 
                 }
