@@ -615,17 +615,17 @@ namespace ControlSystem
 
                     int tempManageIdx = ccf.GetTempManageIdx();//获得手工输入的流水号---这个流水码要大于自动生成的管理任务单的最大值
 
-                    int q=0;
-                    int h=0;
+                    int startCol=0;
+                    int startLayer=0;
                     if (kind == 10)
                     {
-                         q = Convert.ToInt32(startCell.Substring(3, 2));
-                         h = Convert.ToInt32(startCell.Substring(6, 2));
+                         startCol = Convert.ToInt32(startCell.Substring(3, 2));
+                         startLayer = Convert.ToInt32(startCell.Substring(6, 2));
                     }
 
             
 
-                    cmdText  = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values("+tempManageIdx.ToString()+",'"+SqlText(dv[0]["RFID"])+"','"+SqlText(tp)+"',2,'"+ccf.GetWarehouseIndex()+"','"+SqlText(sl)+"','"+SqlText(startCell)+"','"+ccf.GetWarehouseIndex()+"','"+SqlText(tl)+"','"+SqlText(endCell)+"',"+iFLaneWay.ToString()+","+iStack.ToString()+",'"+cs+"','"+sendtime+"',"+1.ToString()+","+int.Parse(dv[0]["TaskQty"].ToString()).ToString()+","+q.ToString()+","+h.ToString()+")";
+                    cmdText  = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values("+tempManageIdx.ToString()+",'"+SqlText(dv[0]["RFID"])+"','"+SqlText(tp)+"',2,'"+ccf.GetWarehouseIndex()+"','"+SqlText(sl)+"','"+SqlText(startCell)+"','"+ccf.GetWarehouseIndex()+"','"+SqlText(tl)+"','"+SqlText(endCell)+"',"+iFLaneWay.ToString()+","+iStack.ToString()+",'"+cs+"','"+sendtime+"',"+1.ToString()+","+int.Parse(dv[0]["TaskQty"].ToString()).ToString()+","+startCol.ToString()+","+startLayer.ToString()+")";
                     ds = dbo.ExceSQL(cmdText);
 
                 }
