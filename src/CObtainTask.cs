@@ -543,9 +543,9 @@ namespace ControlSystem
 
         }
 
-        public static void GetWebManageTask(string gdata)
+        public static void GetWebManageTask(string palletNo)
         {
-            string pallet = (gdata ?? "").Replace("'", "''");
+            string pallet = (palletNo ?? "").Replace("'", "''");
             DataView dv = dboM.ExceSQL("select * from TaskDetails where TaskStatus = 1 and PalletNo='"+pallet+"'").Tables[0].DefaultView;
 
             if (dv.Count > 0)
