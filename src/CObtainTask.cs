@@ -123,10 +123,10 @@ namespace ControlSystem
                             int id = Convert.ToInt32(dv[i]["CONTROL_ID"]);
                             //创建盘点监控
                             
-                            foreach (CreateMonitor.PurchaseOrdersInv results1 in resultsLists)
+                            foreach (CreateMonitor.PurchaseOrdersInv invCell in resultsLists)
                             {
-                                CreateMonitor.CreateMoveInv(PalletNo, results1.CellNo, 4, id);
-                                CreateMonitor.CreateMoveInv(PalletNo, results1.CellNo, 5, id);
+                                CreateMonitor.CreateMoveInv(PalletNo, invCell.CellNo, 4, id);
+                                CreateMonitor.CreateMoveInv(PalletNo, invCell.CellNo, 5, id);
                             }
 
                             dboM.ExceSQL("update IO_control set CONTROL_status=" + ((int)CGeneralFunction.TASKRUN ).ToString() + " where (CONTROL_ID = " + id + ")");
