@@ -132,8 +132,7 @@ namespace ControlSystem
                             dboM.ExceSQL("update IO_control set CONTROL_status=" + ((int)CGeneralFunction.TASKRUN ).ToString() + " where (CONTROL_ID = " + id + ")");
                             if (CStaticClass.RealRefresh)
                             {
-                                DataSet results2 = dbo.ExceSQL("select * from V_Monitor_Task where " + CStaticClass.Monstatus);
-                                FrmControlMonitor.FormInstance.MonitorRefresh(results2.Tables[0].DefaultView);
+                                FrmControlMonitor.FormInstance.MonitorRefresh(dbo.ExceSQL("select * from V_Monitor_Task where " + CStaticClass.Monstatus).Tables[0].DefaultView);
                                 FrmControlMonitor.FormInstance.ManagerRefresh(dbo.ExceSQL("select * from V_Manage_Task where " + CStaticClass.Manstatus).Tables[0].DefaultView);
                             }
                             IsInv = 1;
