@@ -390,9 +390,9 @@ namespace ControlSystem
                                                 {
                                                     if (Rf_CommandIndex == 3)
                                                     {
-                                                        int j_2Pre = ccf.GetSerialNumberFromRouteDevice(r_RouteID, Rf_DeviceIndex); //当前设备序列
+                                                        int currentSerial = ccf.GetSerialNumberFromRouteDevice(r_RouteID, Rf_DeviceIndex); //当前设备序列
 
-                                                        List<int> iP = CDisassembleTask.GetNextDevice(r_RouteID, j_2Pre);
+                                                        List<int> iP = CDisassembleTask.GetNextDevice(r_RouteID, currentSerial);
                                                         int j = iP[0];
                                                         temp = dbo.ExceSQL("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_DeviceIndex = " + j.ToString() + ") AND (F_DeviceCommandIndex = 7) AND (F_RouteID = " + r_RouteID.ToString() + ") AND (F_Status = 3)  AND (F_NumParam1 = " + Rf_DeviceIndex.ToString() + ")").Tables[0].DataSet.Tables[0].DefaultView;
                                                         if (temp.Count > 0)
