@@ -532,7 +532,6 @@ namespace ControlSystem
                 {
                     devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
                     int arrayindex = 0;
-                    int bitindex = 0;
                     if (devinfo.DeviceKind == 14 || devinfo.DeviceKind == 18)//RGV
                     {
                         devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
@@ -555,8 +554,7 @@ namespace ControlSystem
                         // negative index, so it reports -1.
                         if (dbw2relative >= 0)
                         {
-                            bitindex = CCarryConvert.GetBitFromInteger(AllReturns[dbw2relative], arrayindex);
-                            return bitindex;
+                            return CCarryConvert.GetBitFromInteger(AllReturns[dbw2relative], arrayindex);
                         }
                         else
                         {
@@ -602,7 +600,6 @@ namespace ControlSystem
                 {
                     devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
                     int arrayindex = 0;
-                    int bitindex = 0;
                     // SplitByte of -1 means the device has no photo-switch byte configured, so -1
                     // is returned.
                     if (devinfo.SplitByte != -1)
@@ -623,8 +620,7 @@ namespace ControlSystem
                         }
                         if (arrayrelative >= 0)
                         {
-                            bitindex = CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], arrayindex);
-                            return bitindex;
+                            return CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], arrayindex);
                         }
                         else
                         {
@@ -679,7 +675,6 @@ namespace ControlSystem
                     {
                         devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
                         int arrayindex = 0;
-                        int bitindex = 0;
                         if (devinfo.SplitByte != -1)
                         {
                             devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
@@ -698,8 +693,7 @@ namespace ControlSystem
                             }
                             if (arrayrelative >= 0)
                             {
-                                bitindex = CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], arrayindex);
-                                return bitindex;
+                                return CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], arrayindex);
                             }
                             else
                             {
