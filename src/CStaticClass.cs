@@ -531,7 +531,7 @@ namespace ControlSystem
                 if (AllReturns != null)
                 {
                     devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
-                    int arrayindex = 0;
+                    int bitindex = 0;
                     if (devinfo.DeviceKind == 14 || devinfo.DeviceKind == 18)//RGV
                     {
                         devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
@@ -543,18 +543,18 @@ namespace ControlSystem
                         // byte. For a length of 1, it reads bit 7 of the same byte.
                         if (Convert.ToInt32(devinfo.Dbw2Getlength * 8 - 1) > 7)
                         {
-                            arrayindex = Convert.ToInt32(devinfo.Dbw2Getlength * 8 - 1) - 8;
+                            bitindex = Convert.ToInt32(devinfo.Dbw2Getlength * 8 - 1) - 8;
                             dbw2relative += 1;
                         }
                         else
                         {
-                            arrayindex = Convert.ToInt32(devinfo.Dbw2Getlength * 8 - 1);
+                            bitindex = Convert.ToInt32(devinfo.Dbw2Getlength * 8 - 1);
                         }
                         // A device whose address lies before the base device would produce a
                         // negative index, so it reports -1.
                         if (dbw2relative >= 0)
                         {
-                            return CCarryConvert.GetBitFromInteger(AllReturns[dbw2relative], arrayindex);
+                            return CCarryConvert.GetBitFromInteger(AllReturns[dbw2relative], bitindex);
                         }
                         else
                         {
@@ -599,7 +599,7 @@ namespace ControlSystem
                 if (AllReturns != null)
                 {
                     devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
-                    int arrayindex = 0;
+                    int bitindex = 0;
                     // SplitByte of -1 means the device has no photo-switch byte configured, so -1
                     // is returned.
                     if (devinfo.SplitByte != -1)
@@ -611,16 +611,16 @@ namespace ControlSystem
                         // For example, abit 10 reads bit 2 of SplitByte+1.
                         if (abit > 7)
                         {
-                            arrayindex = abit - 8;
+                            bitindex = abit - 8;
                             arrayrelative += 1;
                         }
                         else
                         {
-                            arrayindex = abit;
+                            bitindex = abit;
                         }
                         if (arrayrelative >= 0)
                         {
-                            return CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], arrayindex);
+                            return CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], bitindex);
                         }
                         else
                         {
@@ -674,7 +674,7 @@ namespace ControlSystem
                     if (AllReturns != null)
                     {
                         devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
-                        int arrayindex = 0;
+                        int bitindex = 0;
                         if (devinfo.SplitByte != -1)
                         {
                             devinfo28 = CParsePLCData.GetDevice28AllDB1Data(new StringBuilder(devinfo.S7Connection));
@@ -684,16 +684,16 @@ namespace ControlSystem
                             // the following byte.
                             if (abit > 7)
                             {
-                                arrayindex = abit - 8;
+                                bitindex = abit - 8;
                                 arrayrelative += 1;
                             }
                             else
                             {
-                                arrayindex = abit;
+                                bitindex = abit;
                             }
                             if (arrayrelative >= 0)
                             {
-                                return CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], arrayindex);
+                                return CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], bitindex);
                             }
                             else
                             {
