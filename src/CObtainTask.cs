@@ -1323,17 +1323,17 @@ namespace ControlSystem
             int y2 = int.Parse(zxyZhe1[1]);
 
             int z2 = int.Parse(zxyZhe1[2]);
-            object LaneWay, memo;
+            object LaneWay, limitLane;
             try
             {
                 LaneWay = dbo.GetSingle("SELECT FLaneWay FROM  ST_CELL WHERE FCELLCODE = '" + SqlText(Zxy) + "'");
-                memo = dbo.GetSingle("SELECT F_LaneDeviceIndex FROM T_Base_LaneInfo where (F_LaneDeviceIndex =" + (LaneWay != null ? LaneWay.ToString() : null) + ") and (F_ForwardLimitX=" + y1.ToString() + ")  and (F_ForwardLimitX=" + y2.ToString() + ")");
-                if (memo != null)
+                limitLane = dbo.GetSingle("SELECT F_LaneDeviceIndex FROM T_Base_LaneInfo where (F_LaneDeviceIndex =" + (LaneWay != null ? LaneWay.ToString() : null) + ") and (F_ForwardLimitX=" + y1.ToString() + ")  and (F_ForwardLimitX=" + y2.ToString() + ")");
+                if (limitLane != null)
                 {
                     return false;
                 }
-                memo = dbo.GetSingle("SELECT F_LaneDeviceIndex FROM T_Base_LaneInfo where (F_LaneDeviceIndex =" + (LaneWay != null ? LaneWay.ToString() : null) + ") and (F_BackLimitX=" + y1.ToString() + ")  and (F_BackLimitX=" + y2.ToString() + ")");
-                if (memo != null)
+                limitLane = dbo.GetSingle("SELECT F_LaneDeviceIndex FROM T_Base_LaneInfo where (F_LaneDeviceIndex =" + (LaneWay != null ? LaneWay.ToString() : null) + ") and (F_BackLimitX=" + y1.ToString() + ")  and (F_BackLimitX=" + y2.ToString() + ")");
+                if (limitLane != null)
                 {
                     return false;
                 }
@@ -1408,7 +1408,7 @@ namespace ControlSystem
             finally
             {
                 LaneWay = null;
-                memo = null;
+                limitLane = null;
                 s = null;
 
                  zxyZhe = null;
