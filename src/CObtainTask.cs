@@ -83,19 +83,19 @@ namespace ControlSystem
               
                 int ExitTaskCount = 0;  //已经下发的任务条数
                 string cmdText;
-                DataSet Dados;
+                DataSet ds;
                 DataView dv;
 
                 //调度的第一步：
                 //从监控系统的任务表中获得新的任务
                 cmdText = "select * from IO_CONTROL where ((CONTROL_STATUS=" + ((int)CGeneralFunction.TASKWAIT).ToString() + ") or (CONTROL_STATUS=" + ((int)CGeneralFunction.TASKALTERROUTEREPLY).ToString() + "))  order by CONTROL_TASK_LEVEL desc,CONTROL_ID asc";
 
-                Dados = dboM.ExceSQL(cmdText);
-                dv = Dados.Tables[0].DefaultView;
+                ds = dboM.ExceSQL(cmdText);
+                dv = ds.Tables[0].DefaultView;
                 //正常的调度任务队列
                 if (dv.Count > 0)
                 {  
-                    string bb = "";
+                    string endCell = "";
                     int k;
                     for (int i = 0; i < dv.Count; i++)
                     {
@@ -123,17 +123,16 @@ namespace ControlSystem
                             int id = Convert.ToInt32(dv[i]["CONTROL_ID"]);
                             //创建盘点监控
                             
-                            foreach (CreateMonitor.PurchaseOrdersInv results1 in resultsLists)
+                            foreach (CreateMonitor.PurchaseOrdersInv invCell in resultsLists)
                             {
-                                CreateMonitor.CreateMoveInv(PalletNo, results1.CellNo, 4, id);
-                                CreateMonitor.CreateMoveInv(PalletNo, results1.CellNo, 5, id);
+                                CreateMonitor.CreateMoveInv(PalletNo, invCell.CellNo, 4, id);
+                                CreateMonitor.CreateMoveInv(PalletNo, invCell.CellNo, 5, id);
                             }
 
                             dboM.ExceSQL("update IO_control set CONTROL_status=" + ((int)CGeneralFunction.TASKRUN ).ToString() + " where (CONTROL_ID = " + id + ")");
                             if (CStaticClass.RealRefresh)
                             {
-                                DataSet results2 = dbo.ExceSQL("select * from V_Monitor_Task where " + CStaticClass.Monstatus);
-                                FrmControlMonitor.FormInstance.MonitorRefresh(results2.Tables[0].DefaultView);
+                                FrmControlMonitor.FormInstance.MonitorRefresh(dbo.ExceSQL("select * from V_Monitor_Task where " + CStaticClass.Monstatus).Tables[0].DefaultView);
                                 FrmControlMonitor.FormInstance.ManagerRefresh(dbo.ExceSQL("select * from V_Manage_Task where " + CStaticClass.Manstatus).Tables[0].DefaultView);
                             }
                             IsInv = 1;
@@ -187,7 +186,7 @@ namespace ControlSystem
                                             continue;
                                         }
                                         //如果下发过则不变终点
-                                        bb = dv[i]["END_DEVICE_CODE"].ToString();
+                                        endCell = dv[i]["END_DEVICE_CODE"].ToString();
                                        
                                         
                                      
@@ -222,24 +221,24 @@ namespace ControlSystem
                                             }
                                         }
                                         //修改为强制修改终点，只不过不变位置和交货方式
-                                        bb = "-";
+                                        endCell = "-";
                                         o = dbo.GetSingle("SELECT F_ChannelsIndex FROM T_Base_AGV_Gate WHERE (F_AGVGateDeviceIndex = " + Convert.ToInt32(dv[i]["END_DEVICE_CODE"]).ToString() + ") ");
                                         if (o != null)
                                         {
                                             k = Convert.ToInt32(o);
-                                            bb = dv[i]["END_DEVICE_CODE"].ToString();
+                                            endCell = dv[i]["END_DEVICE_CODE"].ToString();
                                           
                                         }
                                         else
                                         {
                                             k = Convert.ToInt32(dv[i]["END_DEVICE_CODE"]);
-                                            bb = "-";
+                                            endCell = "-";
                                            
                                         }
                                    
                                     }
                                     //将错误信息清空，修改目的地中的FENDDEVICE,FENDCELL
-                                    dbo.ExceSQL("update T_Manage_Task set FExceptionNO=NULL,FENDDEVICE='" + k.ToString() + "',FENDCELL='" + SqlText(bb) + "' where (FID = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1)");
+                                    dbo.ExceSQL("update T_Manage_Task set FExceptionNO=NULL,FENDDEVICE='" + k.ToString() + "',FENDCELL='" + SqlText(endCell) + "' where (FID = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1)");
 
                                     DataView temp = dbo.ExceSQL("SELECT * FROM T_Monitor_Task WHERE (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1) AND (F_Status =3) order by F_MonitorIndex asc").Tables[0].DefaultView;
 
@@ -391,9 +390,9 @@ namespace ControlSystem
                                                 {
                                                     if (Rf_CommandIndex == 3)
                                                     {
-                                                        int j_2Pre = ccf.GetSerialNumberFromRouteDevice(r_RouteID, Rf_DeviceIndex); //当前设备序列
+                                                        int currentSerial = ccf.GetSerialNumberFromRouteDevice(r_RouteID, Rf_DeviceIndex); //当前设备序列
 
-                                                        List<int> iP = CDisassembleTask.GetNextDevice(r_RouteID, j_2Pre);
+                                                        List<int> iP = CDisassembleTask.GetNextDevice(r_RouteID, currentSerial);
                                                         int j = iP[0];
                                                         temp = dbo.ExceSQL("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_DeviceIndex = " + j.ToString() + ") AND (F_DeviceCommandIndex = 7) AND (F_RouteID = " + r_RouteID.ToString() + ") AND (F_Status = 3)  AND (F_NumParam1 = " + Rf_DeviceIndex.ToString() + ")").Tables[0].DataSet.Tables[0].DefaultView;
                                                         if (temp.Count > 0)
@@ -430,15 +429,15 @@ namespace ControlSystem
                                                         if (temp.Count > 0)
                                                         {
                                                           dbo.ExceSQL("delete from T_Monitor_Task where F_MonitorIndex<" + temp[0]["F_MonitorIndex"]?.ToString() + " and (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_Status = 3)");
-                                                            int noffset = 0;
+                                                            int currentLocation = 0;
                                                             DataView queryTempView = dbo.ExceSQL("SELECT FCurrentLocation FROM T_Manage_Task where FID=" + dv[i]["CONTROL_ID"]?.ToString() + " and F_ManageTaskKindIndex=1").Tables[0].DefaultView;
                                                             if (queryTempView.Count > 0)
                                                             {
-                                                                noffset = Convert.ToInt32(queryTempView[0]["FCurrentLocation"]);
+                                                                currentLocation = Convert.ToInt32(queryTempView[0]["FCurrentLocation"]);
                                                             }
-                                                            if (noffset == 0) continue;
-                                                           dbo.ExceSQL("update T_Monitor_Task set F_DeviceIndex=" + noffset.ToString() + " where F_MonitorIndex=" + temp[0]["F_MonitorIndex"]?.ToString());
-                                                           dbo.ExceSQL("delete from T_Monitor_Task where  F_DeviceIndex=" + noffset.ToString() + " and F_NumParam4=" + noffset.ToString() + " and (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1)");
+                                                            if (currentLocation == 0) continue;
+                                                           dbo.ExceSQL("update T_Monitor_Task set F_DeviceIndex=" + currentLocation.ToString() + " where F_MonitorIndex=" + temp[0]["F_MonitorIndex"]?.ToString());
+                                                           dbo.ExceSQL("delete from T_Monitor_Task where  F_DeviceIndex=" + currentLocation.ToString() + " and F_NumParam4=" + currentLocation.ToString() + " and (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1)");
                                                            dbo.ExceSQL("update T_Base_Device set F_LockedState=0 where F_LockedState=" + Rf_MonitorIndex.ToString());
                                                             //把从货叉到交货点的任务状态改为0
                                                            dbo.ExceSQL("update  T_Monitor_Task set F_Status =0 where  (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_Status = 3)");
@@ -463,7 +462,7 @@ namespace ControlSystem
                                     }
                                     else
                                     {
-                                        dbo.ExceSQL("update T_Manage_Task set FENDDEVICE='" + k.ToString() + "',FENDCELL='" + SqlText(bb) + "', FIntoStepOK=0 where (FID = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1) and (FIntoStepOK='-')");
+                                        dbo.ExceSQL("update T_Manage_Task set FENDDEVICE='" + k.ToString() + "',FENDCELL='" + SqlText(endCell) + "', FIntoStepOK=0 where (FID = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1) and (FIntoStepOK='-')");
                                     }
 
                                     //修改源头信息
@@ -543,9 +542,9 @@ namespace ControlSystem
 
         }
 
-        public static void GetWebManageTask(string gdata)
+        public static void GetWebManageTask(string palletNo)
         {
-            string pallet = (gdata ?? "").Replace("'", "''");
+            string pallet = (palletNo ?? "").Replace("'", "''");
             DataView dv = dboM.ExceSQL("select * from TaskDetails where TaskStatus = 1 and PalletNo='"+pallet+"'").Tables[0].DefaultView;
 
             if (dv.Count > 0)
@@ -555,17 +554,17 @@ namespace ControlSystem
                 string tp = dv[0]["TaskType"].ToString();//获取任务类型
                 string sl = dv[0]["SourceLocation"].ToString();
                 string tl = dv[0]["Aisle"].ToString();
-                string sl2 = "-";
-                string sf2 = "-";
+                string endCell = "-";
+                string startCell = "-";
                 DataSet ds;
                 int iFLaneWay = 0;
                 int iStack = 0;
                 int kind = ccf.GetDeviceKindIdx(Convert.ToInt32(sl));
                 if (tp == "2")
                 {
-                    sf2 = dv[0]["SourceLocation"].ToString();
+                    startCell = dv[0]["SourceLocation"].ToString();
                     iFLaneWay = Convert.ToInt32(sl);
-                    if (!dbo.Exists("SELECT FID FROM ST_CELL where FCELLSTATUS<> '-1' and FLaneWay=" + iFLaneWay.ToString() + " and FCELLCODE='" + SqlText(sf2) + "'"))
+                    if (!dbo.Exists("SELECT FID FROM ST_CELL where FCELLSTATUS<> '-1' and FLaneWay=" + iFLaneWay.ToString() + " and FCELLCODE='" + SqlText(startCell) + "'"))
                     {
                         MessageBox.Show("起始位置和起始货位编码在数据库中没有记录！", "误操作提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         return;
@@ -575,10 +574,10 @@ namespace ControlSystem
 
                 if (tp == "1")
                 {
-                    sl2 = dv[0]["TargetLocation"].ToString();
+                    endCell = dv[0]["TargetLocation"].ToString();
 
                     iFLaneWay = Convert.ToInt32(tl);
-                    if (!dbo.Exists("SELECT FID FROM ST_CELL where FCELLSTATUS<> '-1' and FLaneWay=" + iFLaneWay.ToString() + " and FCELLCODE='" + SqlText(sl2) + "'"))
+                    if (!dbo.Exists("SELECT FID FROM ST_CELL where FCELLSTATUS<> '-1' and FLaneWay=" + iFLaneWay.ToString() + " and FCELLCODE='" + SqlText(endCell) + "'"))
                     {
                         MessageBox.Show("终点位置和终点货位编码在数据库中没有记录！", "误操作提示", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         return;
@@ -615,17 +614,17 @@ namespace ControlSystem
 
                     int tempManageIdx = ccf.GetTempManageIdx();//获得手工输入的流水号---这个流水码要大于自动生成的管理任务单的最大值
 
-                    int q=0;
-                    int h=0;
+                    int startCol=0;
+                    int startLayer=0;
                     if (kind == 10)
                     {
-                         q = Convert.ToInt32(sf2.Substring(3, 2));
-                         h = Convert.ToInt32(sf2.Substring(6, 2));
+                         startCol = Convert.ToInt32(startCell.Substring(3, 2));
+                         startLayer = Convert.ToInt32(startCell.Substring(6, 2));
                     }
 
             
 
-                    cmdText  = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values("+tempManageIdx.ToString()+",'"+SqlText(dv[0]["RFID"])+"','"+SqlText(tp)+"',2,'"+ccf.GetWarehouseIndex()+"','"+SqlText(sl)+"','"+SqlText(sf2)+"','"+ccf.GetWarehouseIndex()+"','"+SqlText(tl)+"','"+SqlText(sl2)+"',"+iFLaneWay.ToString()+","+iStack.ToString()+",'"+cs+"','"+sendtime+"',"+1.ToString()+","+int.Parse(dv[0]["TaskQty"].ToString()).ToString()+","+q.ToString()+","+h.ToString()+")";
+                    cmdText  = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values("+tempManageIdx.ToString()+",'"+SqlText(dv[0]["RFID"])+"','"+SqlText(tp)+"',2,'"+ccf.GetWarehouseIndex()+"','"+SqlText(sl)+"','"+SqlText(startCell)+"','"+ccf.GetWarehouseIndex()+"','"+SqlText(tl)+"','"+SqlText(endCell)+"',"+iFLaneWay.ToString()+","+iStack.ToString()+",'"+cs+"','"+sendtime+"',"+1.ToString()+","+int.Parse(dv[0]["TaskQty"].ToString()).ToString()+","+startCol.ToString()+","+startLayer.ToString()+")";
                     ds = dbo.ExceSQL(cmdText);
 
                 }
@@ -862,12 +861,12 @@ namespace ControlSystem
             if (dr["F_ManageTaskKindIndex"].ToString() != "1") return;
 
             object o;
-            string awayforck = "";
-            string bb = "";
+            string cmdtext = "";
+            string destination = "";
             DataTable dv = dbo.ExceSQL("SELECT F_TASKKIND, F_DESTINATION FROM T_Base_Destination WHERE (F_TASKKIND = " + Convert.ToInt32(dr["FCONTROLTASKTYPE"]).ToString() + ") and (F_AbendStation=1) and (F_DESTINATION=" + Convert.ToInt32(dr["FENDDEVICE"]).ToString() + ")").Tables[0];
             if (dv.Rows.Count > 0)
             {
-                bb = dv.Rows[0]["F_DESTINATION"].ToString();
+                destination = dv.Rows[0]["F_DESTINATION"].ToString();
             }
             else  //不可执行的位置
             {
@@ -901,13 +900,13 @@ namespace ControlSystem
                         if (checkDest[m] < minnumber)
                         {
                             minnumber = checkDest[m];
-                            bb = m.ToString();
+                            destination = m.ToString();
                         }
 
 
                     }
 
-                    if (bb == "")
+                    if (destination == "")
                     {
                         return;
                     }
@@ -928,10 +927,10 @@ namespace ControlSystem
 
 
 
-                    awayforck = "INSERT INTO IO_CONTROL_APPLY ( CONTROL_ID,CONTROL_APPLY_TYPE,WAREHOUSE_CODE, STOCK_BARCODE, DEVICE_CODE, APPLY_TASK_STATUS, CREATE_TIME,  CONTROL_APPLY_REMARK)" +
-                                    "VALUES (" + dr["FID"]?.ToString() + ",2,'" + SqlText(dr["FENDWAREHOUSE"]) + "','" + SqlText(dr["FPALLETBARCODE"]) + "','" + SqlText(bb) + "',0,'" + sendtime + "',null)";
+                    cmdtext = "INSERT INTO IO_CONTROL_APPLY ( CONTROL_ID,CONTROL_APPLY_TYPE,WAREHOUSE_CODE, STOCK_BARCODE, DEVICE_CODE, APPLY_TASK_STATUS, CREATE_TIME,  CONTROL_APPLY_REMARK)" +
+                                    "VALUES (" + dr["FID"]?.ToString() + ",2,'" + SqlText(dr["FENDWAREHOUSE"]) + "','" + SqlText(dr["FPALLETBARCODE"]) + "','" + SqlText(destination) + "',0,'" + sendtime + "',null)";
 
-                    dboM.ExceSQL(awayforck);
+                    dboM.ExceSQL(cmdtext);
                     dboM.TransCommit();
                     dbo.ExceSQL("update T_Manage_Task set  FIntoStepOK='-' where (FID = " + Convert.ToInt32(dr["FID"]).ToString() + ") AND (F_ManageTASKKINDINDEX =1)");
                   }
@@ -997,8 +996,8 @@ namespace ControlSystem
             int i = 0;
             DataView dv;
             object o = null;
-            string awayforck = "";
-            string bb = "";
+            string endCell = "";
+            string startCell = "";
 
             int j = 0;
             int k = 0;
@@ -1065,12 +1064,12 @@ namespace ControlSystem
                 if (o != null)
                 {
                     j = Convert.ToInt32(o);//起始的位置
-                    bb = result[i]["START_DEVICE_CODE"].ToString();
+                    startCell = result[i]["START_DEVICE_CODE"].ToString();
                 }
                 else
                 {
                     j = Convert.ToInt32(result[i]["START_DEVICE_CODE"]);
-                    bb = "-";
+                    startCell = "-";
                 }
             }
             else
@@ -1085,7 +1084,7 @@ namespace ControlSystem
                     _CObtainTaskError = "获取任务时" + "：没找到调度任务索引：" + result[i]["CONTROL_ID"].ToString() + ",的起点位置！";
                     return "-";
                 }
-                bb = result[i]["START_DEVICE_CODE"].ToString();
+                startCell = result[i]["START_DEVICE_CODE"].ToString();
             }
 
             if (Information.IsNumeric(result[i]["END_DEVICE_CODE"]))    //终点位置为加工单位
@@ -1094,12 +1093,12 @@ namespace ControlSystem
                 if (o != null)
                 {
                     k = Convert.ToInt32(o); //任务目的设备标识
-                    awayforck = result[i]["END_DEVICE_CODE"].ToString();
+                    endCell = result[i]["END_DEVICE_CODE"].ToString();
                 }
                 else
                 {
                     k = Convert.ToInt32(result[i]["END_DEVICE_CODE"]);
-                    awayforck = "-";
+                    endCell = "-";
                 }
             }
             else
@@ -1114,7 +1113,7 @@ namespace ControlSystem
                     _CObtainTaskError = "获取任务时" + "：没找到调度任务索引：" + result[i]["CONTROL_ID"].ToString() + ",的终点位置！";
                     return "-";
                 }
-                awayforck = result[i]["END_DEVICE_CODE"].ToString();
+                endCell = result[i]["END_DEVICE_CODE"].ToString();
             }
 
             int torpriority = 0;
@@ -1135,9 +1134,9 @@ namespace ControlSystem
                 devinfo = CGetInfo.GetDeviceInfo(j);
                 if (devinfo != null)
                 {
-                    if (Information.IsNumeric(bb))
+                    if (Information.IsNumeric(startCell))
                     {
-                        o = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE  (F_ChannelsIndex=" + j.ToString() + ") and ( F_AGVGateDeviceIndex= " + bb + ")");
+                        o = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE  (F_ChannelsIndex=" + j.ToString() + ") and ( F_AGVGateDeviceIndex= " + startCell + ")");
                         if (o != null)
                         {
                             UseAwayFork = o.ToString();
@@ -1162,9 +1161,9 @@ namespace ControlSystem
                     devinfo = CGetInfo.GetDeviceInfo(k);
                     if (devinfo != null)
                     {
-                        if (Information.IsNumeric(awayforck))
+                        if (Information.IsNumeric(endCell))
                         {
-                            o = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE (F_ChannelsIndex=" + k.ToString() + ") and ( F_AGVGateDeviceIndex= " + awayforck + ")");
+                            o = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE (F_ChannelsIndex=" + k.ToString() + ") and ( F_AGVGateDeviceIndex= " + endCell + ")");
                             if (o != null)
                             {
                                 UseAwayFork = o.ToString();
@@ -1202,11 +1201,11 @@ namespace ControlSystem
                     "FIntoStepOK,FREMARK,FLANEWAY,FSTACK,FUseAwayFork,FStartCol,FStartLayer,FEndCol,FEndLayer "+
                     ",BOX_QUANTITY,UNPACK_QUANTITY)" +
                     "VALUES (" + result[i]["CONTROL_ID"]?.ToString() + ",1," + result[i]["MANAGE_ID"]?.ToString() + "," + result[i]["RELATIVE_CONTROL_ID"]?.ToString() + ",'" + SqlText(result[i]["STOCK_BARCODE"]) + "','" + SqlText(result[i]["MANAGE_TASK_TYPE"]) + "','" + SqlText(result[i]["CONTROL_TASK_TYPE"]) + "'," + torpriority.ToString() + ",'" + (0).ToString() + "'," +
-                    "'" + SqlText(result[i]["START_WAREHOUSE_CODE"]) + "','" + SqlText(bb) + "','" + j.ToString() + "'," +
-                    "'" + SqlText(result[i]["END_WAREHOUSE_CODE"]) + "','" + SqlText(awayforck) + "','" + k.ToString() + "','" + shuangS + "','" + Convert.ToDateTime(result[i]["CONTROL_BEGIN_TIME"]).ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlText(result[i]["CONTROL_END_TIME"]) + "'," +
+                    "'" + SqlText(result[i]["START_WAREHOUSE_CODE"]) + "','" + SqlText(startCell) + "','" + j.ToString() + "'," +
+                    "'" + SqlText(result[i]["END_WAREHOUSE_CODE"]) + "','" + SqlText(endCell) + "','" + k.ToString() + "','" + shuangS + "','" + Convert.ToDateTime(result[i]["CONTROL_BEGIN_TIME"]).ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlText(result[i]["CONTROL_END_TIME"]) + "'," +
                     "'" + (0).ToString() + "','',"+line+","+stack.ToString()+",'" + SqlText(UseAwayFork) + "'," + _1XAreaindex.ToString() + "," + _1YAreaindex.ToString() + "," + _2XAreaindex.ToString() + "," + _2YAreaindex.ToString() +"," + Convert.ToInt32 (result[i]["BOX_QUANTITY"]) .ToString()  + ","+Convert.ToInt32 (result[i]["UNPACK_QUANTITY"]).ToString()+")";
-            int dd = dbo.ExecuteSql(cmdtext);
-            if (dd == 0)//写入错误
+            int insertedRows = dbo.ExecuteSql(cmdtext);
+            if (insertedRows == 0)//写入错误
             {
                 return "-";
             }
@@ -1238,17 +1237,17 @@ namespace ControlSystem
             if (dv.Count > 0)
             {
 
-                int sublement = -1;   //最小任调度务索引，后来的更小时，替换这个最小值
-                double submmin = double.MaxValue;   //最小的X,Y的差值平方跟，后来的更小时，替换这个最小值
+                int nearestId = -1;   //最小任调度务索引，后来的更小时，替换这个最小值
+                double minSquaredDistance = double.MaxValue;   //最小的X,Y的差值平方跟，后来的更小时，替换这个最小值
 
-                char[] AI2S = { '-' };    //获得双伸货叉双伸之间的坐标
+                char[] cellSeparator = { '-' };    //获得双伸货叉双伸之间的坐标
                 DataView candidates = dboM.ExceSQL("select * from IO_CONTROL where CONTROL_STATUS=0 and CONTORL_BATCH='" + SqlText(dv[0]["CONTORL_BATCH"]) + "' and LOGIC_AREA='" + SqlText(dv[0]["LOGIC_AREA"]) + "' and END_DEVICE_CODE='" + SqlText(dv[0]["END_DEVICE_CODE"]) + "' and START_WAREHOUSE_CODE='" + SqlText(dv[0]["START_WAREHOUSE_CODE"]) + "'").Tables[0].DefaultView;   //与传入参数指定的任务热度板块、逻辑布局块中的调度任务，在调度任务表中数据匹配。
 
 
                 //是单元格去双伸，不是站点之间的到顶伸
                 if (dv[0]["START_DEVICE_CODE"].ToString().IndexOf("-") < 0) return -1;
 
-                string[] zxyZhe = dv[0]["START_DEVICE_CODE"].ToString().Split(AI2S);
+                string[] zxyZhe = dv[0]["START_DEVICE_CODE"].ToString().Split(cellSeparator);
                 string[] zxyZhe1;
 
 
@@ -1268,22 +1267,22 @@ namespace ControlSystem
                     if (!InSameLaneWay(dv[0]["START_DEVICE_CODE"].ToString(), candidates[i]["START_DEVICE_CODE"].ToString(), dv[0]["START_WAREHOUSE_CODE"].ToString())) continue;
 
                     //当机两个港位可以在一个巷道中那么需要判断，选择哪个真的去执行多伸，依据是那个相差最小就是那个
-                    zxyZhe1 = candidates[i]["START_DEVICE_CODE"].ToString().Split(AI2S);
+                    zxyZhe1 = candidates[i]["START_DEVICE_CODE"].ToString().Split(cellSeparator);
 
                     if (zxyZhe[2] == zxyZhe1[2] && Math.Abs(int.Parse(zxyZhe1[1]) - int.Parse(zxyZhe[1])) == 1)
                     {
                         return int.Parse(candidates[i]["CONTROL_ID"].ToString());
                     }
 
-                    if (submmin > (Math.Pow(Math.Abs(int.Parse(zxyZhe1[1]) - int.Parse(zxyZhe[1])), 2) + Math.Pow(Math.Abs(int.Parse(zxyZhe1[2]) - int.Parse(zxyZhe[2])), 2)))
+                    if (minSquaredDistance > (Math.Pow(Math.Abs(int.Parse(zxyZhe1[1]) - int.Parse(zxyZhe[1])), 2) + Math.Pow(Math.Abs(int.Parse(zxyZhe1[2]) - int.Parse(zxyZhe[2])), 2)))
                     {
-                        submmin = Math.Pow(Convert.ToDouble(Math.Abs(decimal.Parse(zxyZhe1[1]) - decimal.Parse(zxyZhe[1]))), 2) + Math.Pow(Convert.ToDouble(Math.Abs(decimal.Parse(zxyZhe1[2]) - decimal.Parse(zxyZhe[2]))), 2);//不使用平方根是为了节约系统的开销
+                        minSquaredDistance = Math.Pow(Convert.ToDouble(Math.Abs(decimal.Parse(zxyZhe1[1]) - decimal.Parse(zxyZhe[1]))), 2) + Math.Pow(Convert.ToDouble(Math.Abs(decimal.Parse(zxyZhe1[2]) - decimal.Parse(zxyZhe[2]))), 2);//不使用平方根是为了节约系统的开销
 
-                        sublement = int.Parse(candidates[i]["CONTROL_ID"].ToString());
+                        nearestId = int.Parse(candidates[i]["CONTROL_ID"].ToString());
                     }
                 }
 
-                return sublement;
+                return nearestId;
             }
             else
             {
@@ -1324,17 +1323,17 @@ namespace ControlSystem
             int y2 = int.Parse(zxyZhe1[1]);
 
             int z2 = int.Parse(zxyZhe1[2]);
-            object LaneWay, memo;
+            object LaneWay, limitLane;
             try
             {
                 LaneWay = dbo.GetSingle("SELECT FLaneWay FROM  ST_CELL WHERE FCELLCODE = '" + SqlText(Zxy) + "'");
-                memo = dbo.GetSingle("SELECT F_LaneDeviceIndex FROM T_Base_LaneInfo where (F_LaneDeviceIndex =" + (LaneWay != null ? LaneWay.ToString() : null) + ") and (F_ForwardLimitX=" + y1.ToString() + ")  and (F_ForwardLimitX=" + y2.ToString() + ")");
-                if (memo != null)
+                limitLane = dbo.GetSingle("SELECT F_LaneDeviceIndex FROM T_Base_LaneInfo where (F_LaneDeviceIndex =" + (LaneWay != null ? LaneWay.ToString() : null) + ") and (F_ForwardLimitX=" + y1.ToString() + ")  and (F_ForwardLimitX=" + y2.ToString() + ")");
+                if (limitLane != null)
                 {
                     return false;
                 }
-                memo = dbo.GetSingle("SELECT F_LaneDeviceIndex FROM T_Base_LaneInfo where (F_LaneDeviceIndex =" + (LaneWay != null ? LaneWay.ToString() : null) + ") and (F_BackLimitX=" + y1.ToString() + ")  and (F_BackLimitX=" + y2.ToString() + ")");
-                if (memo != null)
+                limitLane = dbo.GetSingle("SELECT F_LaneDeviceIndex FROM T_Base_LaneInfo where (F_LaneDeviceIndex =" + (LaneWay != null ? LaneWay.ToString() : null) + ") and (F_BackLimitX=" + y1.ToString() + ")  and (F_BackLimitX=" + y2.ToString() + ")");
+                if (limitLane != null)
                 {
                     return false;
                 }
@@ -1409,7 +1408,7 @@ namespace ControlSystem
             finally
             {
                 LaneWay = null;
-                memo = null;
+                limitLane = null;
                 s = null;
 
                  zxyZhe = null;

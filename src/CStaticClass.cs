@@ -416,7 +416,7 @@ namespace ControlSystem
 
         #region //方法区域
 
-        private static StringBuilder sss = new StringBuilder();
+        private static StringBuilder textBuilder = new StringBuilder();
         /// <summary>
         /// Single-item value and item-name arrays in the shape WriteDBData takes. GetDeviceState
         /// resets wv to "2" before each use, and kind 8 sends that default back unchanged.
@@ -429,7 +429,7 @@ namespace ControlSystem
         /// Separator for "deviceIndex.bit" strings; for example, "12605.2" splits into device 12605
         /// and bit 2.
         /// </summary>
-        private static char[] dd = new char[] { '.' };
+        private static char[] bitSeparator = new char[] { '.' };
 
         /// <summary>
         /// Last base-device data looked up by the read helpers. The completion readers test its
@@ -531,7 +531,6 @@ namespace ControlSystem
                 if (AllReturns != null)
                 {
                     devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
-                    int arrayindex = 0;
                     int bitindex = 0;
                     if (devinfo.DeviceKind == 14 || devinfo.DeviceKind == 18)//RGV
                     {
@@ -544,19 +543,18 @@ namespace ControlSystem
                         // byte. For a length of 1, it reads bit 7 of the same byte.
                         if (Convert.ToInt32(devinfo.Dbw2Getlength * 8 - 1) > 7)
                         {
-                            arrayindex = Convert.ToInt32(devinfo.Dbw2Getlength * 8 - 1) - 8;
+                            bitindex = Convert.ToInt32(devinfo.Dbw2Getlength * 8 - 1) - 8;
                             dbw2relative += 1;
                         }
                         else
                         {
-                            arrayindex = Convert.ToInt32(devinfo.Dbw2Getlength * 8 - 1);
+                            bitindex = Convert.ToInt32(devinfo.Dbw2Getlength * 8 - 1);
                         }
                         // A device whose address lies before the base device would produce a
                         // negative index, so it reports -1.
                         if (dbw2relative >= 0)
                         {
-                            bitindex = CCarryConvert.GetBitFromInteger(AllReturns[dbw2relative], arrayindex);
-                            return bitindex;
+                            return CCarryConvert.GetBitFromInteger(AllReturns[dbw2relative], bitindex);
                         }
                         else
                         {
@@ -601,7 +599,6 @@ namespace ControlSystem
                 if (AllReturns != null)
                 {
                     devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
-                    int arrayindex = 0;
                     int bitindex = 0;
                     // SplitByte of -1 means the device has no photo-switch byte configured, so -1
                     // is returned.
@@ -614,17 +611,16 @@ namespace ControlSystem
                         // For example, abit 10 reads bit 2 of SplitByte+1.
                         if (abit > 7)
                         {
-                            arrayindex = abit - 8;
+                            bitindex = abit - 8;
                             arrayrelative += 1;
                         }
                         else
                         {
-                            arrayindex = abit;
+                            bitindex = abit;
                         }
                         if (arrayrelative >= 0)
                         {
-                            bitindex = CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], arrayindex);
-                            return bitindex;
+                            return CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], bitindex);
                         }
                         else
                         {
@@ -659,7 +655,7 @@ namespace ControlSystem
         /// </summary>
         public static int GetDevicePhotoelectric(string devicebit)
         {
-            sp = devicebit.Split(dd);
+            sp = devicebit.Split(bitSeparator);
             if (sp.GetLength(0) > 1)
             {
                 int deviceIdx;
@@ -678,7 +674,6 @@ namespace ControlSystem
                     if (AllReturns != null)
                     {
                         devinfo = CGetInfo.GetDeviceInfo(deviceIdx);
-                        int arrayindex = 0;
                         int bitindex = 0;
                         if (devinfo.SplitByte != -1)
                         {
@@ -689,17 +684,16 @@ namespace ControlSystem
                             // the following byte.
                             if (abit > 7)
                             {
-                                arrayindex = abit - 8;
+                                bitindex = abit - 8;
                                 arrayrelative += 1;
                             }
                             else
                             {
-                                arrayindex = abit;
+                                bitindex = abit;
                             }
                             if (arrayrelative >= 0)
                             {
-                                bitindex = CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], arrayindex);
-                                return bitindex;
+                                return CCarryConvert.GetBitFromInteger(AllReturns[arrayrelative], bitindex);
                             }
                             else
                             {
@@ -803,14 +797,14 @@ namespace ControlSystem
                                     CCarryConvert.WriteDarkCasket("OPCClient", "发送现场控制触摸屏申请的反馈信息", deviceIdx.ToString(), "37申请的设备号不存在");
                                     return null;
                                 }
-                                var tempi = 0;
+                                var barcodeSum = 0;
                                 var barcode = new StringBuilder();
                                 // Bytes 6 to 15 are copied both as upper-case characters and into
-                                // slots 5 to 14. tempi sums them, so 0 means all ten barcode bytes
+                                // slots 5 to 14. barcodeSum sums them, so 0 means all ten barcode bytes
                                 // are zero.
                                 for (var i = 6; i < 16; i++)
                                 {
-                                    tempi = tempi + AllReturns[dbw2Address + i];
+                                    barcodeSum = barcodeSum + AllReturns[dbw2Address + i];
                                     barcode.Append(Convert.ToChar(AllReturns[dbw2Address + i]).ToString().ToUpper());
                                     currentstatus[i - 1] = AllReturns[dbw2Address + i];
                                 }
@@ -821,10 +815,10 @@ namespace ControlSystem
                                 {
                                     devinfo.ReturnMessage = currentstatus;
                                     CGetInfo.SetDeviceMessage(devinfo);
-                                    sss.Remove(0, sss.Length);
-                                    sss.Append("**触摸屏设备索引" + currentstatus[1].ToString()).Append("**命令字" + currentstatus[2].ToString()).Append("**申请的设备索引" + currentstatus[3].ToString()).Append("**申请的任务号" + currentstatus[4].ToString()).Append("**申请的条码" + (barcode == null ? null : barcode.ToString()));
+                                    textBuilder.Remove(0, textBuilder.Length);
+                                    textBuilder.Append("**触摸屏设备索引" + currentstatus[1].ToString()).Append("**命令字" + currentstatus[2].ToString()).Append("**申请的设备索引" + currentstatus[3].ToString()).Append("**申请的任务号" + currentstatus[4].ToString()).Append("**申请的条码" + (barcode == null ? null : barcode.ToString()));
 
-                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到现场控制触摸屏申请信息", deviceIdx.ToString(), sss.ToString());
+                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到现场控制触摸屏申请信息", deviceIdx.ToString(), textBuilder.ToString());
                                 }
                                 // Command 1 means a take-out request. A task number of 0 selects
                                 // lookup by barcode; any other value selects lookup by task
@@ -835,7 +829,7 @@ namespace ControlSystem
                                     {
                                         // With no task number and an all-zero barcode there is
                                         // nothing to look up, so code 32 is returned.
-                                        if (tempi == 0)
+                                        if (barcodeSum == 0)
                                         {
                                             wv[0].Remove(0, wv[0].Length);
                                             wv[0].Append("32");
@@ -963,7 +957,7 @@ namespace ControlSystem
                                     {
                                         if (currentstatus[4] == 0)//用条形码申请存储容器查询
                                         {
-                                            if (tempi == 0)
+                                            if (barcodeSum == 0)
                                             {
                                                 wv[0].Remove(0, wv[0].Length);
                                                 wv[0].Append("32");
@@ -1023,7 +1017,7 @@ namespace ControlSystem
                                     {
                                         if (currentstatus[4] == 0)//用条形码
                                         {
-                                            if (tempi == 0)
+                                            if (barcodeSum == 0)
                                             {
                                                 wv[0].Remove(0, wv[0].Length);
                                                 wv[0].Append("32");
@@ -1117,9 +1111,9 @@ namespace ControlSystem
                                 {
                                     devinfo.ReturnMessage = currentstatus;
                                     CGetInfo.SetDeviceMessage(devinfo);
-                                    sss.Remove(0, sss.Length);
-                                    sss.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString()).Append("**列坐标" + currentstatus[3].ToString()).Append("**层坐标" + currentstatus[4].ToString());
-                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到堆垛机状态", deviceIdx.ToString(), sss.ToString());
+                                    textBuilder.Remove(0, textBuilder.Length);
+                                    textBuilder.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString()).Append("**列坐标" + currentstatus[3].ToString()).Append("**层坐标" + currentstatus[4].ToString());
+                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到堆垛机状态", deviceIdx.ToString(), textBuilder.ToString());
 
                                 }
                                 break;
@@ -1137,9 +1131,9 @@ namespace ControlSystem
                                 {
                                     devinfo.ReturnMessage = currentstatus;
                                     CGetInfo.SetDeviceMessage(devinfo);
-                                    sss.Remove(0, sss.Length);
-                                    sss.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString());
-                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到输送机状态", deviceIdx.ToString(), sss.ToString());
+                                    textBuilder.Remove(0, textBuilder.Length);
+                                    textBuilder.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString());
+                                    CCarryConvert.WriteDarkCasket("OPCClient", "收到输送机状态", deviceIdx.ToString(), textBuilder.ToString());
                                 }
                                 break;
 
@@ -1157,9 +1151,9 @@ namespace ControlSystem
                                 {
                                     devinfo.ReturnMessage = currentstatus;
                                     CGetInfo.SetDeviceMessage(devinfo);
-                                    sss.Remove(0, sss.Length);
-                                    sss.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString()).Append("**X坐标" + currentstatus[3].ToString());
-                                    CCarryConvert.WriteDarkCasket("OPCClient", "CGetDeviceState", deviceIdx.ToString(), sss.ToString());
+                                    textBuilder.Remove(0, textBuilder.Length);
+                                    textBuilder.Append("**读标志" + currentstatus[0].ToString()).Append("**状态" + currentstatus[1].ToString()).Append("**任务号" + currentstatus[2].ToString()).Append("**X坐标" + currentstatus[3].ToString());
+                                    CCarryConvert.WriteDarkCasket("OPCClient", "CGetDeviceState", deviceIdx.ToString(), textBuilder.ToString());
                                 }
                                 break;
 
@@ -1176,12 +1170,12 @@ namespace ControlSystem
                                 currentstatus[3] = 0;
                                 currentstatus[4] = 0;
                                 currentstatus[5] = deviceIdx;
-                                var sssq = "";
+                                var statusText = "";
                                 for (var i = 0; i <= 5; i++)
                                 {
-                                    sssq = sssq + "***" + currentstatus[i].ToString();
+                                    statusText = statusText + "***" + currentstatus[i].ToString();
                                 }
-                                CCarryConvert.WriteDarkCasket("OPCClient", "CGetDeviceState", deviceIdx.ToString(), sssq);
+                                CCarryConvert.WriteDarkCasket("OPCClient", "CGetDeviceState", deviceIdx.ToString(), statusText);
                                 // Writes back wv as left at the top of the method, which is "2",
                                 // to the device's DB2 byte on every non-null read.
                                 sdo.WriteDBData(witemnames, wv, devinfo.DeviceIndex);
@@ -1253,26 +1247,26 @@ namespace ControlSystem
                         switch (devinfo.DeviceKind.ToString())
                         {
                             case "7":
-                                sss.Remove(0, sss.Length);
+                                textBuilder.Remove(0, textBuilder.Length);
                                 // Six characters are read, and trailing '/' padding is stripped;
                                 // for example, "AB12//" becomes "AB12".
                                 for (var i = 0; i < 6; i++)
                                 {
-                                    sss.Append(Convert.ToChar(AllReturns[dbw2Address + i]));
+                                    textBuilder.Append(Convert.ToChar(AllReturns[dbw2Address + i]));
                                 }
-                                returnstatus = sss.ToString().TrimEnd(new char[] { '/' });
+                                returnstatus = textBuilder.ToString().TrimEnd(new char[] { '/' });
                                 CCarryConvert.WriteDarkCasket("OPCClient", "读PLC条码", deviceIdx.ToString(), "读标志1**条码：" + returnstatus);
                                 break;
 
                             case "21":
-                                sss.Remove(0, sss.Length);
+                                textBuilder.Remove(0, textBuilder.Length);
                                 // Kind 21 reads 116 characters starting at offset +1 and returns
                                 // them in upper case.
                                 for (var i = 1; i <= 116; i++)
                                 {
-                                    sss.Append(Convert.ToChar(AllReturns[dbw2Address + i]));
+                                    textBuilder.Append(Convert.ToChar(AllReturns[dbw2Address + i]));
                                 }
-                                returnstatus = sss.ToString().ToUpper();
+                                returnstatus = textBuilder.ToString().ToUpper();
                                 CCarryConvert.WriteDarkCasket("OPCClient", "读PLC群读条码", deviceIdx.ToString(), "读标志1**条码：" + returnstatus);
                                 break;
 
@@ -1376,14 +1370,14 @@ namespace ControlSystem
         /// <returns></returns>
         public static int GetDeviceRunState(int deviceIdx)
         {
-            var deviceinfo = GetDeviceState(deviceIdx);
-            if (deviceinfo == null)
+            var deviceState = GetDeviceState(deviceIdx);
+            if (deviceState == null)
             {
                 return -1;
             }
             else
             {
-                return deviceinfo[1];
+                return deviceState[1];
             }
         }
 
@@ -1413,7 +1407,7 @@ namespace ControlSystem
 
                         var readstate = AllReturns[dbw2listaddress];
                         // The byte after the flag holds the count and is only used in the log.
-                        var bitnum = AllReturns[dbw2listaddress + 1];
+                        var palletCount = AllReturns[dbw2listaddress + 1];
 
                         if (readstate != 1)
                         {
@@ -1421,7 +1415,7 @@ namespace ControlSystem
                         }
                         else
                         {
-                            CCarryConvert.WriteDarkCasket("OPCClient", "读叠盘完成", deviceIdx.ToString(), "读标志1**叠盘数量：" + bitnum);
+                            CCarryConvert.WriteDarkCasket("OPCClient", "读叠盘完成", deviceIdx.ToString(), "读标志1**叠盘数量：" + palletCount);
                             return readstate;
                         }
                     }
@@ -1541,22 +1535,22 @@ namespace ControlSystem
                         {
                             barcodenum = 25;
                         }
-                        sss.Remove(0, sss.ToString().Length);
-                        var stringbuilder = new StringBuilder();
+                        textBuilder.Remove(0, textBuilder.ToString().Length);
+                        var barcodeList = new StringBuilder();
                         // Characters from offset 3 are grouped into 22-character barcodes, and a
                         // trailing partial group is dropped. For example, with 25, offsets 3-24
                         // give exactly one barcode.
                         for (var i = 3; i < barcodenum; i++)
                         {
-                            sss.Append(Convert.ToChar(AllReturns[dbw2listaddress + i]));
-                            if (sss.Length == 22)
+                            textBuilder.Append(Convert.ToChar(AllReturns[dbw2listaddress + i]));
+                            if (textBuilder.Length == 22)
                             {
-                                stringbuilder.Append(sss.ToString()).Append("|");
-                                sss.Remove(0, sss.Length);
+                                barcodeList.Append(textBuilder.ToString()).Append("|");
+                                textBuilder.Remove(0, textBuilder.Length);
                             }
                         }
                         // Removes only the separator after the last barcode.
-                        packbarcodes = stringbuilder.ToString().TrimEnd(new char[] { '|' });
+                        packbarcodes = barcodeList.ToString().TrimEnd(new char[] { '|' });
                         CCarryConvert.WriteDarkCasket("OPCClient", "码箱完成", deviceIdx.ToString(), "读标志1**箱数" + readgetlength.ToString() + "**条码长度" + length.ToString() + "**条码值" + packbarcodes);
                         return readstate;
 
@@ -1666,26 +1660,26 @@ namespace ControlSystem
                     // decide which state is wanted.
                     sqlString = string.Format("select FID from T_Manage_Task where  FENDDEVICE ={0} and  FCONTROLTASKTYPE=2 and FSTATUS>0 ", IntOutLightOnOffDeviceIndex);
                     dataViewerTask = dbo.ExceSQL(sqlString).Tables[0].DefaultView;
-                    int close, open;
+                    int wantedSignal, lightOrder;
                     // With pending tasks the wanted signal is 0 and the command is 8; without
                     // tasks it is 1 and 7.
                     if (dataViewerTask.Count > 0)
                     {
-                        close = 0;
-                        open = 8;//关
+                        wantedSignal = 0;
+                        lightOrder = 8;//关
                     }
                     else
                     {
-                        close = 1;
-                        open = 7;//开
+                        wantedSignal = 1;
+                        lightOrder = 7;//开
                     }
                     // The command is sent only when the signal was read (-1 and -2 are failures)
                     // and differs from the wanted state, so a light already in that state is not
                     // commanded again.
-                    if (openlightsignal >= 0 && close != openlightsignal)
+                    if (openlightsignal >= 0 && wantedSignal != openlightsignal)
                     {
                         sdo = CommModeCreate.CreateSendDeviceOrder(IntInLightOnOffDeviceIndex);
-                        sdo.SendDeviceOrder(1, 30001, open, IntInLightOnOffDeviceIndex, 0);
+                        sdo.SendDeviceOrder(1, 30001, lightOrder, IntInLightOnOffDeviceIndex, 0);
                     }
                 }
                 return true;
