@@ -150,7 +150,7 @@ namespace ControlSystem
             int ii = 0;
             // The parse result is used only for the task-index search. Barcode text is accepted as
             // typed.
-            bool iitest = int.TryParse(textBox1.Text.Trim(), out ii);
+            bool isNumber = int.TryParse(textBox1.Text.Trim(), out ii);
             if (comboBox1.Text == "表箱条码")
             {
                 // Single quotes are doubled so a barcode containing ' stays inside the LIKE
@@ -160,7 +160,7 @@ namespace ControlSystem
             if (comboBox1.Text == "调度任务索引")
             {
                 // Non-numeric input for a task index clears the box and skips the query.
-                if (!iitest)
+                if (!isNumber)
                 {
                     textBox1.Text = string.Empty;
                     return;
