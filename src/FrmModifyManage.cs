@@ -292,8 +292,7 @@ namespace ControlSystem
                 // exist is the manage task reported directly in the else branch.
                 if (dv.Count > 0)
                 {
-                    string teststr = "调度任务索引:" + taskindex.ToString();
-                    CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务手工报告完成", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), teststr);
+                    CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务手工报告完成", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), "调度任务索引:" + taskindex.ToString());
                     for (int i = 0; i < dv.Count; i++)
                     {
                         // Device 1001 commands also update the AGV gate stock as well as reporting
@@ -495,8 +494,7 @@ namespace ControlSystem
                 DataView dv = dbo.ExceSQL("SELECT F_ManageTaskKindIndex, F_ManageTaskIndex,F_DeviceIndex,F_MonitorIndex,F_Status,F_DeviceCommandIndex ,F_NumParam2,F_NumParam5,F_TxtParam FROM T_Monitor_Task Where  F_ManageTaskIndex=" + taskindex.ToString() + " and F_ManageTaskKindIndex= " + taskkind.ToString()).Tables[0].DefaultView;
                 if (dv.Count > 0)
                 {
-                    string teststr = "调度任务索引:" + taskindex.ToString();
-                    CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务被手工删除！", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), teststr);
+                    CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务被手工删除！", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), "调度任务索引:" + taskindex.ToString());
                     for (int i = 0; i < dv.Count; i++)
                     {
                         if (Convert.ToInt32(dv[i]["F_DeviceIndex"]) == 1001)
@@ -699,8 +697,7 @@ namespace ControlSystem
                 DataView dv = dbo.ExceSQL("SELECT F_ManageTaskKindIndex, F_ManageTaskIndex,F_DeviceIndex,F_MonitorIndex,F_Status,F_DeviceCommandIndex ,F_NumParam2,F_NumParam5,F_TxtParam FROM T_Monitor_Task Where  F_ManageTaskIndex=" + taskindex.ToString() + " and F_ManageTaskKindIndex= " + taskkind.ToString()).Tables[0].DefaultView;
                 if (dv.Count > 0)
                 {
-                    string teststr = "调度任务索引:" + taskindex.ToString();
-                    CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务手工报告异常完成", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), teststr);
+                    CCarryConvert.WriteDarkCasket("调度任务管理", "调度任务手工报告异常完成", "表箱条码：" + dgvManager.CurrentRow.Cells["表箱条码"].Value.ToString(), "调度任务索引:" + taskindex.ToString());
                     for (int i = 0; i < dv.Count; i++)
                     {
                         // Device 1001 commands are reported as TASKFINISH, with the same
