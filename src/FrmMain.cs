@@ -542,10 +542,10 @@ namespace ControlSystem
             }
             else
             {
-                DataSet dltt = dbo.ExceSQL("SELECT F_ManageTaskIndex FROM T_Base_Manage_Task_Index_Hand_Task");
-                if (dltt.Tables[0].DefaultView.Count > 0)
+                DataSet dsIndex = dbo.ExceSQL("SELECT F_ManageTaskIndex FROM T_Base_Manage_Task_Index_Hand_Task");
+                if (dsIndex.Tables[0].DefaultView.Count > 0)
                 {
-                    return Convert.ToInt32(dltt.Tables[0].DefaultView[0]["F_ManageTaskIndex"]) + 1;
+                    return Convert.ToInt32(dsIndex.Tables[0].DefaultView[0]["F_ManageTaskIndex"]) + 1;
                 }
                 else
                 {
