@@ -1094,7 +1094,7 @@ namespace ControlSystem
         {
             try
             {
-                 string rarname;
+                 string bakname;
                     string sp = @"D:\";
                     saveFileDialog1.Title = "备份调度系统数据库...";
                     saveFileDialog1.FileName = DateTime.Now.ToString("yyyyMMddHHmmss") + "DBBak";
@@ -1108,14 +1108,14 @@ namespace ControlSystem
                     saveFileDialog1.OverwritePrompt = true;
                     if (saveFileDialog1.ShowDialog() == DialogResult.OK)
                     {
-                        rarname = saveFileDialog1.FileName.ToString();
+                        bakname = saveFileDialog1.FileName.ToString();
                         // Single quotes in the path are doubled so the name stays inside the SQL
                         // string literal. The path is resolved by the database server, so success
                         // is judged by the file being visible from this machine.
-                        string bsql = string.Format("Backup database DRAROVEL to disk = '{0}'", rarname.Replace("'", "''"));
+                        string bsql = string.Format("Backup database DRAROVEL to disk = '{0}'", bakname.Replace("'", "''"));
                         dbo.ExceSQL(bsql);
 
-                        if (System.IO.File.Exists(rarname))
+                        if (System.IO.File.Exists(bakname))
                         {
                         
                             MessageBox.Show("数据库备份成功!", "提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
