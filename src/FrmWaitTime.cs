@@ -124,7 +124,7 @@ namespace ControlSystem
         /// <summary>
         /// 装载窗体
         /// </summary>
-        private void FrmDarkCasket_Load(object sender, EventArgs e)
+        private void FrmWaitTime_Load(object sender, EventArgs e)
         {
             // Load shows the persisted setting rather than CStaticClass.DoubleForkWaitTime, and
             // the value is not range-checked here.
@@ -225,7 +225,7 @@ namespace ControlSystem
             this.Name = "FrmWaitTime";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "双叉入库任务的最大等待时间";
-            this.Load += new System.EventHandler(this.FrmDarkCasket_Load);
+            this.Load += new System.EventHandler(this.FrmWaitTime_Load);
             this.groupBox1.ResumeLayout(false);
             this.groupBox1.PerformLayout();
             this.ResumeLayout(false);
