@@ -80,13 +80,13 @@ namespace ControlSystem
                 // "30" passes, while "0", "05", "-5" and "1.5" fail. The input is trimmed before
                 // matching.
                 string pattern = "^[1-9]\\d*$";
-                string mindistance = "1";
-                string maxdistance = "600";
+                string minWaitTime = "1";
+                string maxWaitTime = "600";
                 if (!Regex.IsMatch(tbWaitTime.Text.Trim(), pattern))
                 {
-                    mindistance = string.Format("双叉任务等待时间输入范围:{0}～{1}之间的整数!", mindistance, maxdistance);
+                    minWaitTime = string.Format("双叉任务等待时间输入范围:{0}～{1}之间的整数!", minWaitTime, maxWaitTime);
                     tbWaitTime.Focus();
-                    MessageBox.Show(mindistance, "操作提示：", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(minWaitTime, "操作提示：", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     tbWaitTime.Text = CStaticClass.DoubleForkWaitTime;
                     tbWaitTime.Focus();
                     return;
@@ -97,8 +97,8 @@ namespace ControlSystem
                 int waitTime;
                 if (!int.TryParse(tbWaitTime.Text.Trim(), out waitTime) || waitTime <= 0 || waitTime > 300)
                 {
-                    mindistance = string.Format("双叉任务等待时间输入范围:{0}～{1}之间的整数!", mindistance, maxdistance);
-                    MessageBox.Show(mindistance, "操作提示：", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    minWaitTime = string.Format("双叉任务等待时间输入范围:{0}～{1}之间的整数!", minWaitTime, maxWaitTime);
+                    MessageBox.Show(minWaitTime, "操作提示：", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     // A rejected entry is replaced by the value currently held in
                     // CStaticClass.DoubleForkWaitTime.
                     tbWaitTime.Text = CStaticClass.DoubleForkWaitTime;
