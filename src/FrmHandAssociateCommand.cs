@@ -75,7 +75,7 @@ namespace ControlSystem
         /// <summary>
         /// 装载窗体
         /// </summary>
-        private void FrmHandCommand_Load(object sender, EventArgs e)
+        private void FrmHandAssociateCommand_Load(object sender, EventArgs e)
         {
             // RGV对接的输送机设备
             DataView dv = dbo.ExceSQL("SELECT F_RGVGateDeviceIndex ,F_Address,F_DeviceName  FROM T_Base_RGV_Gate,T_Base_Device where F_RGVGateDeviceIndex=F_DeviceIndex").Tables[0].DefaultView;
@@ -565,7 +565,7 @@ namespace ControlSystem
             this.Name = "FrmHandAssociateCommand";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "手工任务---交接设备命令";
-            this.Load += new System.EventHandler(this.FrmHandCommand_Load);
+            this.Load += new System.EventHandler(this.FrmHandAssociateCommand_Load);
             this.groupBox2.ResumeLayout(false);
             this.groupBox2.PerformLayout();
             this.ResumeLayout(false);
