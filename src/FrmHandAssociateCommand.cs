@@ -330,17 +330,17 @@ namespace ControlSystem
                     return;
                 }
                 //获取设备的RouteID
-                int machineDestRouteID, initialRouteID;
+                int rgvRouteID, conveyorRouteID;
                 // Both devices need a row in T_Base_Route_Device; -1 from GetRouteIDsub means
                 // there is none.
-                machineDestRouteID = GetRouteIDsub(Convert.ToInt32(cbRGVName.SelectedValue));
-                if (machineDestRouteID == -1)
+                rgvRouteID = GetRouteIDsub(Convert.ToInt32(cbRGVName.SelectedValue));
+                if (rgvRouteID == -1)
                 {
                     MessageBox.Show("您选择的设备错误！", "操作提示：", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
-                initialRouteID = GetRouteIDsub(Convert.ToInt32(cbConveyorName.SelectedValue));
-                if (initialRouteID == -1)
+                conveyorRouteID = GetRouteIDsub(Convert.ToInt32(cbConveyorName.SelectedValue));
+                if (conveyorRouteID == -1)
                 {
                     MessageBox.Show("您选择的设备错误！", "操作提示：", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
@@ -384,7 +384,7 @@ namespace ControlSystem
                 if (cbRGVCommand.Text.Contains("接"))
                 {// RGV接输送机的货
                     sql = "insert into T_Monitor_Task(F_RouteID,F_ManageTaskIndex,F_ManageTaskKindIndex,F_MonitorIndex,F_DeviceIndex,F_DeviceCommandIndex,F_NumParam1) " +
-                    "values(" + machineDestRouteID.ToString() + "," + fid.ToString() + ",4," + MonitorIndex.ToString() + "," + Convert.ToInt32(cbRGVName.SelectedValue).ToString() + "," +
+                    "values(" + rgvRouteID.ToString() + "," + fid.ToString() + ",4," + MonitorIndex.ToString() + "," + Convert.ToInt32(cbRGVName.SelectedValue).ToString() + "," +
                     Convert.ToInt32(cbRGVCommand.SelectedValue).ToString() + "," + cbConveyorName.SelectedValue?.ToString()
                      + ")";
                     ds = dbo.ExceSQL(sql);
@@ -398,7 +398,7 @@ namespace ControlSystem
                     associateMonitorIndex = ccf.GetMonitorIndex(fid, 4);
 
                     sql = "insert into T_Monitor_Task(F_RouteID,F_ManageTaskIndex,F_ManageTaskKindIndex,F_MonitorIndex,F_DeviceIndex,F_DeviceCommandIndex,F_NumParam1,F_Associate) " +
-                    "values(" + initialRouteID.ToString() + "," + fid.ToString() + ",4," + associateMonitorIndex.ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString() + "," +
+                    "values(" + conveyorRouteID.ToString() + "," + fid.ToString() + ",4," + associateMonitorIndex.ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString() + "," +
                     Convert.ToInt32(cbConveyorCommand.SelectedValue).ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString() + "," + MonitorIndex.ToString()
                      + ")";
                     ds = dbo.ExceSQL(sql);
@@ -408,7 +408,7 @@ namespace ControlSystem
                 else
                 {// 输送机接RGV的货
                     sql = "insert into T_Monitor_Task(F_RouteID,F_ManageTaskIndex,F_ManageTaskKindIndex,F_MonitorIndex,F_DeviceIndex,F_DeviceCommandIndex,F_NumParam1) " +
-                    "values(" + initialRouteID.ToString() + "," + fid.ToString() + ",4," + MonitorIndex.ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString() + "," +
+                    "values(" + conveyorRouteID.ToString() + "," + fid.ToString() + ",4," + MonitorIndex.ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString() + "," +
                     Convert.ToInt32(cbConveyorCommand.SelectedValue).ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString()
                      + ")";
                     ds = dbo.ExceSQL(sql);
@@ -419,7 +419,7 @@ namespace ControlSystem
                     associateMonitorIndex = ccf.GetMonitorIndex(fid, 4);
 
                     sql = "insert into T_Monitor_Task(F_RouteID,F_ManageTaskIndex,F_ManageTaskKindIndex,F_MonitorIndex,F_DeviceIndex,F_DeviceCommandIndex,F_NumParam1,F_Associate) " +
-                    "values(" + machineDestRouteID.ToString() + "," + fid.ToString() + ",4," + associateMonitorIndex.ToString() + "," + Convert.ToInt32(cbRGVName.SelectedValue).ToString() + "," +
+                    "values(" + rgvRouteID.ToString() + "," + fid.ToString() + ",4," + associateMonitorIndex.ToString() + "," + Convert.ToInt32(cbRGVName.SelectedValue).ToString() + "," +
                      Convert.ToInt32(cbRGVCommand.SelectedValue).ToString() + "," + cbConveyorName.SelectedValue?.ToString() + "," + MonitorIndex.ToString()
                      + ")";
                     ds = dbo.ExceSQL(sql);
