@@ -139,7 +139,7 @@ namespace ControlSystem
                         return;
                     }
 
-                    string BoxUsing1 = fStartCell; string BoxUsing2 = fEndCell1; string BoxUsing = "-";
+                    string BoxUsing = "-";
                     int iBoxUsing1 = Convert.ToInt32(itemstartarea);
                     int iBoxUsing2 = Convert.ToInt32(fEndCell);
                     devinfo = CGetInfo.GetDeviceInfo(iBoxUsing1);
