@@ -140,14 +140,14 @@ namespace ControlSystem
                     }
 
                     string BoxUsing = "-";
-                    int iBoxUsing1 = Convert.ToInt32(itemstartarea);
-                    int iBoxUsing2 = Convert.ToInt32(fEndCell);
-                    devinfo = CGetInfo.GetDeviceInfo(iBoxUsing1);
+                    int iStartDevice = Convert.ToInt32(itemstartarea);
+                    int iEndDevice = Convert.ToInt32(fEndCell);
+                    devinfo = CGetInfo.GetDeviceInfo(iStartDevice);
                     if (devinfo!= null)
                     {
-                        if (iBoxUsing1 == 3801 || iBoxUsing1 == 2801)  //3801为1巷道轨道摆渡车，2801为3巷道提升机，
+                        if (iStartDevice == 3801 || iStartDevice == 2801)  //3801为1巷道轨道摆渡车，2801为3巷道提升机，
                         {
-                            BoxUsing = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE ( F_AGVGateDeviceIndex= " + iBoxUsing1 + ")").ToString();
+                            BoxUsing = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE ( F_AGVGateDeviceIndex= " + iStartDevice + ")").ToString();
                         }
                         else
                         {
@@ -164,12 +164,12 @@ namespace ControlSystem
                     }
                     if (BoxUsing == "-")
                     {
-                        devinfo = CGetInfo.GetDeviceInfo(iBoxUsing2);
+                        devinfo = CGetInfo.GetDeviceInfo(iEndDevice);
                         if (devinfo != null)
                         {
-                            if (iBoxUsing2 == 3801 || iBoxUsing2 == 2801)  //3801为1巷道轨道摆渡车，2801为3巷道提升机，
+                            if (iEndDevice == 3801 || iEndDevice == 2801)  //3801为1巷道轨道摆渡车，2801为3巷道提升机，
                             {
-                                BoxUsing = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE ( F_AGVGateDeviceIndex= " + iBoxUsing2 + ")").ToString();
+                                BoxUsing = dbo.GetSingle("SELECT F_UseAwayFork FROM T_Base_AGV_Gate WHERE ( F_AGVGateDeviceIndex= " + iEndDevice + ")").ToString();
                             }
                             else
                             {
