@@ -94,11 +94,11 @@ namespace ControlSystem
 
                 string sqlText;
                 string fStartCell = "-";
-                string fEndCell;
+                string fEndDevice;
                 string fEndCell1 = "-";
                 string ABWay = cbtasktype.SelectedValue.ToString();
                 string itemstartarea = cbstartposition.SelectedValue.ToString();
-                fEndCell = cbendposition.SelectedValue.ToString();
+                fEndDevice = cbendposition.SelectedValue.ToString();
 
                 DataSet ds;
                 int laneway = 0;   //所有操作的货架位都是依存于巷道的，所以这个变量记录该变量
@@ -116,10 +116,10 @@ namespace ControlSystem
                         return;
                     }
                 }
-                if (tbendsite.Enabled && ccf.GetDeviceKindIdx(Convert.ToInt32(fEndCell)) == 10)
+                if (tbendsite.Enabled && ccf.GetDeviceKindIdx(Convert.ToInt32(fEndDevice)) == 10)
                 {
                     fEndCell1 = tbendsite.Text;
-                    laneway = Convert.ToInt32(fEndCell);
+                    laneway = Convert.ToInt32(fEndDevice);
 
                     if (!dbo.Exists("SELECT FID FROM ST_CELL where FCELLSTATUS<> '-1' and FLaneWay=" + laneway.ToString() + " and FCELLCODE='" + EscapeSql(fEndCell1) + "'"))
                     {
@@ -131,7 +131,7 @@ namespace ControlSystem
                 try
                 {
                     //看是否为有效路径
-                    sqlText = "SELECT F_RouteID FROM T_Base_Route WHERE (F_StartDevice = " + itemstartarea + ") AND (F_EndDevice = " + fEndCell + ")";
+                    sqlText = "SELECT F_RouteID FROM T_Base_Route WHERE (F_StartDevice = " + itemstartarea + ") AND (F_EndDevice = " + fEndDevice + ")";
                     ds = dbo.ExceSQL(sqlText);
                     if (!(ds.Tables[0].DefaultView.Count > 0))
                     {
@@ -141,7 +141,7 @@ namespace ControlSystem
 
                     string BoxUsing = "-";
                     int iStartDevice = Convert.ToInt32(itemstartarea);
-                    int iEndDevice = Convert.ToInt32(fEndCell);
+                    int iEndDevice = Convert.ToInt32(fEndDevice);
                     devinfo = CGetInfo.GetDeviceInfo(iStartDevice);
                     if (devinfo!= null)
                     {
@@ -202,7 +202,7 @@ namespace ControlSystem
                         startLayer = Convert.ToInt32(fStartCell.Substring(6, 2));
                     }
                     //插入一条新纪录
-                    sqlText = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values(" + AutoManageIdx.ToString() + ",'" + EscapeSql(tbFPALLETBARCODE.Text) + "','" + ABWay + "',2,'" + ccf.GetWarehouseIndex() + "','" + itemstartarea + "','" + EscapeSql(fStartCell) + "','" + ccf.GetWarehouseIndex() + "','" + fEndCell + "','" + EscapeSql(fEndCell1) + "'," + laneway.ToString() + "," + stack.ToString() + ",'" + BoxUsing + "','" + fbegTime + "'," + Convert.ToInt32(comboBoxBoxType.Text.Trim()).ToString() + "," + i.ToString() + "," + startCol.ToString() + "," + startLayer.ToString() + ")";
+                    sqlText = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values(" + AutoManageIdx.ToString() + ",'" + EscapeSql(tbFPALLETBARCODE.Text) + "','" + ABWay + "',2,'" + ccf.GetWarehouseIndex() + "','" + itemstartarea + "','" + EscapeSql(fStartCell) + "','" + ccf.GetWarehouseIndex() + "','" + fEndDevice + "','" + EscapeSql(fEndCell1) + "'," + laneway.ToString() + "," + stack.ToString() + ",'" + BoxUsing + "','" + fbegTime + "'," + Convert.ToInt32(comboBoxBoxType.Text.Trim()).ToString() + "," + i.ToString() + "," + startCol.ToString() + "," + startLayer.ToString() + ")";
                     ds = dbo.ExceSQL(sqlText);
                 }
                 catch (Exception ex)
