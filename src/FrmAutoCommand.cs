@@ -95,7 +95,7 @@ namespace ControlSystem
                 string sqlText;
                 string fStartCell = "-";
                 string fEndDevice;
-                string fEndCell1 = "-";
+                string fEndCell = "-";
                 string ABWay = cbtasktype.SelectedValue.ToString();
                 string itemstartarea = cbstartposition.SelectedValue.ToString();
                 fEndDevice = cbendposition.SelectedValue.ToString();
@@ -118,10 +118,10 @@ namespace ControlSystem
                 }
                 if (tbendsite.Enabled && ccf.GetDeviceKindIdx(Convert.ToInt32(fEndDevice)) == 10)
                 {
-                    fEndCell1 = tbendsite.Text;
+                    fEndCell = tbendsite.Text;
                     laneway = Convert.ToInt32(fEndDevice);
 
-                    if (!dbo.Exists("SELECT FID FROM ST_CELL where FCELLSTATUS<> '-1' and FLaneWay=" + laneway.ToString() + " and FCELLCODE='" + EscapeSql(fEndCell1) + "'"))
+                    if (!dbo.Exists("SELECT FID FROM ST_CELL where FCELLSTATUS<> '-1' and FLaneWay=" + laneway.ToString() + " and FCELLCODE='" + EscapeSql(fEndCell) + "'"))
                     {
                         MessageBox.Show("终点位置和终点货位编码在数据库中没有记录！", "误操作提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         return;
@@ -202,7 +202,7 @@ namespace ControlSystem
                         startLayer = Convert.ToInt32(fStartCell.Substring(6, 2));
                     }
                     //插入一条新纪录
-                    sqlText = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values(" + AutoManageIdx.ToString() + ",'" + EscapeSql(tbFPALLETBARCODE.Text) + "','" + ABWay + "',2,'" + ccf.GetWarehouseIndex() + "','" + itemstartarea + "','" + EscapeSql(fStartCell) + "','" + ccf.GetWarehouseIndex() + "','" + fEndDevice + "','" + EscapeSql(fEndCell1) + "'," + laneway.ToString() + "," + stack.ToString() + ",'" + BoxUsing + "','" + fbegTime + "'," + Convert.ToInt32(comboBoxBoxType.Text.Trim()).ToString() + "," + i.ToString() + "," + startCol.ToString() + "," + startLayer.ToString() + ")";
+                    sqlText = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values(" + AutoManageIdx.ToString() + ",'" + EscapeSql(tbFPALLETBARCODE.Text) + "','" + ABWay + "',2,'" + ccf.GetWarehouseIndex() + "','" + itemstartarea + "','" + EscapeSql(fStartCell) + "','" + ccf.GetWarehouseIndex() + "','" + fEndDevice + "','" + EscapeSql(fEndCell) + "'," + laneway.ToString() + "," + stack.ToString() + ",'" + BoxUsing + "','" + fbegTime + "'," + Convert.ToInt32(comboBoxBoxType.Text.Trim()).ToString() + "," + i.ToString() + "," + startCol.ToString() + "," + startLayer.ToString() + ")";
                     ds = dbo.ExceSQL(sqlText);
                 }
                 catch (Exception ex)
