@@ -96,7 +96,7 @@ namespace ControlSystem
                 string fStartCell = "-";
                 string fEndDevice;
                 string fEndCell = "-";
-                string ABWay = cbtasktype.SelectedValue.ToString();
+                string fControlTaskType = cbtasktype.SelectedValue.ToString();
                 string itemstartarea = cbstartposition.SelectedValue.ToString();
                 fEndDevice = cbendposition.SelectedValue.ToString();
 
@@ -202,7 +202,7 @@ namespace ControlSystem
                         startLayer = Convert.ToInt32(fStartCell.Substring(6, 2));
                     }
                     //插入一条新纪录
-                    sqlText = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values(" + AutoManageIdx.ToString() + ",'" + EscapeSql(tbFPALLETBARCODE.Text) + "','" + ABWay + "',2,'" + ccf.GetWarehouseIndex() + "','" + itemstartarea + "','" + EscapeSql(fStartCell) + "','" + ccf.GetWarehouseIndex() + "','" + fEndDevice + "','" + EscapeSql(fEndCell) + "'," + laneway.ToString() + "," + stack.ToString() + ",'" + BoxUsing + "','" + fbegTime + "'," + Convert.ToInt32(comboBoxBoxType.Text.Trim()).ToString() + "," + i.ToString() + "," + startCol.ToString() + "," + startLayer.ToString() + ")";
+                    sqlText = "insert into T_Manage_Task(FID,FPALLETBARCODE,FCONTROLTASKTYPE,F_ManageTaskKindIndex,FSTARTWAREHOUSE,FSTARTDEVICE,FSTARTCELL,FENDWAREHOUSE,FENDDEVICE,FENDCELL,FLANEWAY,FSTACK,FUseAwayFork,FBEGTIME,UNPACK_QUANTITY,BOX_QUANTITY,FStartCol,FStartLayer) values(" + AutoManageIdx.ToString() + ",'" + EscapeSql(tbFPALLETBARCODE.Text) + "','" + fControlTaskType + "',2,'" + ccf.GetWarehouseIndex() + "','" + itemstartarea + "','" + EscapeSql(fStartCell) + "','" + ccf.GetWarehouseIndex() + "','" + fEndDevice + "','" + EscapeSql(fEndCell) + "'," + laneway.ToString() + "," + stack.ToString() + ",'" + BoxUsing + "','" + fbegTime + "'," + Convert.ToInt32(comboBoxBoxType.Text.Trim()).ToString() + "," + i.ToString() + "," + startCol.ToString() + "," + startLayer.ToString() + ")";
                     ds = dbo.ExceSQL(sqlText);
                 }
                 catch (Exception ex)
