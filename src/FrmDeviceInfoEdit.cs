@@ -126,7 +126,7 @@ namespace ControlSystem
             if (tbContent.Text.Trim() == "")
                     return;
             int did = 0;
-            bool n = int.TryParse(tbContent.Text.Trim(), out did);
+            bool isInteger = int.TryParse(tbContent.Text.Trim(), out did);
             bool IsNumeric = false;
             try
             {
@@ -156,7 +156,7 @@ namespace ControlSystem
                 }
                 // A non-numeric search on a numeric column is turned into an empty comparison, so
                 // the query runs against '' instead of failing on the text.
-                if (IsNumeric && !n)
+                if (IsNumeric && !isInteger)
                 {
                     tbContent.Text = string.Empty; ;
                 }
