@@ -75,7 +75,7 @@ namespace ControlSystem
         /// <summary>
         /// 装载窗体
         /// </summary>
-        private void FrmHandCommand_Load(object sender, EventArgs e)
+        private void FrmHandAssociateCommand_Load(object sender, EventArgs e)
         {
             // RGV对接的输送机设备
             DataView dv = dbo.ExceSQL("SELECT F_RGVGateDeviceIndex ,F_Address,F_DeviceName  FROM T_Base_RGV_Gate,T_Base_Device where F_RGVGateDeviceIndex=F_DeviceIndex").Tables[0].DefaultView;
@@ -330,17 +330,17 @@ namespace ControlSystem
                     return;
                 }
                 //获取设备的RouteID
-                int machineDestRouteID, initialRouteID;
+                int rgvRouteID, conveyorRouteID;
                 // Both devices need a row in T_Base_Route_Device; -1 from GetRouteIDsub means
                 // there is none.
-                machineDestRouteID = GetRouteIDsub(Convert.ToInt32(cbRGVName.SelectedValue));
-                if (machineDestRouteID == -1)
+                rgvRouteID = GetRouteIDsub(Convert.ToInt32(cbRGVName.SelectedValue));
+                if (rgvRouteID == -1)
                 {
                     MessageBox.Show("您选择的设备错误！", "操作提示：", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
-                initialRouteID = GetRouteIDsub(Convert.ToInt32(cbConveyorName.SelectedValue));
-                if (initialRouteID == -1)
+                conveyorRouteID = GetRouteIDsub(Convert.ToInt32(cbConveyorName.SelectedValue));
+                if (conveyorRouteID == -1)
                 {
                     MessageBox.Show("您选择的设备错误！", "操作提示：", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
@@ -384,7 +384,7 @@ namespace ControlSystem
                 if (cbRGVCommand.Text.Contains("接"))
                 {// RGV接输送机的货
                     sql = "insert into T_Monitor_Task(F_RouteID,F_ManageTaskIndex,F_ManageTaskKindIndex,F_MonitorIndex,F_DeviceIndex,F_DeviceCommandIndex,F_NumParam1) " +
-                    "values(" + machineDestRouteID.ToString() + "," + fid.ToString() + ",4," + MonitorIndex.ToString() + "," + Convert.ToInt32(cbRGVName.SelectedValue).ToString() + "," +
+                    "values(" + rgvRouteID.ToString() + "," + fid.ToString() + ",4," + MonitorIndex.ToString() + "," + Convert.ToInt32(cbRGVName.SelectedValue).ToString() + "," +
                     Convert.ToInt32(cbRGVCommand.SelectedValue).ToString() + "," + cbConveyorName.SelectedValue?.ToString()
                      + ")";
                     ds = dbo.ExceSQL(sql);
@@ -398,7 +398,7 @@ namespace ControlSystem
                     associateMonitorIndex = ccf.GetMonitorIndex(fid, 4);
 
                     sql = "insert into T_Monitor_Task(F_RouteID,F_ManageTaskIndex,F_ManageTaskKindIndex,F_MonitorIndex,F_DeviceIndex,F_DeviceCommandIndex,F_NumParam1,F_Associate) " +
-                    "values(" + initialRouteID.ToString() + "," + fid.ToString() + ",4," + associateMonitorIndex.ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString() + "," +
+                    "values(" + conveyorRouteID.ToString() + "," + fid.ToString() + ",4," + associateMonitorIndex.ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString() + "," +
                     Convert.ToInt32(cbConveyorCommand.SelectedValue).ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString() + "," + MonitorIndex.ToString()
                      + ")";
                     ds = dbo.ExceSQL(sql);
@@ -408,7 +408,7 @@ namespace ControlSystem
                 else
                 {// 输送机接RGV的货
                     sql = "insert into T_Monitor_Task(F_RouteID,F_ManageTaskIndex,F_ManageTaskKindIndex,F_MonitorIndex,F_DeviceIndex,F_DeviceCommandIndex,F_NumParam1) " +
-                    "values(" + initialRouteID.ToString() + "," + fid.ToString() + ",4," + MonitorIndex.ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString() + "," +
+                    "values(" + conveyorRouteID.ToString() + "," + fid.ToString() + ",4," + MonitorIndex.ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString() + "," +
                     Convert.ToInt32(cbConveyorCommand.SelectedValue).ToString() + "," + Convert.ToInt32(cbConveyorName.SelectedValue).ToString()
                      + ")";
                     ds = dbo.ExceSQL(sql);
@@ -419,7 +419,7 @@ namespace ControlSystem
                     associateMonitorIndex = ccf.GetMonitorIndex(fid, 4);
 
                     sql = "insert into T_Monitor_Task(F_RouteID,F_ManageTaskIndex,F_ManageTaskKindIndex,F_MonitorIndex,F_DeviceIndex,F_DeviceCommandIndex,F_NumParam1,F_Associate) " +
-                    "values(" + machineDestRouteID.ToString() + "," + fid.ToString() + ",4," + associateMonitorIndex.ToString() + "," + Convert.ToInt32(cbRGVName.SelectedValue).ToString() + "," +
+                    "values(" + rgvRouteID.ToString() + "," + fid.ToString() + ",4," + associateMonitorIndex.ToString() + "," + Convert.ToInt32(cbRGVName.SelectedValue).ToString() + "," +
                      Convert.ToInt32(cbRGVCommand.SelectedValue).ToString() + "," + cbConveyorName.SelectedValue?.ToString() + "," + MonitorIndex.ToString()
                      + ")";
                     ds = dbo.ExceSQL(sql);
@@ -565,7 +565,7 @@ namespace ControlSystem
             this.Name = "FrmHandAssociateCommand";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "手工任务---交接设备命令";
-            this.Load += new System.EventHandler(this.FrmHandCommand_Load);
+            this.Load += new System.EventHandler(this.FrmHandAssociateCommand_Load);
             this.groupBox2.ResumeLayout(false);
             this.groupBox2.PerformLayout();
             this.ResumeLayout(false);
