@@ -29,7 +29,7 @@ namespace ControlSystem.Tests
             Button button = DialogTests.Get<Button>(login, "btLogin");
             DialogResult[] refused = new DialogResult[2];
             using (MessageBoxAnswer mb = new MessageBoxAnswer())
-            using (MenuJobTests.When(() => button.CanSelect, () =>
+            using (MenuTests.When(() => button.CanSelect, () =>
             {
                 user.Text = "nobody";
                 password.Text = "admin";

@@ -17,12 +17,12 @@ namespace ControlSystem.Tests
     /// <summary>
     /// FrmMain's remaining menu jobs, each clicked in its menu; message boxes and dialogs are answered by timers.
     /// </summary>
-    public class MenuJobTests : IDisposable
+    public class MenuTests : IDisposable
     {
         private readonly DBOperator dbo = new DBOperator();
         private readonly FrmMain main;
 
-        public MenuJobTests()
+        public MenuTests()
         {
             TestDatabase.Reset();
             CStaticClass.UserID = "admin";
