@@ -14,7 +14,7 @@ namespace ControlSystem.Tests
 {
     /// <summary>
     /// The dialogs that FrmMain opens, each taken from its FormInstance as FrmMain does, shown without
-    /// ShowDialog, filled in and clicked; the asserts read the rows (or settings, files) the job writes or shows.
+    /// ShowDialog, filled in and clicked; the asserts read the rows (or settings, files) the dialog writes or shows.
     /// </summary>
     public class DialogTests : IDisposable
     {

@@ -15,7 +15,7 @@ using Xunit;
 namespace ControlSystem.Tests
 {
     /// <summary>
-    /// FrmMain's remaining menu jobs, each clicked in its menu; message boxes and dialogs are answered by timers.
+    /// FrmMain's menu commands that DialogTests leaves out, each clicked in its menu; message boxes and dialogs are answered by timers.
     /// </summary>
     public class MenuTests : IDisposable
     {
