@@ -1392,8 +1392,6 @@ namespace ControlSystem
                     if (mDV.Count > 0) continue;
                     #endregion
                     List<double> route = new List<double>();
-                    // Robots (kind 4) also match on F_NumParam1, so one task can hold several
-                    // command 7 rows for different source devices.
                     route.Add(Convert.ToDouble(tDV[i]["F_RouteIDSub"]));
                     #region 获得路线移动次数
                     DataView mnDV = dbo.ExceSQL("select count(F_DeviceIndex) as steps from T_Base_Route_Device where F_RouteIDSub=" + tDV[i]["F_RouteIDSub"]?.ToString()).Tables[0].DefaultView;
@@ -1475,8 +1473,6 @@ namespace ControlSystem
         /// <returns></returns>
         public static int CreateMonitor(int Mankind, int ManFID, int routeIDSub, DataRowView drv, int status)
         {
-            // A pending or answered reroute request in IO_Control stops a second request for the
-            // same task.
             string sql = "";
             DataView tDV; DataView dv;
             try
@@ -1508,16 +1504,12 @@ namespace ControlSystem
                 // skipped because they were covered as the segment in front of that key device.
                 int num = 0; //路线上的下一个关键设备的序号
                 List<int> prir = new List<int>();
-                // Candidates are keyed by destination, so a destination listed twice for the task
-                // type would throw here.
                 List<int> prirKey = new List<int>();
 
                 string beDetect = string.Empty;
                 string jumpAdd = string.Empty;
                 string arrowAdd = string.Empty;
                 string vlaue = string.Empty;
-                // The destination with the fewest active tasks wins; ties keep the first one
-                // found, and a count of 9999 or more is never picked.
                 int curIndex = 0;       //各个控制设备的索引
 
                 for (int i = 0; i < dv.Count; i++)
@@ -1553,8 +1545,6 @@ namespace ControlSystem
                     // prir/prirKey move on at the end of the loop.
                     if (tempKey.Count > 0)
                     {
-                        // FIntoStepOK '-' takes the task out of the '0' queries until the
-                        // management system answers.
                         num = tempKey[2];
                         tempPrior = GetNextDevice(routeIDSub, tempKey[2]);    //获取关键设备的下一个设备
                         // prirtempS is the nearest device before the key device, and tempPrior is
