@@ -529,9 +529,6 @@ namespace ControlSystem
                                 }
                             }
                         }
-                        // Kinds 2 and 4 are both handled by the branch above, so a kind-4 device
-                        // also passes through it. Its GetDeviceState feedback is read and applied
-                        // twice in the same pass.
                         if (devinfo.DeviceKind == 1|| devinfo.DeviceKind ==4)
                         {
                             int[] returnState = GetDeviceState(devinfo.DeviceIndex);
