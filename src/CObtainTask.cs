@@ -394,7 +394,7 @@ namespace ControlSystem
 
                                                         List<int> iP = CDisassembleTask.GetNextDevice(r_RouteID, currentSerial);
                                                         int j = iP[0];
-                                                        temp = dbo.ExceSQL("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_DeviceIndex = " + j.ToString() + ") AND (F_DeviceCommandIndex = 7) AND (F_RouteID = " + r_RouteID.ToString() + ") AND (F_Status = 3)  AND (F_NumParam1 = " + Rf_DeviceIndex.ToString() + ")").Tables[0].DataSet.Tables[0].DefaultView;
+                                                        temp = dbo.ExceSQL("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_DeviceIndex = " + j.ToString() + ") AND (F_DeviceCommandIndex = 7) AND (F_RouteID = " + r_RouteID.ToString() + ") AND (F_Status = 3)  AND (F_NumParam1 = " + Rf_DeviceIndex.ToString() + ")").Tables[0].DefaultView;
                                                         if (temp.Count > 0)
                                                         {
                                                             dbo.ExceSQL("delete from T_Monitor_Task where F_MonitorIndex<" + temp[0]["F_MonitorIndex"]?.ToString() + " and (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_Status = 3)");
@@ -414,7 +414,7 @@ namespace ControlSystem
                                                         List<int> iP2 = CDisassembleTask.GetNextDevice(r_RouteID, p3);
                                                         int p4 = iP2[0];  //返回第一序列
 
-                                                        temp = dbo.ExceSQL("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_DeviceIndex = " + M3.ToString() + ") AND (F_DeviceCommandIndex = 7) AND (F_RouteID = " + r_RouteID.ToString() + ") AND (F_Status = 3)  AND (F_NumParam1 = " + p4.ToString() + ")").Tables[0].DataSet.Tables[0].DefaultView;
+                                                        temp = dbo.ExceSQL("SELECT F_MonitorIndex FROM T_Monitor_Task WHERE (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_DeviceIndex = " + M3.ToString() + ") AND (F_DeviceCommandIndex = 7) AND (F_RouteID = " + r_RouteID.ToString() + ") AND (F_Status = 3)  AND (F_NumParam1 = " + p4.ToString() + ")").Tables[0].DefaultView;
                                                         if (temp.Count > 0)
                                                         {
                                                             dbo.ExceSQL("delete from T_Monitor_Task where F_MonitorIndex<" + temp[0]["F_MonitorIndex"]?.ToString() + " and (F_ManageTaskIndex = " + Convert.ToInt32(dv[i]["CONTROL_ID"]).ToString() + ") AND (F_ManageTASKKINDINDEX = 1) AND (F_Status = 3)");
