@@ -13,7 +13,7 @@ namespace RFIDReaderJaltario.Common
 		{
 			LedDll.COMMUNICATIONINFO com = GetCommunicationInfo(LedIp);
 
-			int ret = LedDll.LV_RefreshNeiMaArea(ref com, GetTagsCountRefreshString(taskName,code));
+			int ret = LedDll.LV_RefreshNeiMaArea(ref com, GetTaskSlotRefreshString(taskName,code));
 
 			if (ret != 0)
 			{
@@ -34,7 +34,7 @@ namespace RFIDReaderJaltario.Common
 				LedNumber = 1
 			};
 		}
-		public static string GetTagsCountRefreshString(string taskName,string code)
+		public static string GetTaskSlotRefreshString(string taskName,string code)
 		{
 			StringBuilder sb = new StringBuilder();
 
